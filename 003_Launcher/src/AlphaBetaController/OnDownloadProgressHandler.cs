@@ -1,0 +1,7 @@
+namespace Launcher.AlphaBetaController
+{
+    /// <summary>
+    /// Gives one progress update for the dialog.
+    /// </summary>
+    public delegate void OnDownloadProgressHandler(DownloadProgressInfo info);
+}

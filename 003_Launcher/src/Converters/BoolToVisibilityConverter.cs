@@ -1,0 +1,27 @@
+using System;
+using System.Windows;
+using System.Windows.Data;
+
+namespace Launcher.Converters
+{
+    [ValueConversion(typeof(bool), typeof(Visibility))]
+    public class BoolToVisibilityConverter : IValueConverter
+    {
+        public static Visibility Convert(bool value)
+        {
+            if (!value) return Visibility.Collapsed;
+            return Visibility.Visible;
+        }
+        /// <summary>
+        /// Convert.ToBoolean treats null as false, so a null binding collapses the element.
+        /// </summary>
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            return Convert(System.Convert.ToBoolean(value));
+        }
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            return null;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Launcher
+{
+    /// <summary>
+    /// Raised when a download fails.
+    /// </summary>
+    public delegate void DownloadErrorHandler();
+}

@@ -1,0 +1,7 @@
+namespace Launcher
+{
+    /// <summary>
+    /// Raised when a download starts.
+    /// </summary>
+    public delegate void DownloadStartedHandler();
+}

@@ -1,0 +1,10 @@
+namespace Launcher
+{
+    /// <summary>
+    /// A named settings object.
+    /// </summary>
+    public interface ISettings
+    {
+        string Name { get; }
+    }
+}

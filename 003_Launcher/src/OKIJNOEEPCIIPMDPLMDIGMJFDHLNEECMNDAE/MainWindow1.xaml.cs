@@ -1,0 +1,857 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+using System.Security.Policy;
+using System.Security.Principal;
+using System.Threading;
+using System.Web.SessionState;
+using System.Windows;
+using System.Windows.Documents;
+using System.Windows.Media;
+using Launcher;
+using Launcher.Extensions;
+using Launcher.Helper;
+using Launcher.Models;
+using Launcher.RealTime;
+using Launcher.Rpc;
+using Launcher.RPC;
+using Launcher.Service;
+using Launcher.Updater;
+using Launcher.Properties;
+using Microsoft.AspNetCore.SignalR.Client;
+using Microsoft.Win32;
+using Newtonsoft.Json;
+using OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE;
+using OverlaySystem.Share.Messages.Consts;
+using OverlaySystem.Share.Messages.Data;
+using OverlaySystem.Share.Messages.Data.Overlay;
+using OverlaySystem.Share.Messages.Data.Smart;
+using OverlaySystem.Share.Messages.Data.Smart.Items;
+using RestSharp;
+
+namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE;
+
+internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowController, IOverlayProvider
+{
+	private void RemoveFooterButton(Launcher.Models.FooterButton footer)
+	{
+		if (PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI != null)
+		{
+			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			{
+				// The stored entity list and the displayed view list are updated in two separate
+				// Execute calls, so the footer is dropped from both.
+				List<FooterButtonEntity> footerButtons = NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.FooterContent.FooterButtons;
+				FooterButtonEntity footerButtonEntity = footerButtons?.FirstOrDefault((FooterButtonEntity x) => x.Id == footer.id);
+				if (footerButtonEntity != null)
+				{
+					footerButtons.Remove(footerButtonEntity);
+				}
+			});
+			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			{
+				System.Collections.ObjectModel.ObservableCollection<FooterButtonViewModel> footerButtons = PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.FooterButtons;
+				FooterButtonViewModel footerButtonViewModel = footerButtons?.FirstOrDefault((FooterButtonViewModel x) => x.Id == footer.id);
+				if (footerButtonViewModel != null)
+				{
+					footerButtons.Remove(footerButtonViewModel);
+				}
+				// Fires only when the view collection exists and has just become empty, not when
+				// it is null.
+				if (footerButtons?.Count == 0)
+				{
+					NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.AHGKADEBKEHMHNHLNMGBJFLFFLAGCFIPMGMO();
+				}
+			});
+		}
+	}
+
+	private void UpdateSignalContent(Launcher.Models.ContentButton content)
+	{
+		if (PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI != null)
+		{
+			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			{
+				// A missing, malformed or relative url makes the whole update a no-op, and any
+				// existing entry stays as it was.
+				if (Uri.IsWellFormedUriString(content.url, UriKind.Absolute))
+				{
+					SignalBlockViewModel signalBlockViewModel = new SignalBlockViewModel
+					{
+						Id = content.id,
+						Priority = content.priority,
+						Header = content.header,
+						Body = content.content,
+						ButtonText = content.button,
+						Url = new Uri(content.url)
+					};
+					ObservableCollectionNoReset<SignalBlockViewModel> signals = PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.AvailableSignalsContent;
+					SignalBlockViewModel signalBlockViewModel2 = signals?.FirstOrDefault((SignalBlockViewModel x) => x.Id == content.id);
+					if (signalBlockViewModel2 != null)
+					{
+						signals.Remove(signalBlockViewModel2);
+					}
+					// Without access, the old entry is removed above and nothing is re-added, so
+					// the update acts as a removal.
+					if (content.access)
+					{
+						// Placeholder (DefaultContent) entries are dropped once real content with
+						// access arrives.
+						signals?.Where((SignalBlockViewModel x) => x.DefaultContent).ToList().ForEach(delegate(SignalBlockViewModel x)
+						{
+							signals.Remove(x);
+						});
+						// Keeps the list in descending priority by inserting before the first
+						// entry with a lower priority. Equal priorities go after existing ones:
+						// inserting 3 into 5,3,1 gives 5,3,3(new),1.
+						SignalBlockViewModel signalBlockViewModel3 = signals?.FirstOrDefault((SignalBlockViewModel x) => x.Priority < content.priority);
+						if (signalBlockViewModel3 == null)
+						{
+							signals?.Add(signalBlockViewModel);
+						}
+						else
+						{
+							int index = signals.IndexOf(signalBlockViewModel3);
+							signals.Insert(index, signalBlockViewModel);
+						}
+					}
+					// This runs only when the collection exists and is empty. If the collection is
+					// null, ?.Count yields null, which is not equal to 0.
+					if (signals?.Count == 0)
+					{
+						NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.FDJBHFHADMNBDJHDCGINOENJLCODAEDIPBIN();
+					}
+				}
+			});
+		}
+	}
+
+	private void RemoveSignalContent(Launcher.Models.ContentButton content)
+	{
+		if (PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI != null)
+		{
+			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			{
+				ObservableCollectionNoReset<SignalBlockViewModel> availableSignalsContent = PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.AvailableSignalsContent;
+				SignalBlockViewModel signalBlockViewModel = availableSignalsContent?.FirstOrDefault((SignalBlockViewModel x) => x.Id == content.id);
+				if (signalBlockViewModel != null)
+				{
+					availableSignalsContent.Remove(signalBlockViewModel);
+				}
+				if (availableSignalsContent?.Count == 0)
+				{
+					NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.FDJBHFHADMNBDJHDCGINOENJLCODAEDIPBIN();
+				}
+			});
+		}
+	}
+
+	private void UpdateStaticBanner(Launcher.Models.Banner bannerInfo)
+	{
+		if (PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI != null)
+		{
+			// The id is built once, outside the delegate, as "static_banner_" plus a new Guid.
+			// Every static banner therefore gets a unique id, and RemoveBroadcastBanner skips it.
+			string guid = string.Format("static_banner_{0}", Guid.NewGuid());
+			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			{
+				BannerViewModel item = new BannerViewModel
+				{
+					Id = guid,
+					Url = new Uri(bannerInfo.url),
+					UriSource = new Uri(bannerInfo.image)
+				};
+				PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Banners.Add(item);
+			});
+			// This removes the banner whose Id equals bannerInfo.id. The banner just added carries
+			// the generated id, so it only matches if bannerInfo.id happens to equal that string.
+			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			{
+				BannerViewModel bannerViewModel = PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Banners.FirstOrDefault((BannerViewModel x) => x.Id == bannerInfo.id);
+				if (bannerViewModel != null)
+				{
+					PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Banners.Remove(bannerViewModel);
+				}
+			});
+		}
+	}
+
+	private void RemoveBanner(Launcher.Models.Banner bannerInfo)
+	{
+		if (PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI != null)
+		{
+			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			{
+				System.Collections.ObjectModel.ObservableCollection<BannerViewModel> banners = PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Banners;
+				// Broadcast banners are matched on BannerId, not Id, in both the view list and the
+				// stored list.
+				BannerViewModel bannerViewModel = banners?.FirstOrDefault((BannerViewModel x) => x.BannerId == bannerInfo.id);
+				if (bannerViewModel != null)
+				{
+					banners.Remove(bannerViewModel);
+				}
+			});
+			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			{
+				List<BannerEntity> banner = NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.BannerContent.Banner;
+				BannerEntity bannerEntity = banner?.FirstOrDefault((BannerEntity x) => x.BannerId == bannerInfo.id);
+				if (bannerEntity != null)
+				{
+					banner.Remove(bannerEntity);
+				}
+				if (banner?.Count == 0)
+				{
+					NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.FMAFNEGDABOMFLEMHGMBBPCLAOBLNPAPEILJ();
+				}
+			});
+		}
+	}
+
+	private void UpdateBook(Launcher.Models.Book bookInfo)
+	{
+		if (PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI != null)
+		{
+			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			{
+				if (Uri.IsWellFormedUriString(bookInfo.url, UriKind.Absolute))
+				{
+					BookViewModel book = new BookViewModel
+					{
+						Id = bookInfo.id,
+						Header = bookInfo.name,
+						Description = bookInfo.description,
+						CoverUriSource = new Uri(bookInfo.image),
+						NavigateUrl = new Uri(bookInfo.url)
+					};
+					System.Collections.ObjectModel.ObservableCollection<BookViewModel> books = PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Books;
+					System.Collections.ObjectModel.ObservableCollection<BookViewModel> value = books;
+					BookViewModel bookViewModel = ((value != null) ? value.FirstOrDefault((BookViewModel x) => x.Id == bookInfo.id) : null);
+					if (bookViewModel != null)
+					{
+						books.Remove(bookViewModel);
+					}
+					if (bookInfo.access)
+					{
+						books?.Where((BookViewModel x) => x.DefaultContent).ToList().ForEach(delegate(BookViewModel x)
+						{
+							books.Remove(x);
+						});
+						books?.Add(book);
+					}
+					if (books?.Count == 0)
+					{
+						NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.AKHMMAONPEJOJCAAFGMOEKGJIBECEHKPBMGF();
+					}
+				}
+			});
+		}
+	}
+
+	private void RemoveBook(Launcher.Models.Book bookInfo)
+	{
+		if (PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI != null)
+		{
+			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			{
+				System.Collections.ObjectModel.ObservableCollection<BookViewModel> books = PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Books;
+				BookViewModel bookViewModel = books?.FirstOrDefault((BookViewModel x) => x.Id == bookInfo.id);
+				if (bookViewModel != null)
+				{
+					books.Remove(bookViewModel);
+				}
+				if (books?.Count == 0)
+				{
+					NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.AKHMMAONPEJOJCAAFGMOEKGJIBECEHKPBMGF();
+				}
+			});
+		}
+	}
+
+	private void AddBroadcastBanner(BroadcastBannerEntity broadcast)
+	{
+		if (PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI != null)
+		{
+			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			{
+				BannerViewModel banner = new BannerViewModel
+				{
+					Url = new Uri(broadcast.Url),
+					UriSource = new Uri(broadcast.Image),
+					BannerId = broadcast.BannerId,
+					DefaultContent = false
+				};
+				PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Banners.Add(banner);
+			});
+		}
+	}
+
+	private void RemoveBroadcastBanner(string broadcastId)
+	{
+		PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+		{
+			// Only broadcast banners are matched here. Ids beginning with "static_banner" are
+			// skipped, so banners added by UpdateStaticBanner are never removed by a broadcast id.
+			BannerViewModel bannerViewModel = PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Banners.FirstOrDefault((BannerViewModel x) => !string.IsNullOrEmpty(x.Id) && !x.Id.StartsWith("static_banner") && x.Id == broadcastId);
+			if (bannerViewModel != null)
+			{
+				PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Banners.Remove(bannerViewModel);
+			}
+			BannerEntity bannerEntity = NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.BannerContent.Banner.FirstOrDefault((BannerEntity x) => !string.IsNullOrEmpty(x.Id) && !x.Id.StartsWith("static_banner") && x.Id == broadcastId);
+			if (bannerEntity != null)
+			{
+				NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.BannerContent.Banner.Remove(bannerEntity);
+			}
+		});
+	}
+
+	private void ApplyTheme(ThemeName theme)
+	{
+		List<BannerEntity> banners = NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.BannerContent.Banner;
+		List<FooterButtonEntity> footers = NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.FooterContent.FooterButtons;
+		switch (theme)
+		{
+		case ThemeName.Light:
+			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			{
+				// Banners receives a new collection instance, while FooterButtons is cleared in
+				// place. Anything holding the old Banners reference stops seeing changes.
+				PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Banners = new System.Collections.ObjectModel.ObservableCollection<BannerViewModel>();
+				foreach (BannerEntity banner in banners)
+				{
+					BannerViewModel item = new BannerViewModel
+					{
+						Id = banner.Id,
+						Url = new Uri(banner.Url),
+						UriSource = new Uri(banner.Image),
+						BannerId = banner.BannerId,
+						DefaultContent = banner.DefaultContent
+					};
+					PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Banners.Add(item);
+				}
+				PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.FooterButtons.Clear();
+				foreach (FooterButtonEntity footer in footers)
+				{
+					FooterButtonViewModel item2 = new FooterButtonViewModel
+					{
+						Id = footer.Id,
+						Priority = footer.Priority,
+						Url = new Uri(footer.Url),
+						UriSource = new Uri(footer.Image),
+						ToolTip = footer.Title,
+						DefaultContent = footer.DefaultContent
+					};
+					PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.FooterButtons.Add(item2);
+				}
+				foreach (ReferralProgramViewModel item3 in PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.AvailableReferralProgramsContent)
+				{
+					item3.SetLightTheme();
+				}
+			});
+			break;
+		case ThemeName.Dark:
+			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			{
+				PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Banners = new System.Collections.ObjectModel.ObservableCollection<BannerViewModel>();
+				foreach (BannerEntity banner in banners)
+				{
+					BannerViewModel item = new BannerViewModel
+					{
+						Id = banner.Id,
+						Url = new Uri(banner.Url),
+						BannerId = banner.BannerId,
+						DefaultContent = banner.DefaultContent
+					};
+					// The dark theme prefers AlternativeImage and falls back to Image when it is
+					// null or empty.
+					if (string.IsNullOrEmpty(banner.AlternativeImage))
+					{
+						item.UriSource = new Uri(banner.Image);
+					}
+					else
+					{
+						item.UriSource = new Uri(banner.AlternativeImage);
+					}
+					PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Banners.Add(item);
+				}
+				PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.FooterButtons.Clear();
+				foreach (FooterButtonEntity footer in footers)
+				{
+					FooterButtonViewModel item2 = new FooterButtonViewModel
+					{
+						Id = footer.Id,
+						Priority = footer.Priority,
+						Url = new Uri(footer.Url),
+						ToolTip = footer.Title,
+						DefaultContent = footer.DefaultContent
+					};
+					if (string.IsNullOrEmpty(footer.AlternativeImage))
+					{
+						item2.UriSource = new Uri(footer.Image);
+					}
+					else
+					{
+						item2.UriSource = new Uri(footer.AlternativeImage);
+					}
+					PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.FooterButtons.Add(item2);
+				}
+				foreach (ReferralProgramViewModel item3 in PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.AvailableReferralProgramsContent)
+				{
+					item3.SetDarkTheme();
+				}
+			});
+			break;
+		}
+	}
+
+	private void LoadContent(string contentName)
+	{
+		switch (contentName)
+		{
+		case "CommunityContent":
+		{
+			List<CmmBlockEntity> blocks3 = NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.CommunityContent.Blocks;
+			ResourceDictionary resourceDictionary3 = new ResourceDictionary
+			{
+				Source = new Uri(Settings.Default.Launcher_IconsResource_Path)
+			};
+			// The community list is cleared outside Execute. Each block is then added in its own
+			// Execute call, and ReCal_CmmBlockButtons runs after every single add.
+			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.ClearCommunity();
+			{
+				foreach (CmmBlockEntity item4 in blocks3)
+				{
+					PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+					{
+						CmmBlockViewModel item3 = new CmmBlockViewModel
+						{
+							Id = item4.Id,
+							Priority = item4.Priority,
+							Category = item4.Category,
+							CmmBtnsEntities = item4.CmmBtnsEntities,
+							ImageUrl = item4.Image,
+							DefaultContent = item4.DefaultContent
+						};
+						PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.AvailableCmmContent.Add(item3);
+						PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.ReCal_CmmBlockButtons();
+					});
+				}
+				break;
+			}
+		}
+		case "SignalsContent":
+		{
+			List<SignalBlockEntity> signalBlocks = NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.SignalsContent.Blocks;
+			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			{
+				foreach (SignalBlockEntity item in signalBlocks)
+				{
+					SignalBlockViewModel signalBlockViewModel = new SignalBlockViewModel
+					{
+						Id = item.Id,
+						Priority = item.Priority,
+						Header = item.Header,
+						Body = item.Body,
+						ButtonText = item.ButtonText,
+						Url = TryParseUrl(item.UrlString),
+						DefaultContent = item.DefaultContent
+					};
+					ObservableCollectionNoReset<SignalBlockViewModel> availableSignalsContent = PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.AvailableSignalsContent;
+					// Only the first DefaultContent entry is removed for each loaded block, so at
+					// most one placeholder goes per entity.
+					SignalBlockViewModel signalBlockViewModel2 = availableSignalsContent?.FirstOrDefault((SignalBlockViewModel x) => x.DefaultContent);
+					if (signalBlockViewModel2 != null)
+					{
+						availableSignalsContent.Remove(signalBlockViewModel2);
+					}
+					// Applies the same descending-priority insertion as UpdateSignalContent. An
+					// item with a lower priority than every existing one is appended.
+					SignalBlockViewModel signalBlockViewModel3 = availableSignalsContent?.FirstOrDefault((SignalBlockViewModel x) => x.Priority < item.Priority);
+					if (signalBlockViewModel3 == null)
+					{
+						availableSignalsContent?.Add(signalBlockViewModel);
+					}
+					else
+					{
+						int index = availableSignalsContent.IndexOf(signalBlockViewModel3);
+						availableSignalsContent.Insert(index, signalBlockViewModel);
+					}
+				}
+			});
+			break;
+		}
+		case "ReferralProgramsContent":
+		{
+			List<ReferralProgramEntity> programs = NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.ReferralProgramsContent.ReferralPrograms;
+			ResourceDictionary resourceDictionary = new ResourceDictionary
+			{
+				Source = new Uri(Settings.Default.Launcher_IconsResource_Path)
+			};
+			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			{
+				PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.ClearReferral_Programms();
+				foreach (ReferralProgramEntity item in programs)
+				{
+					ReferralProgramViewModel referralProgramViewModel = new ReferralProgramViewModel
+					{
+						Id = item.Id,
+						Priority = item.Priority,
+						Category = item.Category,
+						AvailableProducts = item.AvailableProducts,
+						Description = item.Description,
+						Access = LauncherService.Instance.HasSpecialProductAccess(item.Category),
+						DefaultContent = item.DefaultContent
+					};
+					// Only the FSBOT and FSAutomation categories get a specific header icon,
+					// background and margins. Other categories keep the view model's defaults.
+					if (!(item.Category == "FSBOT"))
+					{
+						if (item.Category == "FSAutomation")
+						{
+							referralProgramViewModel.HeaderFont = (System.Windows.Media.Brush)resourceDictionary["PromoFSAutomationIcon"];
+							referralProgramViewModel.HeaderMargin = new System.Windows.Thickness(25.0, 0.0, 0.0, 0.0);
+							referralProgramViewModel.BackgroundUriSource = (System.Windows.Media.Brush)resourceDictionary["BackgroundReferralFSAutomation"];
+							referralProgramViewModel.BackgroundMargin = new System.Windows.Thickness(-75.0, 0.0, 0.0, 0.0);
+						}
+					}
+					else
+					{
+						referralProgramViewModel.HeaderFont = (System.Windows.Media.Brush)resourceDictionary["PromoFSBOTIcon"];
+						referralProgramViewModel.HeaderMargin = new System.Windows.Thickness(50.0, 0.0, 0.0, 0.0);
+						referralProgramViewModel.BackgroundUriSource = (System.Windows.Media.Brush)resourceDictionary["BackgroundReferralFSBOTCatch"];
+						referralProgramViewModel.BackgroundMargin = new System.Windows.Thickness(-110.0, 0.0, 0.0, 0.0);
+					}
+					referralProgramViewModel.OnSelectProduct = PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.OnSelectSpecialProduct;
+					referralProgramViewModel.OpenSite = PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.OpenSite;
+					referralProgramViewModel.CopyText = PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.SetClipboardText;
+					PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.AvailableReferralProgramsContent.Add(referralProgramViewModel);
+				}
+			});
+			break;
+		}
+		case "CourseContent":
+		{
+			List<CourseBlockEntity> courseBlocks = NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.CourseContent.Blocks;
+			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			{
+				PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.ClearCourse();
+				foreach (CourseBlockEntity item in courseBlocks)
+				{
+					CourseBlockViewModel courseBlockViewModel = new CourseBlockViewModel
+					{
+						Id = item.Id,
+						Priority = item.Priority,
+						Category = item.Category,
+						Header = item.Header,
+						ImageUrl = item.Image,
+						Url = TryParseUrl(item.UrlString),
+						DefaultContent = item.DefaultContent
+					};
+					PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.AvailableCourseContent.Add(courseBlockViewModel);
+				}
+			});
+			break;
+		}
+		case "BannerContent":
+		{
+			List<BannerEntity> banners = NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.BannerContent.Banner;
+			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			{
+				PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.ClearBanner();
+				foreach (BannerEntity banner in banners)
+				{
+					BannerViewModel item2 = new BannerViewModel
+					{
+						Id = banner.Id,
+						Url = new Uri(banner.Url),
+						BannerId = banner.BannerId,
+						DefaultContent = banner.DefaultContent
+					};
+					// This load uses AlternativeImage whenever it is present, whatever the current
+					// theme is.
+					if (string.IsNullOrEmpty(banner.AlternativeImage))
+					{
+						item2.UriSource = new Uri(banner.Image);
+					}
+					else
+					{
+						item2.UriSource = new Uri(banner.AlternativeImage);
+					}
+					PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Banners.Add(item2);
+				}
+			});
+			break;
+		}
+		case "FooterContent":
+		{
+			List<FooterButtonEntity> footers = NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.FooterContent.FooterButtons;
+			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			{
+				PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.ClearFooterButtonss();
+				foreach (FooterButtonEntity footer in footers)
+				{
+					FooterButtonViewModel item2 = new FooterButtonViewModel
+					{
+						Id = footer.Id,
+						Priority = footer.Priority,
+						Url = new Uri(footer.Url),
+						ToolTip = footer.Title,
+						DefaultContent = footer.DefaultContent
+					};
+					if (string.IsNullOrEmpty(footer.AlternativeImage))
+					{
+						item2.UriSource = new Uri(footer.Image);
+					}
+					else
+					{
+						item2.UriSource = new Uri(footer.AlternativeImage);
+					}
+					PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.FooterButtons.Add(item2);
+				}
+			});
+			break;
+		}
+		case "ExchangeContent":
+		{
+			List<ExchangeEntity> exchanges = NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.ExchangeContent.Exchanges;
+			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			{
+				PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.ClearExchange();
+				foreach (ExchangeEntity item in exchanges)
+				{
+					Launcher.Models.Smart.GenericExchange item2 = new Launcher.Models.Smart.GenericExchange
+					{
+						Id = item.Id,
+						Priority = item.Priority,
+						DefaultContent = item.DefaultContent,
+						RegistrationStatus = item.RegistrationStatus,
+						ApiUrl = item.ApiUrl,
+						ImageUrl = item.ImageUrl,
+						ManageUrl = item.ManageUrl,
+						Name = item.Name,
+						NewsJsonUrl = item.NewsJsonUrl,
+						PublicApiUrl = item.PublicApiUrl,
+						Url = item.Url
+					};
+					PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.AvailableExchangesContent.Add(item2);
+				}
+			});
+			break;
+		}
+		case "RealTimeSignalsContent":
+		{
+			// Sorted by Created, oldest first, before being added, so the display order follows
+			// creation time rather than server order.
+			List<RealTimeSignalEntity> signals = NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.RealTimeSignalsContent.Signals.OrderBy((RealTimeSignalEntity x) => x.Created).ToList();
+			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			{
+				PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.ClearRealTimeSignals();
+				foreach (RealTimeSignalEntity item in signals)
+				{
+					RealTimeSignalViewModel item2 = new RealTimeSignalViewModel
+					{
+						Id = item.Id,
+						Currency = item.Currency,
+						DealType = item.DealType,
+						OpenPrice = item.OpenPrice,
+						StopLoss = item.StopLoss,
+						StopLossPercent = item.StopLossPercent,
+						TakeProfit1 = item.TakeProfit1,
+						TakeProfit2 = item.TakeProfit2,
+						TakeProfit3 = item.TakeProfit3,
+						Hidden = item.Hidden,
+						CloseType = item.CloseType,
+						IsActive = item.IsActive
+					};
+					PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.RealTimeSignalsContent.Add(item2);
+				}
+			});
+			break;
+		}
+		case "BooksContent":
+		{
+			List<BookEntity> books = NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.BooksContent.Books;
+			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			{
+				// Count is never negative, so this branch always runs, and the return only leaves
+				// the delegate.
+				if (!(PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Books.Count < 0))
+				{
+					PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.ClearBook();
+					{
+						foreach (BookEntity item in books)
+						{
+							BookViewModel item2 = new BookViewModel
+							{
+								Id = item.Id,
+								Header = item.Name,
+								Description = item.Description,
+								CoverUriSource = new Uri(item.Image),
+								NavigateUrl = new Uri(item.Url),
+								DefaultContent = item.DefaultContent
+							};
+							PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Books.Add(item2);
+						}
+						return;
+					}
+				}
+			});
+			break;
+		}
+		}
+	}
+
+	/// <summary>
+	/// Returns null instead of throwing for null or malformed input. Callers store the result as
+	/// is, so Url may be null.
+	/// </summary>
+	internal Uri TryParseUrl(string urlString)
+	{
+		try
+		{
+			return new Uri(urlString);
+		}
+		catch (Exception)
+		{
+			return null;
+		}
+	}
+
+	internal void Stop()
+	{
+		// The flag makes Stop effective only once. Later calls return before logging or calling
+		// Shutdown.
+		if (!GKAIBBJAEANBDADHMMAKCHDEINGHCNMAOIGP)
+		{
+			return;
+		}
+		GKAIBBJAEANBDADHMMAKCHDEINGHCNMAOIGP = false;
+		MALFAPNKKKFFJEIOBHKAPGAOOFIMPGCLEJKI("Stop");
+		try
+		{
+			Application.Current.Shutdown();
+		}
+		catch (Exception ex)
+		{
+			MALFAPNKKKFFJEIOBHKAPGAOOFIMPGCLEJKI(ex.ToString());
+		}
+	}
+
+	/// <summary>
+	/// Returns true only if UpdateInfoReceived fires within timeoutMs. A timeout or an exception
+	/// from CheckUpdate yields false.
+	/// </summary>
+	private bool WaitForUpdateInfo(IUpdateService updateService, int timeoutMs)
+	{
+		bool success = false;
+		ManualResetEvent check_waiter = new ManualResetEvent(initialState: false);
+		Action<UpdateInfo> receiver = delegate
+		{
+			success = true;
+			check_waiter.Set();
+		};
+		updateService.UpdateInfoReceived += receiver;
+		try
+		{
+			check_waiter.Reset();
+			updateService.CheckUpdate();
+			check_waiter.WaitOne(timeoutMs);
+		}
+		catch (Exception ex)
+		{
+			check_waiter.Set();
+			MALFAPNKKKFFJEIOBHKAPGAOOFIMPGCLEJKI(ex.ToString());
+		}
+		// The handler is detached on every path, so an event arriving after the timeout cannot set
+		// success for a later call.
+		updateService.UpdateInfoReceived -= receiver;
+		return success;
+	}
+
+	private void ShowProductBlock(GJHMOCOPDLLKNLGDPKHCGEAFPOBMEHANCDIH app, bool isOld = false, bool isBeta = false, bool isAlpha = false)
+	{
+		new Action(delegate
+		{
+			if (isOld)
+			{
+				PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.ShowOldProductBlock(app.Id);
+			}
+			else
+			{
+				PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.ShowNewProductBlock(app.Id, isBeta, isAlpha);
+			}
+		})();
+	}
+
+	private Process StartProcess(string initFilePath, string arguments, EventHandler exitHandler)
+	{
+		// With UseShellExecute, FileName is only the bare file name and is resolved against
+		// WorkingDirectory, the file's own folder.
+		ProcessStartInfo startInfo = new ProcessStartInfo
+		{
+			CreateNoWindow = false,
+			UseShellExecute = true,
+			WorkingDirectory = Path.GetDirectoryName(initFilePath),
+			FileName = Path.GetFileName(initFilePath),
+			WindowStyle = ProcessWindowStyle.Normal,
+			Arguments = arguments
+		};
+		Process process = new Process
+		{
+			StartInfo = startInfo,
+			EnableRaisingEvents = true
+		};
+		// The Exited handler is attached before Start, and EnableRaisingEvents is set, so an
+		// immediate exit still raises it.
+		process.Exited += exitHandler;
+		process.Start();
+		return process;
+	}
+
+	/// <summary>
+	/// Opens subdirName under the file's folder if that directory exists, otherwise the folder
+	/// itself. Returns false and logs when the file is missing or nothing could be opened.
+	/// </summary>
+	private bool TryOpenFileLocation(string filePath, string subdirName = null)
+	{
+		bool flag = false;
+		try
+		{
+			if (File.Exists(filePath))
+			{
+				string text = Path.GetDirectoryName(filePath);
+				string text2 = string.Empty;
+				if (!string.IsNullOrEmpty(subdirName))
+				{
+					text2 = text + "\\" + subdirName;
+				}
+				// With no subdirName, text2 stays empty, and Directory.Exists("") is false, so the
+				// parent folder is used.
+				if (Directory.Exists(text2))
+				{
+					Process.Start(text2);
+					flag = true;
+				}
+				else if (Directory.Exists(text))
+				{
+					Process.Start(text);
+					flag = true;
+				}
+			}
+		}
+		catch (Exception ex)
+		{
+			MALFAPNKKKFFJEIOBHKAPGAOOFIMPGCLEJKI(ex.ToString());
+		}
+		if (!flag)
+		{
+			MALFAPNKKKFFJEIOBHKAPGAOOFIMPGCLEJKI("TryOpenFileLocation: Failed - Path=" + filePath + "; SubdirName=" + subdirName);
+		}
+		return flag;
+	}
+}
