@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
-using qi = EvtaTia.Properties.Resources;
+using qi = EvtaTia.AppServices.Properties.Resources;
 using MiniExcelLibs;
 using System.IO;
 
@@ -13,7 +13,7 @@ namespace EvtaTia.ExportImport
     {
         [DllImport("user32.dll", SetLastError = true)]
         static extern uint GetWindowThreadProcessId(int hWnd, ref int lpdwProcessId);
-        public override Base.TypeExportImportHandler TypeHandler => Base.TypeExportImportHandler.XLS;
+        public override Base.TypeExportImportHandler TypeHandler => Base.TypeExportImportHandler.XLSX;
 
         public ExportImportXlsxHandler() { }
 

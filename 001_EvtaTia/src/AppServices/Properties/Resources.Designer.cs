@@ -46,5 +46,14 @@ namespace EvtaTia.AppServices.Properties {
                 resourceCulture = value;
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Export to Excel failed..
+        /// </summary>
+        public static string lcl_txt_ExportImportExcel {
+            get {
+                return ResourceManager.GetString("lcl_txt_ExportImportExcel", resourceCulture);
+            }
+        }
     }
 }
