@@ -54,7 +54,9 @@ namespace EvtaTia
         {
             if (response != null)
             {
-                return m_RestClient.ReadResponseMessage(response);
+                var responce = m_RestClient.ReadResponseMessage(response);
+                OnLogResponce(responce);
+                return responce;
             }
             return string.Empty;
         }
