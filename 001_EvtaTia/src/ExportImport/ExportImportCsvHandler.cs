@@ -105,7 +105,7 @@ namespace EvtaTia.ExportImport
                 {
                     DefaultInputPath = path;
                     using (var reader = new StreamReader(DefaultInputPath))
-                    using (var csv = new CsvReader(reader, CultureInfo.InvariantCulture))
+                    using (var csv = new CsvReader(reader, m_Config))
                     {
                         return csv.GetRecords<T>().ToList();
                     }

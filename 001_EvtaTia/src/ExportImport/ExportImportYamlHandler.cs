@@ -45,7 +45,7 @@ namespace EvtaTia.ExportImport
             {
                 try
                 {
-                    DefaultOutputPath = path;
+                    DefaultInputPath = path;
                     var yamlString = File.ReadAllText(path);
                     return m_Serializer.Deserialize<IEnumerable<T>>(yamlString);
                 }
