@@ -298,7 +298,7 @@ namespace EvtaTia.ClusterCaching
 				Native.Instance.rocksdb_compactoptions_set_bottommost_level_compaction(options,
 					(byte)BottommostLevelCompactionForce);
 				// Null start and end keys with zero length compact the whole key range.
-				Native.Instance.rocksdb_compact_range_opt(instance.Handle, options, null, UIntPtr.Zero, null,
+				Native.Instance.rocksdb_compact_range_opt(instance.Handle, options, (byte[])null, UIntPtr.Zero, (byte[])null,
 					UIntPtr.Zero);
 			}
 			finally
@@ -381,7 +381,7 @@ namespace EvtaTia.ClusterCaching
 			var binaryTo = BinaryTfStatsHelper.GetRocksBinaryKey(threshold, true);
 			int removalCounter = default;
 			var options = DefaultReadOptions.SetIterateLowerBound(binaryFrom).SetIterateUpperBound(binaryTo);
-			using (var iterator = dbInstance.NewIterator(options: options))
+			using (var iterator = dbInstance.NewIterator(readOptions: options))
 			{
 				// Keys are only counted here so the result can report them; the deletion itself is
 				// the range delete below.
@@ -472,7 +472,7 @@ namespace EvtaTia.ClusterCaching
 				return new RangeRequestResult();
 			}
 			var options = DefaultReadOptions;
-			var iterator = dbInstance.NewIterator(options: options);
+			var iterator = dbInstance.NewIterator(readOptions: options);
 			int counter = 0;
 			// Iterating backwards from the last key gives the newest entries first; the counter
 			// rises in the finally block, so entries that fail to read still count toward the
