@@ -1,11 +1,10 @@
-using Launcher.Model;
+using Launcher.Models;
 using Launcher.Properties;
 using Launcher.Service;
-using Launcher.Service.Updater;
+using Launcher.Updater;
 using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.Win32;
 using Newtonsoft.Json;
-using Overlay;
 using OverlaySystem;
 using RestSharp;
 using System;
@@ -125,7 +124,7 @@ namespace Launcher
                 // server never delays startup; failures only reach the log.
                 Action a = new Action(() =>
                 {
-                    var l_url = "https://license.vendor.example:45000/api/v1/launches/handle";
+                    var l_url = Settings.Default.LaunchReport_Url;
                     string fsrm = string.Empty;
                     logic.ObtainToken(out fsrm);
                     string l_type = "lc";

@@ -11,7 +11,6 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using ThemeSystem;
 using System.Windows.Input;
 using System.Collections.ObjectModel;
 using System.Linq;

@@ -105,10 +105,10 @@ namespace Launcher.AlphaBetaController
             var beta_urls = gw_beta_cs.ExUnpackFileFTP();
 
             if (alpha_urls == null)
-                alpha_urls = "https://gw.updates.example/updates/csc/alpha/info.xml".Split(new[] { ";" }, StringSplitOptions.RemoveEmptyEntries);
+                alpha_urls = Launcher.Properties.Settings.Default.CScalpAlpha_InfoUrls.Split(new[] { ";" }, StringSplitOptions.RemoveEmptyEntries);
 
             if (beta_urls == null)
-                beta_urls = "https://gw.updates.example/updates/csc/beta/info.xml".Split(new[] { ";" }, StringSplitOptions.RemoveEmptyEntries);
+                beta_urls = Launcher.Properties.Settings.Default.CScalpBeta_InfoUrls.Split(new[] { ";" }, StringSplitOptions.RemoveEmptyEntries);
 
 
             AlphaUrl = Task.Run(() => DownloadUrlSelectAsync(alpha_urls)).GetAwaiter().GetResult();

@@ -19,5 +19,14 @@ namespace Launcher.AlphaBetaController
             return false;
         }
 
+        /// <summary>
+        /// The resource holds its address list in a hidden (packed) form that is not unpacked here,
+        /// so the result is always null and callers use their own plain addresses.
+        /// </summary>
+        public static string[] ExUnpackFileFTP(this string packed)
+        {
+            return null;
+        }
+
     }
 }

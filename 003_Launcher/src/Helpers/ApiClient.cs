@@ -10,7 +10,7 @@ namespace Launcher.Helpers
     /// </summary>
     class ApiClient
     {
-        private static string BaseUrl = "http://media-api.example";
+        private static string BaseUrl = Launcher.Properties.Settings.Default.MediaApi_BaseUrl;
 
         private static string ApiKey = "YOUR_API_KEY";
 

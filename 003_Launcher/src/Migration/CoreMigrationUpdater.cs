@@ -88,8 +88,8 @@ namespace Launcher.Migration
                 {OS.WindowsServer2012, 9200}
             };
 
-            cScalpMigrationInfoUrl = @"https://migration-updates.example/updates/csc/release_migration/info.xml";
-            beldaRexMigrationInfoUrl = @"https://migration-updates.example/updates/pbc/release_migration/info.xml";
+            cScalpMigrationInfoUrl = Launcher.Properties.Settings.Default.CScalpMigration_InfoUrl;
+            beldaRexMigrationInfoUrl = Launcher.Properties.Settings.Default.BeldaRexMigration_InfoUrl;
 
             this.applicationFlowController = applicationFlowController;
             this.overlayProvider = overlayProvider;

@@ -45,13 +45,13 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
             #if BETA_TEST
             gwId = "YOUR_GATEWAY_CLIENT_ID";
             updatecrm = "YOUR_UPDATE_APP_ID";
-            urlGateWays = PBGECKGJNPAOMADIEBKEDDEJKLBGDBMNBKDO.MNOEHJJGLIOBJAGFPNOMMBBBILMLGEENADKG("https://gateway.launcher.example/address/update/fl/beta");
-            srcCrm = "https://gw.launcher.example/updates/fl/beta/info.xml;ftp://203.0.113.10:55536/update_info_b.xml;";
+            urlGateWays = PBGECKGJNPAOMADIEBKEDDEJKLBGDBMNBKDO.MNOEHJJGLIOBJAGFPNOMMBBBILMLGEENADKG(Settings.Default.UpdateBeta_Gateway_Url);
+            srcCrm = Settings.Default.UpdateBeta_Fallback_Urls;
             #else
             gwId = "YOUR_GATEWAY_CLIENT_ID";
             updatecrm = "YOUR_UPDATE_APP_ID";
-            urlGateWays = PBGECKGJNPAOMADIEBKEDDEJKLBGDBMNBKDO.MNOEHJJGLIOBJAGFPNOMMBBBILMLGEENADKG("https://gateway.launcher.example/address/update/fl/release");
-            srcCrm = "https://gw.launcher.example/updates/fl/release/info.xml;ftp://203.0.113.10:55536/update_info.xml";
+            urlGateWays = PBGECKGJNPAOMADIEBKEDDEJKLBGDBMNBKDO.MNOEHJJGLIOBJAGFPNOMMBBBILMLGEENADKG(Settings.Default.Update_Gateway_Url);
+            srcCrm = Settings.Default.Update_Fallback_Urls;
             #endif
 
             if (urlGateWays == null)

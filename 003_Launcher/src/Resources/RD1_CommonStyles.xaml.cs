@@ -1,6 +1,6 @@
 using Launcher;
 using Launcher.Lib;
-using Launcher.Resources;
+using Launcher.Styles;
 using Launcher.Updater;
 using System;
 using System.Linq;
@@ -15,7 +15,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Interop;
 
-namespace Launcher.Resources
+namespace Launcher.Styles
 {
     public partial class RD1_CommonStyles : ResourceDictionary
     {

@@ -377,8 +377,8 @@ namespace Launcher.Services
 			string text = string.Empty;
 			
 				string[] array = null;
-				array = PBGECKGJNPAOMADIEBKEDDEJKLBGDBMNBKDO.MNOEHJJGLIOBJAGFPNOMMBBBILMLGEENADKG("https://gateway.example/address/cms/fl");
-				text = "https://content.example/";
+				array = PBGECKGJNPAOMADIEBKEDDEJKLBGDBMNBKDO.MNOEHJJGLIOBJAGFPNOMMBBBILMLGEENADKG(Launcher.Properties.Settings.Default.Content_Gateway_Url);
+				text = Launcher.Properties.Settings.Default.Content_BaseUrl;
 
 				string text2 = string.Empty;
 				if (array == null)
