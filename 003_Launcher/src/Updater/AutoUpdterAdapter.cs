@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Xml;
 using AutoUpdaterDotNET;
 
-using Report;
 
 namespace Launcher.Updater
 {

@@ -32,10 +32,10 @@ namespace Launcher.Updater {
 
         private void OnUpdateCheckDone(UpdateInfo info) {
             string s = "OnUpdateCheckDone";
-            this.WriteLog(string.Format("{0}: IsInfoAvaliable={1}; IsUpdateAvailable={2}; IsMandatory={3}", (object)s, (object)info.IsInfoAvailable(), (object)info.IsUpdateAvailable, (object)info.IsUpdateRequired));
+            this.WriteLog(string.Format("{0}: IsInfoAvaliable={1}; IsUpdateAvailable={2}; IsMandatory={3}", (object)s, (object)info.IsUpdateInfoAvailable, (object)info.IsUpdateAvailable, (object)info.IsUpdateRequired));
             // A result without any info is logged but not stored or raised, so
             // LastReceivedUpdateInfo keeps the previous result.
-            if (!info.IsInfoAvailable())
+            if (!info.IsUpdateInfoAvailable)
                 return;
             this.LastReceivedUpdateInfo = info;
             // The delegate is copied to a local first. A handler removed on another thread between
