@@ -2,7 +2,9 @@ using System;
 using System.Runtime.InteropServices;
 using System.Security;
 using Launcher;
+using Launcher.Service;
 using Launcher.Service.WinApi;
+using Launcher.Service.WinApi.OSInfo;
 
 namespace Launcher
 {
@@ -30,12 +32,12 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
     internal class OSHelper
     {
         // Statics
-        private static PEHAOCBPNLLKKNKDNCMJLPCOABPBFFEFOLGA _versionApi;
+        private static IWinApi _versionApi;
 
         [SecurityCritical]
         static OSHelper()
         {
-            _versionApi = new LNKFHFHGAIBLJKEICNCGCJGNHAMPJMJDGLEN();
+            _versionApi = new NativeOSVersion();
         }
 
         // Properties
@@ -120,7 +122,7 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
             return OS.Unknown;
         }
 
-        private static OSVERSIONINFOEX GetOsVersionInfo(PEHAOCBPNLLKKNKDNCMJLPCOABPBFFEFOLGA p)
+        private static OSVERSIONINFOEX GetOsVersionInfo(IWinApi p)
         {
             // The size field must be set before the call so the native side knows which struct
             // layout it is filling.
@@ -129,28 +131,28 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
                 OSVersionInfoSize = Marshal.SizeOf(typeof(OSVERSIONINFOEX))
             };
             // A non-zero result gives a default struct, so callers see zeros instead of an error.
-            return p.BABJMEKENCICCOGBIKNEGILKDCEJLDLHIGBL(ref OSVersionInfo) == 0
+            return p.RtlGetVersion(ref OSVersionInfo) == 0
                 ? OSVersionInfo
                 : default;
         }
 
-        private static Boolean CanGetOsVersionInfo(PEHAOCBPNLLKKNKDNCMJLPCOABPBFFEFOLGA p)
+        private static Boolean CanGetOsVersionInfo(IWinApi p)
         {
             var OSVersionInfo = new OSVERSIONINFOEX
             {
                 OSVersionInfoSize = Marshal.SizeOf(typeof(OSVERSIONINFOEX))
             };
-            return p.BABJMEKENCICCOGBIKNEGILKDCEJLDLHIGBL(ref OSVersionInfo) == 0;
+            return p.RtlGetVersion(ref OSVersionInfo) == 0;
         }
 
         /// <summary>
         /// Retrieves information about the operating system in use.
         /// </summary>
-        public static MJEBOHIDJCJNPONAMKCBHAGIFICBGLEGBFKJ GetCurrentVersion()
+        public static OSBuild GetCurrentVersion()
         {
             if (MajorVersion < 10)
                 throw new InvalidOperationException("Cannot be called on systems earlier than version 10.");
-            return new MJEBOHIDJCJNPONAMKCBHAGIFICBGLEGBFKJ();
+            return new OSBuild();
         }
 
         private static Boolean IsServerProduct()

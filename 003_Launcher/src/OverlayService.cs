@@ -28,12 +28,12 @@ namespace Launcher
     /// </summary>
     public static class OverlayService
     {
-        private static IOverlayController Controller { get; set; }
+        private static IOverlayProvider Controller { get; set; }
 
         /// <summary>
         /// Later calls replace the controller for every caller.
         /// </summary>
-        internal static void SetController(IOverlayController controller)
+        internal static void SetController(IOverlayProvider controller)
         {
             Controller = controller;
         }

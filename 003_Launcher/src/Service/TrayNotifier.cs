@@ -19,7 +19,7 @@ namespace Launcher.Service
         readonly SynchronizationContext _synchronizationContext;
         readonly NotifyIcon _notifyIcon;
         readonly System.Timers.Timer _notifyTimer;
-        readonly Dictionary<int, MenuItem> _strips = new Dictionary<int, MenuItem>();
+        readonly Dictionary<int, ToolStripItem> _strips = new Dictionary<int, ToolStripItem>();
         bool _isInitialized;
         bool _isDisposed;
         bool _versionsTabSelected;
@@ -32,7 +32,7 @@ namespace Launcher.Service
         {
             _notifyIcon = new NotifyIcon();
             _notifyIcon.BalloonTipIcon = ToolTipIcon.Warning;
-            _notifyIcon.ContextMenu = new ContextMenu();
+            _notifyIcon.ContextMenuStrip = new ContextMenuStrip();
             _notifyIcon.Click += notifyIcon_Click;
             _notifyIcon.BalloonTipClicked += _notifyIcon_BalloonTipClicked;
             // The 8000 ms default is replaced by the timeout passed to Initialize.
@@ -126,20 +126,19 @@ namespace Launcher.Service
 
         public void LineBreate()
         {
-            // A "-" caption makes a separator item.
-            _notifyIcon.ContextMenu.MenuItems.Add("-");
+            _notifyIcon.ContextMenuStrip.Items.Add(new ToolStripSeparator());
         } // LineBreate
 
         public void AddStrips(int key, string header, EventHandler click)
         {
             // key must be unique, because Dictionary.Add throws on a duplicate.
-            MenuItem strip = _notifyIcon.ContextMenu.MenuItems.Add(header, click);
+            ToolStripItem strip = _notifyIcon.ContextMenuStrip.Items.Add(header, null, click);
             _strips.Add(key, strip);
         } // AddStrips
 
-        public void AddStrips(string header, MenuItem[] items)
+        public void AddStrips(string header, ToolStripItem[] items)
         {
-            _notifyIcon.ContextMenu.MenuItems.Add(header, items);
+            _notifyIcon.ContextMenuStrip.Items.Add(new ToolStripMenuItem(header, null, items));
         } // AddStrips
 
         void notify_Elapsed(object sender, ElapsedEventArgs e)

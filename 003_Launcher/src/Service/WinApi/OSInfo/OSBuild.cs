@@ -141,7 +141,7 @@ namespace Launcher.Service.WinApi.OSInfo
         /// </summary>
         /// <param name="versionInfo">Структура <see cref="OSVERSIONINFOEX"/>.</param>
         /// <returns>Возвращает версию ОС.</returns>
-        public NTSTATUS GetVersion(ref OSVERSIONINFOEX versionInfo)
+        public override NTSTATUS GetVersion(ref OSVERSIONINFOEX versionInfo)
         {
             return RtlGetVersion(ref versionInfo);
         }
