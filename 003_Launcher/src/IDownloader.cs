@@ -1,3 +1,5 @@
+using OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE;
+
 namespace Launcher
 {
     /// <summary>

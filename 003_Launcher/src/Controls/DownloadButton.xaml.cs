@@ -1,5 +1,6 @@
 using Launcher.Properties;
 using Launcher.Service;
+using OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE;
 using System;
 using System.ComponentModel;
 using System.IO;
@@ -18,7 +19,7 @@ namespace Launcher.Controls
 {
     public partial class DownloadButton : UserControl, INotifyPropertyChanged
     {
-        private Service.DownloadService DownloadService;
+        private ProviderManager DownloadService;
 
         private string filePath;
 
@@ -169,15 +170,15 @@ namespace Launcher.Controls
             // any event raised from there reaches this control.
             DownloadService = new(this);
 
-            DownloadService.BindDownloadInQueue(HandleDownloadInQueue);
-            DownloadService.BindDownloadStarted(HandleStartDownloading);
-            DownloadService.BindDownloadCompleted(HandleDownloadCompleted);
-            DownloadService.BindDownloadProgressChanged(HandlerProgressChanged);
-            DownloadService.BindDownloadError(HandleErrorDownloading);
+            DownloadService.InQueue += HandleDownloadInQueue;
+            DownloadService.Started += HandleStartDownloading;
+            DownloadService.Completed += HandleDownloadCompleted;
+            DownloadService.ProgressChanged += HandlerProgressChanged;
+            DownloadService.Error += HandleErrorDownloading;
 
             #endregion
 
-            DownloadManager.OnDownloadButtonCreated(DownloadService);
+            ALHIPNJPHEJDOFLEOEBHOGLCLKIPLGBMHCOF.KFCPODLOFPAOEKKCOAABJAJBHCCHOIDPMCKF(DownloadService);
 
             // Reads availability once at construction, so later changes in the downloader are not
             // reflected unless IsFilesAvailable is set again.
@@ -291,7 +292,7 @@ namespace Launcher.Controls
                 // The subfolder part of filePath is found by removing basePath from it. If
                 // filePath lies outside basePath, nothing is removed and the combined path is
                 // invalid, so the fallback branch is used.
-                string basePath = Path.Combine(DownloadManager.currentPath, DownloadManager._DONWLOADING_SUBDIR_);
+                string basePath = Path.Combine(ALHIPNJPHEJDOFLEOEBHOGLCLKIPLGBMHCOF.OAILEMNBJMMANCPBFPFCHOBLOEMFADHKPNHA, ALHIPNJPHEJDOFLEOEBHOGLCLKIPLGBMHCOF.EDMKCMBNNNMBLFNHCCJNIFFMJBGBNADCOHMK);
 
                 string subDir = string.Empty;
 
@@ -327,14 +328,14 @@ namespace Launcher.Controls
                 }
                 catch (Exception ex)
                 {
-                    LogService.AddToLog(this, ex.ToString());
+                    IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH.LogMessageFor(this, ex.ToString());
                 }
 
                 // Exceptions from Process.Start are already logged above, and this line adds a
                 // second, summary entry.
                 if (!isProccessed)
                 {
-                    LogService.AddToLog(this, $"TryOpenFileLocation: Failed - Path={basePath}; SubdirName={subDir}");
+                    IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH.LogMessageFor(this, $"TryOpenFileLocation: Failed - Path={basePath}; SubdirName={subDir}");
                 }
             });
 
@@ -352,9 +353,9 @@ namespace Launcher.Controls
         /// </summary>
         private void DownloadButton_Click(object sender, RoutedEventArgs e)
         {
-            DownloadingArgsSettings settings = new(FileUrlPath, SavePath, false, true, NotifyTrayType.OnHiden);
+            DownloadRequestModel settings = new(FileUrlPath, SavePath, false, true, NotifyTrayType.OnHiden);
 
-            DownloadService.DownloadFile(settings);
+            DownloadService.OnRequestReceived(settings);
         }
 
         /// <summary>
@@ -365,7 +366,7 @@ namespace Launcher.Controls
         {
             Action<object> action = new((a) =>
             {
-                string basePath = Path.Combine(DownloadManager.currentPath, DownloadManager._DONWLOADING_SUBDIR_);
+                string basePath = Path.Combine(ALHIPNJPHEJDOFLEOEBHOGLCLKIPLGBMHCOF.OAILEMNBJMMANCPBFPFCHOBLOEMFADHKPNHA, ALHIPNJPHEJDOFLEOEBHOGLCLKIPLGBMHCOF.EDMKCMBNNNMBLFNHCCJNIFFMJBGBNADCOHMK);
 
                 string subDir = string.Empty;
 
@@ -399,12 +400,12 @@ namespace Launcher.Controls
                 }
                 catch (Exception ex)
                 {
-                    LogService.AddToLog(this, ex.ToString());
+                    IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH.LogMessageFor(this, ex.ToString());
                 }
 
                 if (!isProccessed)
                 {
-                    LogService.AddToLog(this, $"TryOpenFileLocation: Failed - Path={basePath}; SubdirName={subDir}");
+                    IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH.LogMessageFor(this, $"TryOpenFileLocation: Failed - Path={basePath}; SubdirName={subDir}");
                 }
             });
 

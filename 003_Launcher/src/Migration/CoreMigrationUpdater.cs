@@ -2,8 +2,11 @@ namespace Launcher.Migration
 {
     using Launcher;
     using Launcher.Models;
+    using Launcher.Services;
+    using Launcher.SubApps;
     using Launcher.Updater;
     using Microsoft.Win32;
+    using OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE;
     using System;
     using System.Collections.Generic;
     using System.IO;
@@ -19,7 +22,7 @@ namespace Launcher.Migration
         private IOverlayProvider overlayProvider;
         private readonly Dictionary<OS, int> minimalBuildNumbers;
         private CancellationTokenSource cancellationTokenSource;
-        private LauncherController launcherController;
+        private SubApp launcherController;
         private IApplicationFlowController applicationFlowController;
         private MainWindow mainWindow;
         private IUpdater updater;
@@ -68,7 +71,7 @@ namespace Launcher.Migration
             Version netVersion,
             IOverlayProvider overlayProvider,
             IApplicationFlowController applicationFlowController,
-            LauncherController launcherController,
+            SubApp launcherController,
             MainWindow mainWindow,
             UpdateCoreViewContent updateCoreView,
             UpdateOwner updateOwner,
@@ -103,7 +106,7 @@ namespace Launcher.Migration
             LoadMigrationVersions(minimalVersion, maximalVersion, netVersion);
             // The updater is created with the selected terminal's current version, which it uses
             // to compare against the update it finds.
-            updater = new AutoUpdaterAdapter(this.launcherController.GetSelectedApplication().Version, true, updateOwner);
+            updater = new AutoUpdaterAdapter(this.launcherController.MainInfo.Version, true, updateOwner);
             this.applicationFlowController.Application.Exit += OnApplicationExit;
 
             this.mainWindow = mainWindow;
@@ -138,11 +141,11 @@ namespace Launcher.Migration
         {
             var appScope = MigrationApp.CScalp;
             // CScalp is the default scope, so an unrecognized UID is looked up as CScalp.
-            if (launcherController.GetSelectedApplication().UID == Launcher.Properties.Settings.Default.CScalp_UID) appScope = MigrationApp.CScalp;
-            else if (launcherController.GetSelectedApplication().UID == Launcher.Properties.Settings.Default.BeldaRex_UID) appScope = MigrationApp.BeldaRex;
+            if (launcherController.MainInfo.UID == Launcher.Properties.Settings.Default.CScalp_UID) appScope = MigrationApp.CScalp;
+            else if (launcherController.MainInfo.UID == Launcher.Properties.Settings.Default.BeldaRex_UID) appScope = MigrationApp.BeldaRex;
             var errorProcess = false;
 
-            var v = MigrationVersionsProvider.GetMigrationVersions(appScope, errorProcess);
+            var v = ContentService.GetMigrationVersions(appScope, errorProcess);
 
             // A .NET version from the provider is used only when it is above 0.0.0. Otherwise the
             // constructor's netVersion is kept, while the terminal limits still come from the
@@ -256,21 +259,21 @@ namespace Launcher.Migration
 
             // The caller can tell "unknown version" apart from "known but too old" through
             // isVersionUnknown, and windowsVersion stays null in that case.
-            if (!WindowsVersionHelper.IsWindowsVersionKnown())
+            if (!OSHelper.IsSupported)
             {
                 isVersionUnknown = true;
                 return false;
             }
 
-            OS glctOS = WindowsVersionHelper.GetOS();
-            windowsVersion = WindowsVersionHelper.GetVersionInfo();
+            OS glctOS = OSHelper.GetOperatingSystem();
+            windowsVersion = OSHelper.GetVersionInfo();
 
             // An OS missing from minimalBuildNumbers counts as unsupported. A Windows 10 build of
             // 19045 passes because it is at least 14393.
             if (minimalBuildNumbers.ContainsKey(glctOS))
             {
                 int glctVersion = minimalBuildNumbers[glctOS];
-                return WindowsVersionHelper.GetBuildNumber() >= glctVersion;
+                return OSHelper.BuildNumber >= glctVersion;
             }
 
             return false;
@@ -422,7 +425,7 @@ namespace Launcher.Migration
                     // Launching stays blocked while the wait runs, so the terminal cannot be
                     // started again while it is being closed for migration.
                     launcherController.ViewModel.CanLaunch = false;
-                    await WaitHandleExtensions.AsTask(terminalExitHandle);
+                    await ExtensionWPF.WaitHandleExtensions.AsTask(terminalExitHandle);
 
                     preUpdateWindow.Close();
                     launcherController.ViewModel.CanLaunch = true;
@@ -458,11 +461,11 @@ namespace Launcher.Migration
 
             // If the selected application matches neither UID, no migration runs and the update
             // button stays disabled.
-            if (launcherController.GetSelectedApplication().UID == Launcher.Properties.Settings.Default.CScalp_UID)
+            if (launcherController.MainInfo.UID == Launcher.Properties.Settings.Default.CScalp_UID)
             {
                 MigrateCScalp();
             }
-            else if (launcherController.GetSelectedApplication().UID == Launcher.Properties.Settings.Default.BeldaRex_UID)
+            else if (launcherController.MainInfo.UID == Launcher.Properties.Settings.Default.BeldaRex_UID)
             {
                 MigrateBeldaRex();
             }
@@ -554,7 +557,7 @@ namespace Launcher.Migration
 
         public bool IsMigrationRequired()
         {
-            TerminalVersion = launcherController.GetSelectedApplication().Version;
+            TerminalVersion = launcherController.MainInfo.Version;
             // A migration is required only below the maximal version, and only when the provider
             // allowed it.
             if (TerminalVersion < maximalTerminalVersion && IsMigrationAvailable == true)
@@ -617,7 +620,7 @@ namespace Launcher.Migration
 
         private bool CheckUpdateSupport()
         {
-            TerminalVersion = launcherController.GetSelectedApplication().Version;
+            TerminalVersion = launcherController.MainInfo.Version;
 
             // The early return leaves the Windows and .NET fields as they were from any previous
             // call.

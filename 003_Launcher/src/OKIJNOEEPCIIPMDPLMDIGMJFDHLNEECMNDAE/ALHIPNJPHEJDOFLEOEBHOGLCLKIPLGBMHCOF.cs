@@ -3,7 +3,6 @@ using Launcher.Properties;
 using Launcher.Service;
 using Launcher.Service.Log;
 using Launcher.Updater;
-using OBMHBFIOMOIFFGKNDHAAFENLJPMENKBHDOGE;
 using OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE;
 using System;
 using System.Collections.Generic;
