@@ -47,8 +47,8 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
             // registered providers are pointed at it.
             IILJBDIPCGLEHIEPOAPAKKJECDLHHOLBLGLI = this;
             services = a;
-            log = a.ADENONCLKPPNPCOEPKNAKKGIECGMFNNMMJFJ.InvokeLog("Downloader");
-            a.BNEBNJPPNENJBDJLGJCNNGOGDDAHFJHNMOGH.OnGatewaySelected += new UpdateService.GatewaySelectedHandler(OnGatewaySelected);
+            log = a._errorHelper.InvokeLog("Downloader");
+            a._updateService.OnGatewaySelected += new UpdateService.GatewaySelectedHandler(OnGatewaySelected);
             JAPJDEEPBKDKIHOLCFHGKMMMOABLPDCANDCG = Path.Combine(OAILEMNBJMMANCPBFPFCHOBLOEMFADHKPNHA, EDMKCMBNNNMBLFNHCCJNIFFMJBGBNADCOHMK);
             if(!Directory.Exists(JAPJDEEPBKDKIHOLCFHGKMMMOABLPDCANDCG)) {
                 Directory.CreateDirectory(JAPJDEEPBKDKIHOLCFHGKMMMOABLPDCANDCG);
