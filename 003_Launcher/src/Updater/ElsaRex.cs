@@ -5,6 +5,7 @@ namespace Launcher.Updater {
     using System.Net;
     using System.Net.Http;
     using System.Threading;
+    using System.Threading.Tasks;
     using System.Windows;
 
     public sealed class UpdateService : IUpdateService, IDisposable {
@@ -13,6 +14,8 @@ namespace Launcher.Updater {
         private readonly string _updaterUrlLogin;
         private readonly string _updaterUrlPassword;
         private readonly IApplicationFlowController _appFlowController;
+        private readonly Action<Action> _executeInMainThread;
+        private readonly Action _exitApplication;
         private string _gateway;
         private bool _updatePending;
         public UpdateService.Log_Dlg Log;
@@ -20,14 +23,24 @@ namespace Launcher.Updater {
 
         public event UpdateService.GatewaySelectedHandler OnGatewaySelected;
 
-        public UpdateService(Version app_version, string[] updater_urls, string updater_url_login, string updater_url_password, IApplicationFlowController app_flow_controller) {
+        public UpdateService(Version app_version, string[] updater_urls, string updater_url_login, string updater_url_password, IApplicationFlowController app_flow_controller)
+            : this(app_version, updater_urls, updater_url_login, updater_url_password, (app_flow_controller ?? throw new ArgumentNullException("app_flow_controller")).ExecuteInMainThread, app_flow_controller.ExitApplication) {
+            this._appFlowController = app_flow_controller;
+            this._appFlowController.Application.Exit += new ExitEventHandler(this.OnApplicationExit);
+        }
+
+        /// <summary>
+        /// The same service without a WPF Application (tests on Linux): main-thread work and the exit
+        /// request go through the given delegates, and the caller reports the exit with OnApplicationExit().
+        /// </summary>
+        internal UpdateService(Version app_version, string[] updater_urls, string updater_url_login, string updater_url_password, Action<Action> execute_in_main_thread, Action exit_application) {
             this._updater = (IUpdater)new AutoUpdaterAdapter(app_version, false, UpdateOwner.Launcher);
             this._updaterUrls = updater_urls;
             this._updaterUrlLogin = updater_url_login;
             this._updaterUrlPassword = updater_url_password;
-            this._appFlowController = app_flow_controller ?? throw new ArgumentNullException("app_flow_controller");
+            this._executeInMainThread = execute_in_main_thread;
+            this._exitApplication = exit_application;
             this._updater.UpdateCheckDone += new Action<UpdateInfo>(this.OnUpdateCheckDone);
-            this._appFlowController.Application.Exit += new ExitEventHandler(this.OnApplicationExit);
         }
 
         private void OnUpdateCheckDone(UpdateInfo info) {
@@ -47,6 +60,10 @@ namespace Launcher.Updater {
         }
 
         public void OnApplicationExit(object sender, ExitEventArgs e) {
+            this.OnApplicationExit();
+        }
+
+        internal void OnApplicationExit() {
             string s = "OnAppExit";
             // The download only happens when StartUpdate has set the flag. A normal exit never
             // downloads.
@@ -104,8 +121,8 @@ namespace Launcher.Updater {
         public void CheckUpdate() {
             string l_h = "CheckUpdate";
             this.WriteLog(l_h);
-            this._appFlowController.ExecuteInMainThread((Action)(() => {
-                Action action = (Action)(async () => {
+            this._executeInMainThread((Action)(() => {
+                Func<Task> action = (Func<Task>)(async () => {
                     this.WriteLog(l_h + ": Selecting default url");
                     // The last mirror is the fallback when none answers with 200. An empty mirror
                     // array throws here, before any request is made.
@@ -176,15 +193,9 @@ namespace Launcher.Updater {
                     else
                         this._updater.CheckUpdate(defURL, UpdateOwner.Launcher, false, (string)null, (string)null);
                 });
-                // BeginInvoke runs the work on a thread-pool thread. EndInvoke rethrows anything
-                // the lambda threw before its first await, so that it is logged and not lost.
-                action.BeginInvoke((AsyncCallback)(ar => {
-                    try {
-                        action.EndInvoke(ar);
-                    } catch (Exception ex) {
-                        this.WriteLog(ex.ToString());
-                    }
-                }), (object)action);
+                // The work runs on a thread-pool task (Delegate.BeginInvoke throws on .NET). Anything
+                // it throws is logged, not lost.
+                Task.Run(action).ContinueWith(t => this.WriteLog(t.Exception.ToString()), TaskContinuationOptions.OnlyOnFaulted);
             }));
         }
 
@@ -202,7 +213,7 @@ namespace Launcher.Updater {
             // it during shutdown.
             this._updatePending = true;
             this.WriteLog(a + ": waiting for application exit");
-            this._appFlowController.ExitApplication();
+            this._exitApplication();
         }
 
         public void Dispose() {

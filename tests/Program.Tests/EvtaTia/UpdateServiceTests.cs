@@ -11,6 +11,7 @@ namespace Program.Tests.EvtaTia
     /// <summary>
     /// EvtaTia self-update through UpdateService against the stand-in update mirror.
     /// </summary>
+    [Collection("UpdateRoutes")]
     public class UpdateServiceTests : IAsyncLifetime
     {
         #region Test flow controller
