@@ -205,9 +205,10 @@ namespace Launcher.Service.Log
                 // Если у нас получился нормальный поток
                 if (_lowLevelStream != null)
                 {
-                    // Encoding.Default is the system ANSI code page, which the header's charset
-                    // declaration assumes.
-                    _streamWriter = new StreamWriter(_lowLevelStream, Encoding.Default);
+                    // Windows-1251, which the header's charset declaration assumes (Encoding.Default
+                    // is UTF-8 on .NET; code pages need their provider registered).
+                    Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+                    _streamWriter = new StreamWriter(_lowLevelStream, Encoding.GetEncoding(1251));
 
                     // Если у нас новый файл на целевом пути, то выводим HTML хэдер.
                     if (_lowLevelStream.Length == 0) InsertHeader();
