@@ -153,10 +153,9 @@ namespace Launcher.AlphaBetaController
         /// <param name="message">сообщение</param>
         public void ReportProgress(int percent, string message)
         {
-            Application.Current.Dispatcher.Invoke(() =>
-                {
-                    OnDownloadProgressInternal?.Invoke(new DownloadProgressInfo(percent, message));
-                });
+            // Same channel as the download progress: ProgressReporter posts to the thread that built the
+            // downloader (the UI thread in the launcher), without needing the WPF Application.
+            ((IProgress<DownloadProgressInfo>)ProgressReporter).Report(new DownloadProgressInfo(percent, message));
         }
 
         /// <summary>
@@ -225,12 +224,12 @@ namespace Launcher.AlphaBetaController
             var response = await GetRemoteFileInfoAsync(url, cancellationToken);
 
             string filepath = Path.Combine(DownloadDirectory, $"CScalp_{version}_{type}{response.Extension}");
-            using (var memory_stream = await DownloadFileWithProgressAsync(response.Size.Value, url, filename_folder, progressReporter, cancellationToken))
+            using (var memory_stream = await DownloadFileWithProgressAsync(response.Size ?? 0, url, filename_folder, progressReporter, cancellationToken))
             {
                 await SaveStreamToFileAsync(memory_stream, filepath, cancellationToken);
             }
 
-            var zip_archive = ZipFile.OpenRead(filepath);
+            using var zip_archive = ZipFile.OpenRead(filepath);
             var unpackedFiles = zip_archive.Entries;
 
             int progress = 0;
@@ -328,7 +327,7 @@ namespace Launcher.AlphaBetaController
                     var totalDownloadSize = 0L;
                     var chunkSize = 0;
 
-                    while ((chunkSize = await contentStream.ReadAsync(buffer, 0, buffer.Length)) > 0)
+                    while ((chunkSize = await contentStream.ReadAsync(buffer, 0, buffer.Length, cancellationToken)) > 0)
                     {
                         await memoryStream.WriteAsync(buffer, 0, chunkSize, cancellationToken);
                         totalDownloadSize += chunkSize;
@@ -480,8 +479,8 @@ namespace Launcher.AlphaBetaController
         private bool CheckSpecialFileExists(DownloadAppType type_app, out string spec_ver_path)
         {
             spec_ver_path = string.Empty;
-            string AlphacToscalpExe = Environment.CurrentDirectory + "\\" + Properties.Settings.Default.CScalpAlpha_SubdirName + "\\" + Properties.Settings.Default.CScalp_ExeName;
-            string BetacToscalpExe = Environment.CurrentDirectory + "\\" + Properties.Settings.Default.CScalpBeta_SubdirName + "\\" + Properties.Settings.Default.CScalp_ExeName;
+            string AlphacToscalpExe = Path.Combine(AlphaCS_Exe_Directory, Properties.Settings.Default.CScalp_ExeName);
+            string BetacToscalpExe = Path.Combine(BetaCS_Exe_Directory, Properties.Settings.Default.CScalp_ExeName);
 
             var path = String.Empty;
             switch (type_app)

@@ -1,0 +1,59 @@
+// Stand-in for the launcher's alpha/beta (special version) hosts: the update mirror's info XMLs
+// (<item><version/><url/></item>) and the zips they point to, and the content server's
+// GET api/terminalspecialversions (minimal special version as JSON). The zips are built in memory and hold
+// a terminal exe named as the launcher's CScalp_ExeName default ("CScalp.exe", copied from its settings).
+// Extra kinds for tests: "noexe" (zip without the exe), "nolength" (no Content-Length header),
+// "stalled" (sends half the zip, then waits until the client goes away).
+using System.IO.Compression;
+
+namespace StandInServer
+{
+    public static class SpecialVersionRoutes
+    {
+        public static string Version = "1.2.3.4";
+        public static string ExeName = "CScalp.exe";
+
+        public static byte[] Zip(bool withExe)
+        {
+            var memory = new MemoryStream();
+            using (var zip = new ZipArchive(memory, ZipArchiveMode.Create, true))
+            {
+                var names = withExe ? new[] { ExeName, "data/readme.txt" } : new[] { "data/readme.txt" };
+                foreach (var name in names)
+                {
+                    using var entry = new StreamWriter(zip.CreateEntry(name).Open());
+                    entry.Write(name == ExeName ? "MZ stand-in terminal " + Version : "special version " + Version);
+                }
+            }
+            return memory.ToArray();
+        }
+    }
+
+    public static partial class StandIn
+    {
+        static partial void MapSpecialVersions(WebApplication app)
+        {
+            app.MapGet("/specialversions/{kind}.xml", (HttpRequest r, string kind) => Results.Text(
+                $"<item><version>{SpecialVersionRoutes.Version}</version><url>{r.Scheme}://{r.Host}/specialversions/{kind}.zip</url></item>", "application/xml"));
+            app.MapGet("/specialversions/{kind}.zip", async (HttpContext c, string kind) =>
+            {
+                var zip = SpecialVersionRoutes.Zip(kind != "noexe");
+                c.Response.ContentType = "application/zip";
+                if (kind != "nolength")
+                {
+                    c.Response.ContentLength = zip.Length;
+                }
+                var sent = kind == "stalled" ? zip.Length / 2 : zip.Length;
+                await c.Response.Body.WriteAsync(zip.AsMemory(0, sent));
+                await c.Response.Body.FlushAsync();
+                if (sent < zip.Length)
+                {
+                    await Task.Delay(Timeout.Infinite, c.RequestAborted).ContinueWith(_ => { });
+                }
+            });
+            // ContentService.GetSpecialVersion: app=<MigrationApp int>&version_type=<0 Alpha|1 Beta>; only CScalp (0) has special versions.
+            app.MapGet("/api/terminalspecialversions", (HttpRequest r) => r.Query["app"] == "0" && (r.Query["version_type"] == "0" || r.Query["version_type"] == "1")
+                ? Results.Json(new { MinimalVersion = new Version(SpecialVersionRoutes.Version).ToString(3) }) : Results.NotFound());
+        }
+    }
+}
