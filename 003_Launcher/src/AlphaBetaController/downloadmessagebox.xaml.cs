@@ -122,6 +122,18 @@ namespace Launcher.AlphaBetaController
         }
 
         /// <summary>
+        /// Subscribes to the downloader's progress and completion before starting the download, so
+        /// nothing it raises is missed; the caller unsubscribes as before.
+        /// </summary>
+        public DownloadMessageBox(DownloadAppType type, SpecialVersionDownloader downloader, CancellationTokenSource source)
+            : this(type, (Task)null, source)
+        {
+            downloader.OnDownloadProgress += OnDownloadProgressChanged;
+            downloader.OnDownloadComplete += OnDownloadComplete;
+            _task = downloader.StartDownload(type, source.Token);
+        }
+
+        /// <summary>
         /// A cancelled task ends quietly here; any other exception from the task escapes this async
         /// void handler.
         /// </summary>
@@ -201,9 +213,9 @@ namespace Launcher.AlphaBetaController
                 // current byte count.
                 CurrentSpeed = _speeder.CalculateSpeed(downloadedBytes);
                 MaxSpeed = _speeder.MaxSpeed;
-                // If TotalBytes is zero, this divides by zero and gives NaN or Infinity; for
-                // example 5,000 of 20,000 bytes gives 25.
-                Percentage = (downloadedBytes / totalBytes) * 100;
+                // For example 5,000 of 20,000 bytes gives 25; an unknown total (0, no
+                // Content-Length) shows 0 rather than NaN.
+                Percentage = totalBytes > 0 ? (downloadedBytes / totalBytes) * 100 : 0;
 
 
                 if (!_messageSet)
