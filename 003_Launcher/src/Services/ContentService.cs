@@ -1,3 +1,4 @@
+using ElsaRex.Network;
 using Launcher;
 using Launcher.Entity;
 using Launcher.Models;
@@ -60,7 +61,7 @@ namespace Launcher.Services
 		/// </summary>
 		public static Culture ActiveCulture;
 
-		public static PBGECKGJNPAOMADIEBKEDDEJKLBGDBMNBKDO ApiClient;
+		public static WebRequestHelper ApiClient;
 
 		/// <summary>
 		/// Sent as the "timestamp" query value to api/changes. It is advanced only after a
@@ -202,7 +203,7 @@ namespace Launcher.Services
 			nameValueCollection.Add("is_beta", isBeta.ToString());
 			string value;
 			// Returns null on any status other than 200. Callers must handle the null.
-			HttpStatusCode httpStatusCode = ApiClient.MKJIOCFLLLAOOAKFOIDCGPCMJIPMGBBMIMMD("GET", "api/terminalmigration", out value, nameValueCollection);
+			HttpStatusCode httpStatusCode = ApiClient.Request("GET", "api/terminalmigration", out value, nameValueCollection);
 			MigrationVersions result;
 			if (httpStatusCode == HttpStatusCode.OK)
 			{
@@ -222,7 +223,7 @@ namespace Launcher.Services
 			nameValueCollection.Add("version_type", ((int)versionType).ToString());
 			string value;
 			// Returns null on any status other than 200, like GetMigrationVersions.
-			HttpStatusCode httpStatusCode = ApiClient.MKJIOCFLLLAOOAKFOIDCGPCMJIPMGBBMIMMD("GET", "api/terminalspecialversions", out value, nameValueCollection);
+			HttpStatusCode httpStatusCode = ApiClient.Request("GET", "api/terminalspecialversions", out value, nameValueCollection);
 			SpecialVersion result;
 			if (httpStatusCode == HttpStatusCode.OK)
 			{
@@ -243,7 +244,7 @@ namespace Launcher.Services
 			NameValueCollection nameValueCollection = new NameValueCollection();
 			nameValueCollection.Add("culture", currentCulture.Name);
 			string value;
-			HttpStatusCode httpStatusCode = ApiClient.MKJIOCFLLLAOOAKFOIDCGPCMJIPMGBBMIMMD("GET", "api/cultures", out value, nameValueCollection);
+			HttpStatusCode httpStatusCode = ApiClient.Request("GET", "api/cultures", out value, nameValueCollection);
 			// On failure ActiveCulture keeps its previous value. ConnectHub calls this again after
 			// connecting if it is still null.
 			if (httpStatusCode == HttpStatusCode.OK)
@@ -261,7 +262,7 @@ namespace Launcher.Services
 			NameValueCollection nameValueCollection = new NameValueCollection();
 			nameValueCollection.Add("timestamp", LastChangesTimestamp.ToString());
 			string value;
-			HttpStatusCode httpStatusCode = ApiClient.MKJIOCFLLLAOOAKFOIDCGPCMJIPMGBBMIMMD("GET", "api/changes", out value, nameValueCollection);
+			HttpStatusCode httpStatusCode = ApiClient.Request("GET", "api/changes", out value, nameValueCollection);
 			if (httpStatusCode == HttpStatusCode.OK)
 			{
 				foreach (ControllerChange controllerChange in JsonConvert.DeserializeObject<List<ControllerChange>>(value))
@@ -377,7 +378,7 @@ namespace Launcher.Services
 			string text = string.Empty;
 			
 				string[] array = null;
-				array = PBGECKGJNPAOMADIEBKEDDEJKLBGDBMNBKDO.MNOEHJJGLIOBJAGFPNOMMBBBILMLGEENADKG(Launcher.Properties.Settings.Default.Content_Gateway_Url);
+				array = WebRequestHelper.DownloadUrlList(Launcher.Properties.Settings.Default.Content_Gateway_Url);
 				text = Launcher.Properties.Settings.Default.Content_BaseUrl;
 
 				string text2 = string.Empty;
@@ -387,7 +388,7 @@ namespace Launcher.Services
 				}
 				else
 				{
-					string text3 = PBGECKGJNPAOMADIEBKEDDEJKLBGDBMNBKDO.INCMKFLHOKIPHEECCAIFNALOFBDMKPGKMHLG(array);
+					string text3 = WebRequestHelper.GetUrlFromLocator(array);
 					if (!string.IsNullOrEmpty(text3))
 					{
 						text2 = text3;
@@ -401,7 +402,7 @@ namespace Launcher.Services
 				BaseUrl = text2;
 				// Must run before anything else in this class, because every request goes through
 				// ApiClient and the hub URL is built from BaseUrl.
-				ApiClient = new PBGECKGJNPAOMADIEBKEDDEJKLBGDBMNBKDO(text2);
+				ApiClient = new WebRequestHelper(text2);
             
         }
 
@@ -529,7 +530,7 @@ namespace Launcher.Services
 				NameValueCollection nameValueCollection = new NameValueCollection();
 				nameValueCollection.Add("culture", ActiveCulture.code);
 				string value;
-				HttpStatusCode httpStatusCode = ApiClient.MKJIOCFLLLAOOAKFOIDCGPCMJIPMGBBMIMMD("HEAD", "api/v2/banners", out value, nameValueCollection);
+				HttpStatusCode httpStatusCode = ApiClient.Request("HEAD", "api/v2/banners", out value, nameValueCollection);
 				// For banners, only a 200 on HEAD counts as available. Community, signals,
 				// courses, footer, exchanges and books instead reject only 204.
 				if (httpStatusCode != HttpStatusCode.OK)
@@ -540,7 +541,7 @@ namespace Launcher.Services
 				{
 					string queryString = "api/v2/banners/" + ActiveCulture.code;
 					string value2;
-					HttpStatusCode httpStatusCode2 = ApiClient.MKJIOCFLLLAOOAKFOIDCGPCMJIPMGBBMIMMD("GET", queryString, out value2, null);
+					HttpStatusCode httpStatusCode2 = ApiClient.Request("GET", queryString, out value2, null);
 					if (httpStatusCode2 == HttpStatusCode.OK)
 					{
 						List<Banner> list = JsonConvert.DeserializeObject<List<Banner>>(value2);
@@ -553,7 +554,7 @@ namespace Launcher.Services
 				}
 				nameValueCollection = new NameValueCollection();
 				nameValueCollection.Add("culture", ActiveCulture.code);
-				if (ApiClient.MKJIOCFLLLAOOAKFOIDCGPCMJIPMGBBMIMMD("HEAD", "api/youtubebroadcast", out value, nameValueCollection) != HttpStatusCode.OK)
+				if (ApiClient.Request("HEAD", "api/youtubebroadcast", out value, nameValueCollection) != HttpStatusCode.OK)
 				{
 					flag2 = false;
 				}
@@ -561,7 +562,7 @@ namespace Launcher.Services
 				{
 					string queryString2 = "api/youtubebroadcast/" + ActiveCulture.code;
 					string value3;
-					HttpStatusCode httpStatusCode3 = ApiClient.MKJIOCFLLLAOOAKFOIDCGPCMJIPMGBBMIMMD("GET", queryString2, out value3, null);
+					HttpStatusCode httpStatusCode3 = ApiClient.Request("GET", queryString2, out value3, null);
 					if (httpStatusCode3 == HttpStatusCode.OK)
 					{
 						List<BroadcastBanner> list2 = JsonConvert.DeserializeObject<List<BroadcastBanner>>(value3);
@@ -604,7 +605,7 @@ namespace Launcher.Services
 				NameValueCollection nameValueCollection = new NameValueCollection();
 				nameValueCollection.Add("culture", ActiveCulture.code);
 				string value;
-				HttpStatusCode httpStatusCode = ApiClient.MKJIOCFLLLAOOAKFOIDCGPCMJIPMGBBMIMMD("HEAD", "api/CommunityBlock", out value, nameValueCollection);
+				HttpStatusCode httpStatusCode = ApiClient.Request("HEAD", "api/CommunityBlock", out value, nameValueCollection);
 				// Only 204 means "nothing for this culture". Any other HEAD status, including
 				// errors, still goes on to the GET.
 				if (httpStatusCode == HttpStatusCode.NoContent)
@@ -615,7 +616,7 @@ namespace Launcher.Services
 				{
 					string queryString = "api/CommunityBlock/" + ActiveCulture.code;
 					string value2;
-					HttpStatusCode httpStatusCode2 = ApiClient.MKJIOCFLLLAOOAKFOIDCGPCMJIPMGBBMIMMD("GET", queryString, out value2, null);
+					HttpStatusCode httpStatusCode2 = ApiClient.Request("GET", queryString, out value2, null);
 					if (httpStatusCode2 == HttpStatusCode.OK)
 					{
 						List<CommunityBlock> list = JsonConvert.DeserializeObject<List<CommunityBlock>>(value2);
@@ -646,7 +647,7 @@ namespace Launcher.Services
 				NameValueCollection nameValueCollection = new NameValueCollection();
 				nameValueCollection.Add("culture", ActiveCulture.code);
 				string value;
-				HttpStatusCode httpStatusCode = ApiClient.MKJIOCFLLLAOOAKFOIDCGPCMJIPMGBBMIMMD("HEAD", "api/signals", out value, nameValueCollection);
+				HttpStatusCode httpStatusCode = ApiClient.Request("HEAD", "api/signals", out value, nameValueCollection);
 				if (httpStatusCode == HttpStatusCode.NoContent)
 				{
 					result = false;
@@ -655,7 +656,7 @@ namespace Launcher.Services
 				{
 					string queryString = "api/signals/" + ActiveCulture.code;
 					string value2;
-					HttpStatusCode httpStatusCode2 = ApiClient.MKJIOCFLLLAOOAKFOIDCGPCMJIPMGBBMIMMD("GET", queryString, out value2, null);
+					HttpStatusCode httpStatusCode2 = ApiClient.Request("GET", queryString, out value2, null);
 					if (httpStatusCode2 == HttpStatusCode.OK)
 					{
 						List<ContentButton> list = JsonConvert.DeserializeObject<List<ContentButton>>(value2);
@@ -739,7 +740,7 @@ namespace Launcher.Services
                 NameValueCollection nameValueCollection = new NameValueCollection();
                 nameValueCollection.Add("culture", ActiveCulture.code);
                 string value;
-                HttpStatusCode httpStatusCode = ApiClient.MKJIOCFLLLAOOAKFOIDCGPCMJIPMGBBMIMMD("HEAD", "api/referralprograms", out value, nameValueCollection);
+                HttpStatusCode httpStatusCode = ApiClient.Request("HEAD", "api/referralprograms", out value, nameValueCollection);
                 // Referral programs require a 200 on HEAD, unlike most other kinds, which reject
                 // only 204.
                 if (httpStatusCode != HttpStatusCode.OK)
@@ -750,7 +751,7 @@ namespace Launcher.Services
                 {
                     string queryString = "api/referralprograms/" + ActiveCulture.code;
                     string value2;
-                    HttpStatusCode httpStatusCode2 = ApiClient.MKJIOCFLLLAOOAKFOIDCGPCMJIPMGBBMIMMD("GET", queryString, out value2, null);
+                    HttpStatusCode httpStatusCode2 = ApiClient.Request("GET", queryString, out value2, null);
                     if (httpStatusCode2 == HttpStatusCode.OK)
                     {
                         List<ReferralProgram> list = JsonConvert.DeserializeObject<List<ReferralProgram>>(value2);
@@ -826,7 +827,7 @@ namespace Launcher.Services
                 NameValueCollection nameValueCollection = new NameValueCollection();
                 nameValueCollection.Add("culture", ActiveCulture.code);
                 string value;
-                HttpStatusCode httpStatusCode = ApiClient.MKJIOCFLLLAOOAKFOIDCGPCMJIPMGBBMIMMD("HEAD", "api/courses", out value, nameValueCollection);
+                HttpStatusCode httpStatusCode = ApiClient.Request("HEAD", "api/courses", out value, nameValueCollection);
                 if (httpStatusCode == HttpStatusCode.NoContent)
                 {
                     result = false;
@@ -835,7 +836,7 @@ namespace Launcher.Services
                 {
                     string queryString = "api/courses/" + ActiveCulture.code;
                     string value2;
-                    HttpStatusCode httpStatusCode2 = ApiClient.MKJIOCFLLLAOOAKFOIDCGPCMJIPMGBBMIMMD("GET", queryString, out value2, null);
+                    HttpStatusCode httpStatusCode2 = ApiClient.Request("GET", queryString, out value2, null);
                     if (httpStatusCode2 == HttpStatusCode.OK)
                     {
                         List<ContentButton> list = JsonConvert.DeserializeObject<List<ContentButton>>(value2);
@@ -1053,7 +1054,7 @@ namespace Launcher.Services
 				NameValueCollection nameValueCollection = new NameValueCollection();
 				nameValueCollection.Add("culture", ActiveCulture.code);
 				string value;
-				HttpStatusCode httpStatusCode = ApiClient.MKJIOCFLLLAOOAKFOIDCGPCMJIPMGBBMIMMD("HEAD", "api/footerbuttons", out value, nameValueCollection);
+				HttpStatusCode httpStatusCode = ApiClient.Request("HEAD", "api/footerbuttons", out value, nameValueCollection);
 				if (httpStatusCode == HttpStatusCode.NoContent)
 				{
 					result = false;
@@ -1062,7 +1063,7 @@ namespace Launcher.Services
 				{
 					string queryString = "api/footerbuttons/" + ActiveCulture.code;
 					string value2;
-					HttpStatusCode httpStatusCode2 = ApiClient.MKJIOCFLLLAOOAKFOIDCGPCMJIPMGBBMIMMD("GET", queryString, out value2, null);
+					HttpStatusCode httpStatusCode2 = ApiClient.Request("GET", queryString, out value2, null);
 					if (httpStatusCode2 == HttpStatusCode.OK)
 					{
 						List<FooterButton> list = JsonConvert.DeserializeObject<List<FooterButton>>(value2);
@@ -1129,7 +1130,7 @@ namespace Launcher.Services
 				NameValueCollection nameValueCollection = new NameValueCollection();
 				nameValueCollection.Add("culture", ActiveCulture.code);
 				string value;
-				HttpStatusCode httpStatusCode = ApiClient.MKJIOCFLLLAOOAKFOIDCGPCMJIPMGBBMIMMD("HEAD", "api/exchanges", out value, nameValueCollection);
+				HttpStatusCode httpStatusCode = ApiClient.Request("HEAD", "api/exchanges", out value, nameValueCollection);
 				if (httpStatusCode == HttpStatusCode.NoContent)
 				{
 					result = false;
@@ -1138,7 +1139,7 @@ namespace Launcher.Services
 				{
 					string queryString = "api/exchanges/" + ActiveCulture.code;
 					string value2;
-					HttpStatusCode httpStatusCode2 = ApiClient.MKJIOCFLLLAOOAKFOIDCGPCMJIPMGBBMIMMD("GET", queryString, out value2, null);
+					HttpStatusCode httpStatusCode2 = ApiClient.Request("GET", queryString, out value2, null);
 					if (httpStatusCode2 == HttpStatusCode.OK)
 					{
 						List<Exchange> list = JsonConvert.DeserializeObject<List<Exchange>>(value2);
@@ -1205,7 +1206,7 @@ namespace Launcher.Services
 				NameValueCollection nameValueCollection = new NameValueCollection();
 				nameValueCollection.Add("culture", ActiveCulture.code);
 				string value;
-				HttpStatusCode httpStatusCode = ApiClient.MKJIOCFLLLAOOAKFOIDCGPCMJIPMGBBMIMMD("HEAD", "api/books", out value, nameValueCollection);
+				HttpStatusCode httpStatusCode = ApiClient.Request("HEAD", "api/books", out value, nameValueCollection);
 				if (httpStatusCode == HttpStatusCode.NoContent)
 				{
 					result = false;
@@ -1214,7 +1215,7 @@ namespace Launcher.Services
 				{
 					string queryString = "api/books/" + ActiveCulture.code;
 					string value2;
-					HttpStatusCode httpStatusCode2 = ApiClient.MKJIOCFLLLAOOAKFOIDCGPCMJIPMGBBMIMMD("GET", queryString, out value2, null);
+					HttpStatusCode httpStatusCode2 = ApiClient.Request("GET", queryString, out value2, null);
 					if (httpStatusCode2 == HttpStatusCode.OK)
 					{
 						List<Book> list = JsonConvert.DeserializeObject<List<Book>>(value2);
@@ -1281,7 +1282,7 @@ namespace Launcher.Services
 				NameValueCollection nameValueCollection = new NameValueCollection();
 				nameValueCollection.Add("culture", ActiveCulture.code);
 				string value;
-				HttpStatusCode httpStatusCode = ApiClient.MKJIOCFLLLAOOAKFOIDCGPCMJIPMGBBMIMMD("HEAD", "api/realtimesignals", out value, nameValueCollection);
+				HttpStatusCode httpStatusCode = ApiClient.Request("HEAD", "api/realtimesignals", out value, nameValueCollection);
 				// Live signals also require a 200 on HEAD.
 				if (httpStatusCode != HttpStatusCode.OK)
 				{
@@ -1291,7 +1292,7 @@ namespace Launcher.Services
 				{
 					string queryString = "api/realtimesignals/" + ActiveCulture.code;
 					string value2;
-					HttpStatusCode httpStatusCode2 = ApiClient.MKJIOCFLLLAOOAKFOIDCGPCMJIPMGBBMIMMD("GET", queryString, out value2, null);
+					HttpStatusCode httpStatusCode2 = ApiClient.Request("GET", queryString, out value2, null);
 					if (httpStatusCode2 == HttpStatusCode.OK)
 					{
 						List<RealTimeSignal> list = JsonConvert.DeserializeObject<List<RealTimeSignal>>(value2);
