@@ -1,5 +1,6 @@
-using Launcher.Common;
+using ExtensionWPF;
 using Launcher.Controls;
+using Launcher.Helpers;
 using Launcher.Entity;
 using Launcher.Properties;
 using Launcher.Service;
@@ -71,14 +72,14 @@ namespace Launcher
                 isDarkThemeMode = value;
                 if (isDarkThemeMode)
                 {
-                    NorviLixSettings.GetInstance().AppSettings.Theme = Theme.Dark;
-                    NorviLixSettings.GetInstance().SaveSettingsToJson();
+                    SaveReader.Settings.Theme = Theme.Dark;
+                    SaveReader.Save();
                     ThemeSystem.Base.LoadDarkTheme();
                 }
                 else if (!isDarkThemeMode)
                 {
-                    NorviLixSettings.GetInstance().AppSettings.Theme = Theme.White;
-                    NorviLixSettings.GetInstance().SaveSettingsToJson();
+                    SaveReader.Settings.Theme = Theme.White;
+                    SaveReader.Save();
                     ThemeSystem.Base.LoadWhiteTheme();
                 }
                 OnPropertyChanged("IsDarkThemeMode");
@@ -146,7 +147,7 @@ namespace Launcher
 
         public void SettingsLoaded()
         {
-            var settings = NorviLixSettings.GetInstance().AppSettings;
+            var settings = SaveReader.Settings;
             // The saved ActionOnStartUp must match one of the entries in ActionSelectors;
             // otherwise FindIndex returns -1 and the indexer below throws.
             var Ndx = this.ActionSelectors.ToList().FindIndex(x => x.Action == settings.ActionOnStartUp);
@@ -339,8 +340,8 @@ namespace Launcher
                 {
                     this.LauncherAction = action;
                     // The choice is persisted as soon as a radio button is checked.
-                    NorviLixSettings.GetInstance().AppSettings.ActionOnStartUp = this.LauncherAction;
-                    NorviLixSettings.GetInstance().SaveSettingsToJson();
+                    SaveReader.Settings.ActionOnStartUp = this.LauncherAction;
+                    SaveReader.Save();
                 }
             }
         }
