@@ -23,6 +23,20 @@ namespace Launcher
             }
         }
         public bool DefaultContent { get; set; }
+        public string Category { get; set; }
+        /// <summary>
+        /// Result of the purchase check for Category.
+        /// </summary>
+        public bool Access { get; set; }
+        public System.Windows.Media.Brush HeaderFont { get; set; }
+        public System.Windows.Thickness HeaderMargin { get; set; }
+        public System.Windows.Media.Brush BackgroundUriSource { get; set; }
+        public System.Windows.Thickness BackgroundMargin { get; set; }
+        /// <summary>
+        /// Opens a link, and copies a text to the clipboard, for the block's buttons.
+        /// </summary>
+        public System.Action<string> OpenSite { get; set; }
+        public System.Action<string> CopyText { get; set; }
 
         private bool _darkTheme;
 

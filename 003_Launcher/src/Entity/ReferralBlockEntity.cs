@@ -25,6 +25,11 @@ namespace Launcher.Entity
         public string ImageAlt { get => _image_alt; set => _image_alt = value; }
         public string Url { get => _url; set => _url = value; }
         /// <summary>
+        /// Product category for the purchase check; the server's programs carry none, so it stays
+        /// null unless a cache file holds one.
+        /// </summary>
+        public string Category { get; set; }
+        /// <summary>
         /// True only for blocks built by CreateDefault; CreateFromWeb leaves it false.
         /// </summary>
         public bool DefaultContent { get => _defaultContent; set => _defaultContent = value; }
