@@ -12,11 +12,6 @@ namespace Launcher.SubApps
 
         public SubAppViewModel ViewModel { get;private set; } = new SubAppViewModel();
 
-        /// <summary>
-        /// The sub-application's UID, which names its product block.
-        /// </summary>
-        public string Id => MainInfo.UID;
-
         public OverlaySettings OverlayContent { get; set; }
 
     }
