@@ -2,6 +2,8 @@ using Launcher.Models;
 using Launcher.Properties;
 using Launcher.Service;
 using Launcher.Updater;
+using Launcher.Metadata;
+using OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE;
 using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.Win32;
 using Newtonsoft.Json;
@@ -117,7 +119,7 @@ namespace Launcher
                 return;
             }
 
-            CoreLogic logic = new CoreLogic(e.Args);
+            IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH logic = new IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH(e.Args);
             try
             {
                 // The launch report runs asynchronously via BeginInvoke so a slow or unreachable
@@ -126,21 +128,21 @@ namespace Launcher
                 {
                     var l_url = Settings.Default.LaunchReport_Url;
                     string fsrm = string.Empty;
-                    logic.ObtainToken(out fsrm);
+                    logic.TryRegisterOrExtractGuid(out fsrm);
                     string l_type = "lc";
-                    var l_version = Utils.AssemblyVersion();
+                    var l_version = AssemblyInfo.GetFileVersion();
 
                     try
                     {
                         var l_hresult = this.GetLaunchPayload(l_url, fsrm, l_type, l_version);
                         if (!string.IsNullOrWhiteSpace(l_hresult))
                         {
-                            logic.WriteLog(this, $"LaunchPayload: {l_hresult}");
+                            logic.LogMessage(this, $"LaunchPayload: {l_hresult}");
                         }
                     }
                     catch (Exception ex)
                     {
-                        logic.WriteLog(this, $"LaunchPayload: {ex}");
+                        logic.LogMessage(this, $"LaunchPayload: {ex}");
                     }
 
 
@@ -155,7 +157,7 @@ namespace Launcher
                     {
                         Application.Current.Dispatcher.BeginInvoke((Action)(() =>
                         {
-                            logic.ShowLauncherExternal();
+                            logic.RestoreFromTray();
                         }));
                     }
                 });
@@ -164,7 +166,7 @@ namespace Launcher
             }
             catch (Exception ex)
             {
-                logic.WriteLog(this, ex.ToString());
+                logic.LogMessage(this, ex.ToString());
             }
         }
 
@@ -252,7 +254,7 @@ namespace Launcher
                     string launcherExeLocation = Assembly.GetExecutingAssembly().Location;
                     // If the local recovery cannot be attempted, the log folder is opened for the
                     // user instead.
-                    bool bUpdateAttemp = CoreLogic.LocalUpdate(launcherExeLocation, "launcher", null, null, CompressionLevel.Optimal, null, null, null);
+                    bool bUpdateAttemp = IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH.ZipLogsAndOpenArchiveLocation(launcherExeLocation, "launcher", null, null, CompressionLevel.Optimal, null, null, null);
                     if (!bUpdateAttemp)
                     {
                         Process.Start(Path.Combine(Path.GetDirectoryName(launcherExeLocation), "Log"));

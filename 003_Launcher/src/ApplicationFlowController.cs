@@ -7,23 +7,26 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows;
+using Launcher;
 using Launcher.Controls;
+using Launcher.Helpers;
+using Launcher.SubApps;
 using Launcher.Models;
 using Launcher.Properties;
 using Launcher.Service;
 using Launcher.Updater;
 using Theme = Launcher.Theme;
 
-namespace Launcher
+namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
 {
-    internal partial class ApplicationFlowController : IApplicationFlowController, IOverlayProvider
+    internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowController, IOverlayProvider
     {
         /// <summary>
         /// Looks for a sub-application's executable using several strategies. It returns true if
         /// any of them found a file. Only the Subdirectory strategy can set the release, beta and
         /// alpha outputs. The other strategies set only path and foundPathType.
         /// </summary>
-        private bool TrySearchSubApp(SubApplicationItem application, SearchPathType[] searchPathTypes,
+        private bool TrySearchSubApp(SubApp application, SearchPathType[] searchPathTypes,
             out bool isOldPathFound, out string path, out SearchPathType foundPathType,
             out bool isReleasePathFound, out string releasePath,
             out bool isBetaPathFound, out string betaPath,
@@ -55,7 +58,7 @@ namespace Launcher
                     // returns true with path still null and foundPathType still None.
                     if (searchPathType == SearchPathType.Subdirectory)
                     {
-                        if (application.GetApplication().UID == Settings.Default.CScalp_UID)
+                        if (application.MainInfo.UID == Settings.Default.CScalp_UID)
                         {
                             var oldPath = Environment.CurrentDirectory + "\\" + Settings.Default.CScalpOld_SubdirName + "\\" + Settings.Default.CScalp_ExeName;
                             if (File.Exists(oldPath))
@@ -100,7 +103,7 @@ namespace Launcher
                             break;
                         }
 
-                        if (application.GetApplication().UID == Settings.Default.BeldaRex_UID)
+                        if (application.MainInfo.UID == Settings.Default.BeldaRex_UID)
                         {
                             // This UID has only old and release subdirectories. A match on the old
                             // subdirectory alone does not stop the loop: the release check below
@@ -135,7 +138,7 @@ namespace Launcher
                         // Looks for the executable directly in the process's current working
                         // directory, not in a subfolder.
                         string exePath;
-                        if (application.GetApplication().UID == Settings.Default.CScalp_UID)
+                        if (application.MainInfo.UID == Settings.Default.CScalp_UID)
                         {
                             exePath = Environment.CurrentDirectory + "\\" + Settings.Default.CScalp_ExeName;
                             if (!File.Exists(exePath))
@@ -149,7 +152,7 @@ namespace Launcher
                             break;
                         }
 
-                        if (application.GetApplication().UID == Settings.Default.BeldaRex_UID)
+                        if (application.MainInfo.UID == Settings.Default.BeldaRex_UID)
                         {
                             exePath = Environment.CurrentDirectory + "\\" + Settings.Default.BeldaRex_ExeName;
                             if (!File.Exists(exePath))
@@ -173,7 +176,7 @@ namespace Launcher
                         string regSubkey;
                         const string activePathKey = "Active_Path";
                         string activePath;
-                        if (application.GetApplication().UID == Settings.Default.CScalp_UID)
+                        if (application.MainInfo.UID == Settings.Default.CScalp_UID)
                         {
                             regSubkey = "SOFTWARE\\GardeTia\\CScalp";
                             if (!TryGetRegistryKey(regKey, regSubkey, activePathKey, out activePath) || !File.Exists(activePath))
@@ -187,7 +190,7 @@ namespace Launcher
                             break;
                         }
 
-                        if (application.GetApplication().UID == Settings.Default.BeldaRex_UID)
+                        if (application.MainInfo.UID == Settings.Default.BeldaRex_UID)
                         {
                             regSubkey = "SOFTWARE\\GardeTia\\BeldaRex";
                             if (!TryGetRegistryKey(regKey, regSubkey, activePathKey, out activePath) || !File.Exists(activePath))
@@ -213,7 +216,7 @@ namespace Launcher
                         const string installLocationKey = "InstallLocation";
                         string installLocation;
                         string exePath;
-                        if (application.GetApplication().UID == Settings.Default.CScalp_UID)
+                        if (application.MainInfo.UID == Settings.Default.CScalp_UID)
                         {
                             // The && chain short-circuits. The first key that yields a value wins,
                             // in this order: WOW64 then native, and the current product key before
@@ -241,7 +244,7 @@ namespace Launcher
                             break;
                         }
 
-                        if (application.GetApplication().UID == Settings.Default.BeldaRex_UID)
+                        if (application.MainInfo.UID == Settings.Default.BeldaRex_UID)
                         {
                             if (!TryGetRegistryKey(regKey, uninstallWow64Subkey + "\\Привод Бондаря_is1", installLocationKey, out installLocation)
                                 && !TryGetRegistryKey(regKey, uninstallSubkey + "\\Привод Бондаря_is1", installLocationKey, out installLocation))
@@ -270,14 +273,14 @@ namespace Launcher
                 }
                 catch (Exception ex)
                 {
-                    WriteLog(ex.ToString());
+                    DebugLog(ex.ToString());
                 }
             }
 
             // This is logged even when nothing was found; in that case PathType is None and Path
             // is empty.
-            WriteLog(string.Format("TrySearchSubApp: {0}; PathType={1}; Path={2}",
-                application.GetApplication().UID, foundPathType, path));
+            DebugLog(string.Format("TrySearchSubApp: {0}; PathType={1}; Path={2}",
+                application.MainInfo.UID, foundPathType, path));
             return isFound;
         }
 
@@ -301,7 +304,7 @@ namespace Launcher
             }
             catch (Exception ex)
             {
-                WriteLog(ex.ToString());
+                DebugLog(ex.ToString());
             }
 
             return false;
@@ -312,64 +315,64 @@ namespace Launcher
             // The indices passed to AddStrips set each item's slot. The separators are placed
             // between the launch and link items, the out-of-tray item, and Close.
             TrayNotifier.Instance.OnClick += OpenLauncherFromTryIconByClick;
-            TrayNotifier.Instance.AddStrips(0, Resources.lcl_txt_Tray_StartCS, StartCScalpClick);
-            TrayNotifier.Instance.AddStrips(1, Resources.lcl_txt_Tray_StartPB, StartBeldaRexClick);
+            TrayNotifier.Instance.AddStrips(0, Resources.lcl_txt_Tray_StartCS, OnPrimaryLaunchRequested);
+            TrayNotifier.Instance.AddStrips(1, Resources.lcl_txt_Tray_StartPB, OnSecondaryLaunchRequested);
             TrayNotifier.Instance.AddStrips(2, Resources.lcl_txt_Tray_OpenDiary,
                 (sender, arg) => { HyperlinkHelper.StartUriProccess(Resources.lcl_txt_Tray_Diary_Url); });
             TrayNotifier.Instance.AddStrips(3, Resources.lcl_txt_Tray_OpenCourse,
                 (sender, arg) => { HyperlinkHelper.StartUriProccess(Resources.lcl_txt_Tray_Course_Url); });
             TrayNotifier.Instance.LineBreate();
-            TrayNotifier.Instance.AddStrips(4, Resources.lcl_txt_Tray_OutTray, OutOfTrayClick);
+            TrayNotifier.Instance.AddStrips(4, Resources.lcl_txt_Tray_OutTray, OnActionRequested);
             TrayNotifier.Instance.LineBreate();
-            TrayNotifier.Instance.AddStrips(5, Resources.lcl_txt_Tray_Close, CloseClick);
+            TrayNotifier.Instance.AddStrips(5, Resources.lcl_txt_Tray_Close, OnExitRequested);
         }
 
         public event OnOverlaysClosedHandler OnOverlaysClosed
         {
-            add { JGEMGFGLIAPLIKPOGFCONBBACILJFMKNPFHH += value; }
-            remove { JGEMGFGLIAPLIKPOGFCONBBACILJFMKNPFHH -= value; }
+            add { _overlaysClosed += value; }
+            remove { _overlaysClosed -= value; }
         }
 
         public void DrawOverlay(FrameworkElement content, string name, IOverlaySettings settings)
         {
-            NNPMLCPBAGNNPGHGGENLHIJEMKBCNBOEOJNB.DrawOverlay(content, name, false, settings);
+            _overlayManager.DrawOverlay(content, name, false, settings);
         }
 
         public void DrawOverlay(FrameworkElement outterElement, object content)
         {
-            NNPMLCPBAGNNPGHGGENLHIJEMKBCNBOEOJNB.DrawOverlay(outterElement, content, false, null);
+            _overlayManager.DrawOverlay(outterElement, content, false, null);
         }
 
         public void DrawOverlay(object content)
         {
             // These overloads pass true and the same window as target, while the element-based
             // overloads pass false.
-            NNPMLCPBAGNNPGHGGENLHIJEMKBCNBOEOJNB.DrawOverlay(PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI, content, true, null);
+            _overlayManager.DrawOverlay(_mainWindow, content, true, null);
         }
 
         public void DrawOverlayWithSettings(object content, IOverlaySettings settings)
         {
-            NNPMLCPBAGNNPGHGGENLHIJEMKBCNBOEOJNB.DrawOverlay(PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI, content, true, settings);
+            _overlayManager.DrawOverlay(_mainWindow, content, true, settings);
         }
 
         public void DrawCenterOverlay(string name, IOverlaySettings settings)
         {
-            NNPMLCPBAGNNPGHGGENLHIJEMKBCNBOEOJNB.DrawOverlay(PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI, name, true, settings);
+            _overlayManager.DrawOverlay(_mainWindow, name, true, settings);
         }
 
         public void DrawOverlay(FrameworkElement parentContol, string name)
         {
-            NNPMLCPBAGNNPGHGGENLHIJEMKBCNBOEOJNB.DrawOverlay(parentContol, name, false, null);
+            _overlayManager.DrawOverlay(parentContol, name, false, null);
         }
 
         public void CloseAll()
         {
-            NNPMLCPBAGNNPGHGGENLHIJEMKBCNBOEOJNB.CloseAll();
+            _overlayManager.CloseAll();
         }
 
         private void UpdateStatusServices(object obj)
         {
-            JGEMGFGLIAPLIKPOGFCONBBACILJFMKNPFHH?.Invoke(this);
+            _overlaysClosed?.Invoke(this);
         }
 
         public void CloseLauncher()
@@ -381,8 +384,8 @@ namespace Launcher
         {
             // The window is hidden before it is minimised. That makes ApplicationClosingNow see
             // both Hidden and Minimized and take the restore branch.
-            PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Hide();
-            PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.WindowState = WindowState.Minimized;
+            _mainWindow.Hide();
+            _mainWindow.WindowState = WindowState.Minimized;
             TrayNotifier.Instance.InTray();
         }
 
@@ -404,19 +407,19 @@ namespace Launcher
         {
             // Show and reset the state only when the window is minimised or hidden, so a window
             // that is already visible keeps its state.
-            if (PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.WindowState == WindowState.Minimized
-                || PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Visibility == Visibility.Hidden)
+            if (_mainWindow.WindowState == WindowState.Minimized
+                || _mainWindow.Visibility == Visibility.Hidden)
             {
-                PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Show();
-                PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.WindowState = WindowState.Normal;
+                _mainWindow.Show();
+                _mainWindow.WindowState = WindowState.Normal;
             }
 
-            PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Activate();
+            _mainWindow.Activate();
             // Setting Topmost on and then straight off lifts the window above the others without
             // pinning it there.
-            PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Topmost = true;
-            PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Topmost = false;
-            PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Focus();
+            _mainWindow.Topmost = true;
+            _mainWindow.Topmost = false;
+            _mainWindow.Focus();
         }
 
         public string GetFileTitleFromVersion(string path)
@@ -451,14 +454,14 @@ namespace Launcher
                     // CreateSubKey opens the subkey if it exists and creates it otherwise, so this
                     // also works on a first run.
                     Registry.CurrentUser.CreateSubKey(regSubkey).SetValue(guidKey, guid);
-                    WriteLog("App GUID is created: " + guid);
+                    DebugLog("App GUID is created: " + guid);
                 }
 
                 return true;
             }
             catch (Exception ex)
             {
-                WriteLog(ex.ToString());
+                DebugLog(ex.ToString());
             }
 
             return false;
@@ -475,10 +478,10 @@ namespace Launcher
                 {
                     // The flag is cleared before restarting, so a repeated call cannot trigger a
                     // second restart.
-                    if (GKAIBBJAEANBDADHMMAKCHDEINGHCNMAOIGP)
+                    if (_started)
                     {
-                        GKAIBBJAEANBDADHMMAKCHDEINGHCNMAOIGP = false;
-                        WriteLog("Change culture");
+                        _started = false;
+                        DebugLog("Change culture");
                         app.RestartNow();
                     }
                 }
@@ -493,18 +496,18 @@ namespace Launcher
                 var currentCulture = Thread.CurrentThread.CurrentUICulture;
                 // When the user declines, the current UI culture, which is unchanged, is raised
                 // instead of the new one.
-                AINELIHKNPKOHNMCEACGLLHOKDPGEFBOMMGD?.Invoke(currentCulture);
+                FlowChanged?.Invoke(currentCulture);
             }
         }
 
         private void DisplayNews(RealTimeSignalEntity realTimeSignalEntity)
         {
-            if (PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI == null)
+            if (_mainWindow == null)
             {
                 return;
             }
 
-            PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(() =>
+            _mainWindow.Execute(() =>
             {
                 // new Uri throws inside the dispatched action if the signal URL is not a valid
                 // absolute URI.
@@ -513,23 +516,23 @@ namespace Launcher
                     Uri = new Uri(realTimeSignalEntity.Url),
                     Symbol = realTimeSignalEntity.Symbol,
                     Created = realTimeSignalEntity.Created,
-                    IsUpSide = realTimeSignalEntity.Side != EntityTradeSignal.DOWN
+                    IsUpSide = realTimeSignalEntity.Side != SignalSide.@short
                 };
 
-                if (!PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.IsSignalsAvailable)
+                if (!_mainWindow.IsSignalsAvailable)
                 {
-                    PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.IsSignalsAvailable = true;
+                    _mainWindow.IsSignalsAvailable = true;
                 }
 
-                PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.RealTimeSignals.Add(newSignalModel);
+                _mainWindow.RealTimeSignals.Add(newSignalModel);
                 // Keeps at most 7 signals and drops the oldest from the front. For example, 9
                 // items means 2 removals, leaving the newest 7.
-                if (PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.RealTimeSignals.Count > 7)
+                if (_mainWindow.RealTimeSignals.Count > 7)
                 {
-                    var count = PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.RealTimeSignals.Count - 7;
+                    var count = _mainWindow.RealTimeSignals.Count - 7;
                     for (var i = 0; i < count; i++)
                     {
-                        PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.RealTimeSignals.RemoveAt(0);
+                        _mainWindow.RealTimeSignals.RemoveAt(0);
                     }
                 }
             });
@@ -537,12 +540,12 @@ namespace Launcher
 
         private void DisplayReferralProgram(ReferralProgram program)
         {
-            if (PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI == null)
+            if (_mainWindow == null)
             {
                 return;
             }
 
-            PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(() =>
+            _mainWindow.Execute(() =>
             {
                 // A program with a malformed or relative URL is ignored entirely. Even an existing
                 // entry with the same id is not removed in that case.
@@ -561,7 +564,7 @@ namespace Launcher
                     DarkImageUrl = program.image_alt ?? program.image,
                 };
 
-                if (SettingsManager.GetCurrent().Theme == Theme.Dark)
+                if (SaveReader.Settings.Theme == Theme.Dark)
                 {
                     newReferralModel.SetDarkTheme();
                 }
@@ -570,7 +573,7 @@ namespace Launcher
                     newReferralModel.SetLightTheme();
                 }
 
-                var programs = PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.AvailableReferralProgramsContent;
+                var programs = _mainWindow.AvailableReferralProgramsContent;
 
                 var foundedProgram = programs?.FirstOrDefault(x => x.Id == program.id);
 
@@ -613,14 +616,14 @@ namespace Launcher
 
         private void HideReferralProgram(ReferralProgram program)
         {
-            if (PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI == null)
+            if (_mainWindow == null)
             {
                 return;
             }
 
-            PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(() =>
+            _mainWindow.Execute(() =>
             {
-                var programs = PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.AvailableReferralProgramsContent;
+                var programs = _mainWindow.AvailableReferralProgramsContent;
 
                 var foundedReferral = programs?.FirstOrDefault(x => x.Id == program.id);
 

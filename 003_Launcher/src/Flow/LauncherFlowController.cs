@@ -10,34 +10,37 @@ using Launcher.AlphaBetaController;
 using Launcher.Models;
 using Launcher.Properties;
 using Launcher.Updater;
+using Launcher.Services;
+using Launcher.SubApps;
+using ExtensionWPF;
 using OverlaySystem.Enums;
 
-namespace Launcher.Flow
+namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
 {
-	internal partial class LauncherFlowController : IApplicationFlowController, IOverlayProvider
+	internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowController, IOverlayProvider
 	{
 		/// <summary>
 		/// Fire-and-forget launch: _launchingApps doubles as a re-entrancy guard, so a second click
 		/// for the same app while it is launching or running does nothing until the entry is
 		/// removed on an exit path.
 		/// </summary>
-		private async void LaunchSubApp(App app, bool isOld, bool isBeta, bool isAlpha)
+		private async void LaunchSubApp(SubApp app, bool isOld, bool isBeta, bool isAlpha)
 		{
 			if (this._launchingApps.Add(app))
 			{
 				EventWaitHandle eventWaitStop = new EventWaitHandle(false, EventResetMode.AutoReset);
-				LauncherFlowController.WriteLog("LaunchSubApp: UID=" + app.GetInfo().UID + "; Path=" + app.GetInfo().Path);
+				DebugLog("LaunchSubApp: UID=" + app.MainInfo.UID + "; Path=" + app.MainInfo.Path);
 				if (isOld)
 				{
-					LauncherFlowController.WriteLog(string.Format("LaunchSubApp: Started OLD Version UID={0}; Path={1}; Path={2}", app.GetInfo().UID, app.GetInfo().OldPath, app.GetInfo().Version));
+					DebugLog(string.Format("LaunchSubApp: Started OLD Version UID={0}; Path={1}; Path={2}", app.MainInfo.UID, app.MainInfo.OldPath, app.MainInfo.Version));
 				}
 				else if (isBeta)
 				{
-					LauncherFlowController.WriteLog(string.Format("LaunchSubApp: Started BETA Version UID={0}; Path={1}; Path={2}", app.GetInfo().UID, app.GetInfo().BetaPath, app.GetInfo().BetaVersion));
+					DebugLog(string.Format("LaunchSubApp: Started BETA Version UID={0}; Path={1}; Path={2}", app.MainInfo.UID, app.MainInfo.BetaPath, app.MainInfo.BetaVersion));
 				}
 				else if (isAlpha)
 				{
-					LauncherFlowController.WriteLog(string.Format("LaunchSubApp: Started ALPHA Version UID={0}; Path={1}; Path={2}", app.GetInfo().UID, app.GetInfo().AlphaPath, app.GetInfo().AlphaVersion));
+					DebugLog(string.Format("LaunchSubApp: Started ALPHA Version UID={0}; Path={1}; Path={2}", app.MainInfo.UID, app.MainInfo.AlphaPath, app.MainInfo.AlphaVersion));
 				}
 				app.ViewModel.IsLaunching = true;
 				app.ViewModel.CanLaunch = false;
@@ -49,24 +52,24 @@ namespace Launcher.Flow
 				DownloadMessageBox download_box = null;
 				if (isBeta || isAlpha)
 				{
-					if (isBeta && !app.GetInfo().BetaNeedDownload)
+					if (isBeta && !app.MainInfo.BetaNeedDownload)
 					{
-						SpecialVersion specialVersion = SpecialVersionProvider.GetSpecialVersion(MigrationApp.CScalp, SpecialVersionType.Beta);
+						SpecialVersion specialVersion = ContentService.GetSpecialVersion(MigrationApp.CScalp, SpecialVersionType.Beta);
 						if (specialVersion != null)
 						{
 							// A local beta older than the server's minimal version is forced to
 							// download again; a null special version leaves the flag as it is.
-							app.GetInfo().BetaNeedDownload = (app.GetInfo().BetaVersion < specialVersion.MinimalVersion);
+							app.MainInfo.BetaNeedDownload = (app.MainInfo.BetaVersion < specialVersion.MinimalVersion);
 						}
 					}
-					else if (isAlpha && !app.GetInfo().AlphaNeedDownload)
+					else if (isAlpha && !app.MainInfo.AlphaNeedDownload)
 					{
-						SpecialVersion specialVersion2 = SpecialVersionProvider.GetSpecialVersion(MigrationApp.CScalp, SpecialVersionType.Alpha);
+						SpecialVersion specialVersion2 = ContentService.GetSpecialVersion(MigrationApp.CScalp, SpecialVersionType.Alpha);
 						if (specialVersion2 != null)
 						{
 							// Same rule for alpha: a local version below the server minimum forces
 							// a new download.
-							app.GetInfo().AlphaNeedDownload = (app.GetInfo().AlphaVersion < specialVersion2.MinimalVersion);
+							app.MainInfo.AlphaNeedDownload = (app.MainInfo.AlphaVersion < specialVersion2.MinimalVersion);
 						}
 					}
 					if (flag3)
@@ -80,50 +83,50 @@ namespace Launcher.Flow
 						MessageBox.Show(Resources.lcl_txt_LaunchApp_LaunchError_Message, Resources.lcl_txt_LaunchApp_LaunchError_Caption, MessageBoxButton.OK, MessageBoxImage.Hand);
 						return;
 					}
-					if (isBeta && app.GetInfo().BetaNeedDownload)
+					if (isBeta && app.MainInfo.BetaNeedDownload)
 					{
 						CancellationTokenSource cts = new CancellationTokenSource();
-						Task download_task = this._downloadController.StartDownload(DownloadAppType.BetaCS, cts.Token);
+						Task download_task = this.SpecialVersionDownloader.StartDownload(DownloadAppType.BetaCS, cts.Token);
 						download_box = new DownloadMessageBox(DownloadAppType.BetaCS, download_task, cts);
-						this._downloadController.OnDownloadProgress += download_box.OnDownloadProgressChanged;
-						this._downloadController.OnDownloadComplete += download_box.OnDownloadComplete;
+						this.SpecialVersionDownloader.OnDownloadProgress += download_box.OnDownloadProgressChanged;
+						this.SpecialVersionDownloader.OnDownloadComplete += download_box.OnDownloadComplete;
 						// Blocks on the dialog until the download finishes, fails or is cancelled;
 						// its result picks one of three outcomes below.
-						DownloadMessageBoxResult downloadMessageBoxResult = download_box.Show(this._ownerWindow);
+						DownloadMessageBoxResult downloadMessageBoxResult = download_box.Show(this._mainWindow);
 						if (downloadMessageBoxResult.DownloadedCancel)
 						{
 							flag2 = true;
 						}
 						else if (downloadMessageBoxResult.SuccessDownloaded && !string.IsNullOrEmpty(downloadMessageBoxResult.PathToDownloadedExe))
 						{
-							app.GetInfo().BetaNeedDownload = false;
-							app.GetInfo().BetaPath = downloadMessageBoxResult.PathToDownloadedExe;
+							app.MainInfo.BetaNeedDownload = false;
+							app.MainInfo.BetaPath = downloadMessageBoxResult.PathToDownloadedExe;
 							// Path and version are replaced only on a successful download with a
 							// non-empty exe path; any other non-cancel result counts as failure.
-							app.GetInfo().BetaVersion = this.GetFileVersion(downloadMessageBoxResult.PathToDownloadedExe);
+							app.MainInfo.BetaVersion = this.GetApplicationVersionFromPath(downloadMessageBoxResult.PathToDownloadedExe);
 						}
 						else
 						{
 							flag = true;
 						}
 					}
-					else if (isAlpha && app.GetInfo().AlphaNeedDownload)
+					else if (isAlpha && app.MainInfo.AlphaNeedDownload)
 					{
 						CancellationTokenSource cts2 = new CancellationTokenSource();
-						Task download_task2 = this._downloadController.StartDownload(DownloadAppType.AlphaCS, cts2.Token);
+						Task download_task2 = this.SpecialVersionDownloader.StartDownload(DownloadAppType.AlphaCS, cts2.Token);
 						download_box = new DownloadMessageBox(DownloadAppType.AlphaCS, download_task2, cts2);
-						this._downloadController.OnDownloadProgress += download_box.OnDownloadProgressChanged;
-						this._downloadController.OnDownloadComplete += download_box.OnDownloadComplete;
-						DownloadMessageBoxResult downloadMessageBoxResult2 = download_box.Show(this._ownerWindow);
+						this.SpecialVersionDownloader.OnDownloadProgress += download_box.OnDownloadProgressChanged;
+						this.SpecialVersionDownloader.OnDownloadComplete += download_box.OnDownloadComplete;
+						DownloadMessageBoxResult downloadMessageBoxResult2 = download_box.Show(this._mainWindow);
 						if (downloadMessageBoxResult2.DownloadedCancel)
 						{
 							flag2 = true;
 						}
 						else if (downloadMessageBoxResult2.SuccessDownloaded && !string.IsNullOrEmpty(downloadMessageBoxResult2.PathToDownloadedExe))
 						{
-							app.GetInfo().AlphaNeedDownload = false;
-							app.GetInfo().AlphaPath = downloadMessageBoxResult2.PathToDownloadedExe;
-							app.GetInfo().AlphaVersion = this.GetFileVersion(downloadMessageBoxResult2.PathToDownloadedExe);
+							app.MainInfo.AlphaNeedDownload = false;
+							app.MainInfo.AlphaPath = downloadMessageBoxResult2.PathToDownloadedExe;
+							app.MainInfo.AlphaVersion = this.GetApplicationVersionFromPath(downloadMessageBoxResult2.PathToDownloadedExe);
 						}
 						else
 						{
@@ -182,27 +185,27 @@ namespace Launcher.Flow
 					string text5 = string.Empty;
 					text5 += "/d590debeb119";
 					string launcherGuid;
-					if (this.TryGetLauncherGuid(out launcherGuid))
+					if (this.TryRegisterOrExtractGuid(out launcherGuid))
 					{
-						// The launcher id is appended only when TryGetLauncherGuid succeeds, so
+						// The launcher id is appended only when TryRegisterOrExtractGuid succeeds, so
 						// the argument string may hold just the first switch.
 						text5 += " ";
 						text5 = text5 + "/LauncherGuid=" + launcherGuid;
 					}
-					string pathToExe = app.GetInfo().Path;
+					string pathToExe = app.MainInfo.Path;
 					// Old wins over alpha, and alpha over beta, if more than one flag is set; the
 					// logging above checks beta before alpha.
 					if (isOld)
 					{
-						pathToExe = app.GetInfo().OldPath;
+						pathToExe = app.MainInfo.OldPath;
 					}
 					else if (isAlpha)
 					{
-						pathToExe = app.GetInfo().AlphaPath;
+						pathToExe = app.MainInfo.AlphaPath;
 					}
 					else if (isBeta)
 					{
-						pathToExe = app.GetInfo().BetaPath;
+						pathToExe = app.MainInfo.BetaPath;
 					}
 					// The exit callback signals the wait handle so the awaiting code below can
 					// restore the tile.
@@ -214,13 +217,13 @@ namespace Launcher.Flow
 				}
 				catch (Exception ex)
 				{
-					LauncherFlowController.WriteLog(ex.ToString());
+					DebugLog(ex.ToString());
 				}
 				app.ViewModel.CanLaunchOld = true;
 				app.ViewModel.CanLaunch = true;
 				app.ViewModel.IsLaunching = false;
-				app.GetTile().Alert = AlertType.None;
-				app.GetTile().ButtonEnabled = false;
+				app.OverlayContent.Alert = AlertType.None;
+				app.OverlayContent.ButtonEnabled = false;
 				this._launchingApps.Remove(app);
 				bool isAppsEmpty = false;
 				// Only the launch that empties the set shows the overlay progress, and only that
@@ -240,7 +243,7 @@ namespace Launcher.Flow
 				// Awaits the exit callback passed to StartProcess; if StartProcess throws, nothing
 				// ever sets this handle, so the wait does not end and ResetLaunchState is not
 				// reached for this launch.
-				await WaitHandleExtensions.WaitOneAsync(eventWaitStop);
+				await eventWaitStop.AsTask();
 				this.ResetLaunchState(app, download_box, isAlpha, isBeta);
 				if (isAppsEmpty)
 				{
@@ -256,17 +259,17 @@ namespace Launcher.Flow
 		/// Puts the tile back to its idle, launchable state; download handlers are detached only
 		/// when a dialog was created for a beta or alpha launch.
 		/// </summary>
-		private void ResetLaunchState(App app, DownloadMessageBox download_box, bool isAlpha, bool isBeta)
+		private void ResetLaunchState(SubApp app, DownloadMessageBox download_box, bool isAlpha, bool isBeta)
 		{
 			app.ViewModel.IsStarted = false;
 			app.ViewModel.CanLaunch = true;
 			app.ViewModel.CanLaunchOld = true;
-			app.GetTile().Alert = AlertType.ProgramDown;
-			app.GetTile().ButtonEnabled = true;
+			app.OverlayContent.Alert = AlertType.ProgramDown;
+			app.OverlayContent.ButtonEnabled = true;
 			if ((isBeta || isAlpha) && download_box != null)
 			{
-				this._downloadController.OnDownloadProgress -= download_box.OnDownloadProgressChanged;
-				this._downloadController.OnDownloadComplete -= download_box.OnDownloadComplete;
+				this.SpecialVersionDownloader.OnDownloadProgress -= download_box.OnDownloadProgressChanged;
+				this.SpecialVersionDownloader.OnDownloadComplete -= download_box.OnDownloadComplete;
 			}
 		}
 
@@ -278,11 +281,11 @@ namespace Launcher.Flow
 		{
 			if (Directory.Exists(client_paths.Item1))
 			{
-				LauncherFlowController.ArchiveDirectory(client_paths.Item1, Path.Combine(path_logs, "Log"), "Log", excludedDirectorySet);
+				CopyDirectory(client_paths.Item1, Path.Combine(path_logs, "Log"), "Log", excludedDirectorySet);
 			}
 			if (Directory.Exists(client_paths.Item2))
 			{
-				LauncherFlowController.ArchiveDirectory(client_paths.Item2, Path.Combine(path_logs, "Data"), "Data", excludedDirectorySet);
+				CopyDirectory(client_paths.Item2, Path.Combine(path_logs, "Data"), "Data", excludedDirectorySet);
 			}
 			if (File.Exists(client_paths.Item3))
 			{

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
@@ -7,13 +8,16 @@ using Launcher.Service;
 using Launcher.Service.Log;
 using Launcher.UI;
 using Launcher.Updater;
+using Launcher.Migration;
+using Launcher.SubApps;
+using LaunchSettings = Launcher.Properties.Settings;
 using OverlaySystem;
 using Application = System.Windows.Application;
 using MessageBox = System.Windows.MessageBox;
 
-namespace Launcher.Hosting;
+namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE;
 
-internal partial class AppHost : IApplicationFlowController, IOverlayProvider
+internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowController, IOverlayProvider
 {
 	private readonly LocalStorage _primaryStorage;
 
@@ -21,7 +25,7 @@ internal partial class AppHost : IApplicationFlowController, IOverlayProvider
 	/// Shared launch configuration; internal readonly, so other launcher parts can read it but the
 	/// reference is fixed once the host is constructed.
 	/// </summary>
-	internal readonly LaunchSettings Settings;
+	internal readonly LaunchSettings Settings = LaunchSettings.Default;
 
 	private readonly LocalStorage _secondaryStorage;
 
@@ -46,6 +50,22 @@ internal partial class AppHost : IApplicationFlowController, IOverlayProvider
 	public SpecialVersionDownloader SpecialVersionDownloader;
 
 	private OnOverlaysClosedHandler _overlaysClosed;
+
+	/// <summary>
+	/// CScalp and BeldaRex tiles, the CScalp migration and the file downloader, made in the constructor.
+	/// </summary>
+	private SubApp GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB;
+
+	private SubApp MABMGGEAAFABCEOLAOKMOBLGGHJCOGBIBKEG;
+
+	private CoreMigrationUpdater FAJMHEOADCHIKCOILOHHLNPBCHFEAAHFHCHP;
+
+	private ALHIPNJPHEJDOFLEOEBHOGLCLKIPLGBMHCOF CCPJPNMLHOHGEMEMNBOMNGKOJEOCHADICLAJ;
+
+	/// <summary>
+	/// Sub-apps whose launch is under way; LaunchSubApp adds and removes them.
+	/// </summary>
+	private readonly HashSet<SubApp> _launchingApps = new HashSet<SubApp>();
 
 	/// <summary>
 	/// Read-only view of the same instance other code reaches through the interface.

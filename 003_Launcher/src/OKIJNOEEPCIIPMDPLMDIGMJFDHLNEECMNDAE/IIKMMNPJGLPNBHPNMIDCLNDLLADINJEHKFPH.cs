@@ -5,8 +5,17 @@ using Launcher.Properties;
 using Launcher.Service;
 using Launcher.Service.Log;
 using Launcher.Updater;
+using Launcher.Controls;
+using Launcher.Metadata;
+using Launcher.Migration;
+using Launcher.Services;
+using Launcher.SubApps;
+using ElsaRex.Network;
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using Launcher.Entity;
+using System.Windows.Threading;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -21,23 +30,23 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
 {
     internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowController, IOverlayProvider
     {
-        private HashSet<ProjectItem> _projects = new HashSet<ProjectItem>();
+        private HashSet<Project> _projects = new HashSet<Project>();
 
         internal IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH(string[] args)
         {
             #region Loggers and updater initialize 
 
-            ADENONCLKPPNPCOEPKNAKKGIECGMFNNMMJFJ = new ErrorHelperCore(Environment.CurrentDirectory + "\\Services\\Log");
+            _errorHelper = new ErrorHelperCore(Environment.CurrentDirectory + "\\Services\\Log");
 
-            ADENONCLKPPNPCOEPKNAKKGIECGMFNNMMJFJ.ClearDirectories(5);
+            _errorHelper.ClearDirectories(5);
 
-            KODAFDAFHPCHIIFHLIJGEHBFJCMIFGLGMBEO = ADENONCLKPPNPCOEPKNAKKGIECGMFNNMMJFJ.InvokeLog("Launcher");
+            _log = _errorHelper.InvokeLog("Launcher");
 
-            MALFAPNKKKFFJEIOBHKAPGAOOFIMPGCLEJKI($"Version={EBMGMKLNBPHOJGPJNIEKFFODPOEHCCMFEJGC.JFEJKOGMAKEEEHKPHEEKNLNLGLPGGKLDJCGE()}");
+            DebugLog($"Version={AssemblyInfo.GetFileVersion()}");
 
-            MALFAPNKKKFFJEIOBHKAPGAOOFIMPGCLEJKI($"Time={DateTime.Now}; Timezone={TimeZoneInfo.Local.DisplayName} ({TimeZoneInfo.Local.Id})");
+            DebugLog($"Time={DateTime.Now}; Timezone={TimeZoneInfo.Local.DisplayName} ({TimeZoneInfo.Local.Id})");
 
-            BOHIPMOMLOMNMCPNCLPJJFEBPKCIPCNDAPIK(out var tempStatus);
+            TryRegisterOrExtractGuid(out var tempStatus);
 
             string gwId = string.Empty, updatecrm = string.Empty, srcCrm = string.Empty;
             string[] urlGateWays = null;
@@ -45,12 +54,12 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
             #if BETA_TEST
             gwId = "YOUR_GATEWAY_CLIENT_ID";
             updatecrm = "YOUR_UPDATE_APP_ID";
-            urlGateWays = PBGECKGJNPAOMADIEBKEDDEJKLBGDBMNBKDO.MNOEHJJGLIOBJAGFPNOMMBBBILMLGEENADKG(Settings.Default.UpdateBeta_Gateway_Url);
+            urlGateWays = WebRequestHelper.DownloadUrlList(Settings.Default.UpdateBeta_Gateway_Url);
             srcCrm = Settings.Default.UpdateBeta_Fallback_Urls;
             #else
             gwId = "YOUR_GATEWAY_CLIENT_ID";
             updatecrm = "YOUR_UPDATE_APP_ID";
-            urlGateWays = PBGECKGJNPAOMADIEBKEDDEJKLBGDBMNBKDO.MNOEHJJGLIOBJAGFPNOMMBBBILMLGEENADKG(Settings.Default.Update_Gateway_Url);
+            urlGateWays = WebRequestHelper.DownloadUrlList(Settings.Default.Update_Gateway_Url);
             srcCrm = Settings.Default.Update_Fallback_Urls;
             #endif
 
@@ -60,46 +69,46 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
             }
 
 
-            BNEBNJPPNENJBDJLGJCNNGOGDDAHFJHNMOGH = new UpdateService(EBMGMKLNBPHOJGPJNIEKFFODPOEHCCMFEJGC.JFEJKOGMAKEEEHKPHEEKNLNLGLPGGKLDJCGE(), urlGateWays, gwId, updatecrm, this);
-            BNEBNJPPNENJBDJLGJCNNGOGDDAHFJHNMOGH.Log += ILBGMDJALJCGCOPHBPDBILEAHFAOHNDJJDKF;
+            _updateService = new UpdateService(AssemblyInfo.GetFileVersion(), urlGateWays, gwId, updatecrm, this);
+            _updateService.Log += LogMessage;
 
             CCPJPNMLHOHGEMEMNBOMNGKOJEOCHADICLAJ = new ALHIPNJPHEJDOFLEOEBHOGLCLKIPLGBMHCOF(this);
 
             string specialCSFile = Path.Combine(Environment.CurrentDirectory, "globcfg.net");
 
-            AEOMLPAOGEENCMKKCMNMGLIIEMLDNBMOCFCL = new SpecialVersionDownloader(CCPJPNMLHOHGEMEMNBOMNGKOJEOCHADICLAJ.JAPJDEEPBKDKIHOLCFHGKMMMOABLPDCANDCG, Properties.Resources.lcl_txt_SpecialCS_Beta_Url, Properties.Resources.lcl_txt_SpecialCS_Alpha_Url, specialCSFile);
+            SpecialVersionDownloader = new SpecialVersionDownloader(CCPJPNMLHOHGEMEMNBOMNGKOJEOCHADICLAJ.JAPJDEEPBKDKIHOLCFHGKMMMOABLPDCANDCG, Properties.Resources.lcl_txt_SpecialCS_Beta_Url, Properties.Resources.lcl_txt_SpecialCS_Alpha_Url, specialCSFile);
 
-            FAIENBKPBOMEDBIEELMDEIFNGDDPHGKJABHN();
+            InitTrayMenu();
             #endregion
 
             #region Launcher MainWindow
 
-            PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI = new MainWindow();
+            _mainWindow = new MainWindow();
 
-            NNPMLCPBAGNNPGHGGENLHIJEMKBCNBOEOJNB = PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.OvrlMngr_Overlay;
-            NNPMLCPBAGNNPGHGGENLHIJEMKBCNBOEOJNB.OnOverlaysClosed += FMGACMLBDEAIAJFKAGDKAMPLLIAJDJGCCJFH;
+            _overlayManager = _mainWindow.OvrlMngr_Overlay;
+            _overlayManager.OnOverlaysClosed += UpdateStatusServices;
 
             // Get version APP
-            Version curVer = EBMGMKLNBPHOJGPJNIEKFFODPOEHCCMFEJGC.JFEJKOGMAKEEEHKPHEEKNLNLGLPGGKLDJCGE();
+            Version curVer = AssemblyInfo.GetFileVersion();
             string title = Properties.Resources.lcl_txt_Launcher_Title ?? "";
             string version = string.Format("Launcher v.{0}.{1}.{2}", curVer.Major, curVer.Minor, curVer.Build);
 
-            PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Version = version;
-            PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Title = title;
+            _mainWindow.Version = version;
+            _mainWindow.Title = title;
 
-            PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Closing += JINOIOIMGPHGGDLFJFCKDOFIHBIMGFKDDGBG;
+            _mainWindow.Closing += OnWindowClosing;
 
             // Set status update if update available
-            if (BNEBNJPPNENJBDJLGJCNNGOGDDAHFJHNMOGH.LastReceivedUpdateInfo?.IsUpdateAvailable ?? false)
+            if (_updateService.LastReceivedUpdateInfo?.IsUpdateAvailable ?? false)
             {
-                PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.ShowUpdateAvailable();
+                _mainWindow.ShowUpdateAvailable();
             }
 
-            BNEBNJPPNENJBDJLGJCNNGOGDDAHFJHNMOGH.UpdateInfoReceived += GCBCNNKDADOPDDDNCFMKIEDAPFGFMAPCAHCF;
+            _updateService.UpdateInfoReceived += OnUpdateChecked;
 
-            PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.StartUpdate += BNEBNJPPNENJBDJLGJCNNGOGDDAHFJHNMOGH.StartUpdate;
+            _mainWindow.StartUpdate += _updateService.StartUpdate;
 
-            HyperlinkHelper.StartingUriProccess += NONMAHEKOHHAMCBNJPLHHIAHNLKFAKGBFEHA;
+            HyperlinkHelper.StartingUriProccess += OnMinimizeRequested;
 
             #endregion
 
@@ -107,13 +116,13 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
             var resourceDictionary = new ResourceDictionary();
             resourceDictionary.Source = new Uri("pack://application:,,,/Resources/Icons.xaml", UriKind.RelativeOrAbsolute);
 
-            NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.HIMLIMOONEBLOEKKJELHJBKPIEINLCIKDABI();
+            ContentService.InitializeApi();
             #endregion
 
 
             #region CScalp Init
-            GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB = new SubAppLauncher();
-            GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.DHMFMCIPBAJFCFDDIKNLKKJIDECBPHHMHJNE().UID = Properties.Settings.Default.CScalp_UID;
+            GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB = new SubApp();
+            GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.MainInfo.UID = Properties.Settings.Default.CScalp_UID;
             GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.ViewModel.Icon = resourceDictionary[@"vector_logo_cs"] as DrawingImage;
             GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.ViewModel.Title = Properties.Resources.lcl_txt_CScalp_Title;
             GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.ViewModel.LaunchInfo = Properties.Resources.lcl_txt_CScalp_Info;
@@ -130,7 +139,7 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
             var synchronizationContext = SynchronizationContext.Current;
             List<string> csIgnoreLogList = new List<string> { @"Data\ClustersHistory", @"Data\TicksHistory" };
 
-            GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.HLNOIDDPGMCGLCJICBDBNDFICJKBLCOLGHEG(new OverlaySystem.OverlaySettings(
+            GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.OverlayContent = (new OverlaySystem.OverlaySettings(
                  OverlaySystem.Enums.AlertType.Instruction
                 , Launcher.Properties.Resources.lcl_txt_Warning_Need_To_Close_CS_Message
                 , Launcher.Properties.Resources.lcl_txt_LogsLocation
@@ -139,14 +148,14 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
                  {
                      Task.Run(() =>
                      {
-                         FJBGOPLKLLPBLJNKCPLGEDPLNFDCLNCBKOOP(
-                             GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.DHMFMCIPBAJFCFDDIKNLKKJIDECBPHHMHJNE().Path,
+                         ZipLogsAndOpenArchiveLocation(
+                             GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.MainInfo.Path,
                              "cs",
                              synchronizationContext,
-                             PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.OvrlMngr_Overlay,
+                             _mainWindow.OvrlMngr_Overlay,
                              CompressionLevel.Optimal,
-                             GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.DHMFMCIPBAJFCFDDIKNLKKJIDECBPHHMHJNE().AlphaPath,
-                             GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.DHMFMCIPBAJFCFDDIKNLKKJIDECBPHHMHJNE().BetaPath,
+                             GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.MainInfo.AlphaPath,
+                             GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.MainInfo.BetaPath,
                              csIgnoreLogList
                          );
                      }
@@ -178,44 +187,44 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
             updateOwnerInfoCS.LinkHeader = Properties.Resources.lcl_txt_UpdateOverlay_InfoOfUpdate_HeaderLink_CS;
             updateOwnerInfoCS.Link = Properties.Resources.lcl_txt_UpdateOverlay_InfoOfUpdate_Link_CS;
 
-            FAJMHEOADCHIKCOILOHHLNPBCHFEAAHFHCHP = new CoreMigrationController(
+            FAJMHEOADCHIKCOILOHHLNPBCHFEAAHFHCHP = new CoreMigrationUpdater(
                 new Version(1, 2, 24),
                 new Version(2, 0, 0),
                 new Version(7, 0, 0),
                 this,
                 this, 
                 GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB,
-                PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI,
+                _mainWindow,
                 updateOwnerInfoCS,
                 UpdateOwner.CScalp,
                 csClearOldVersionFolders,
                 csbackupFolders);
 
-            FAJMHEOADCHIKCOILOHHLNPBCHFEAAHFHCHP.EOADOOFKLGPEGGPADMHJFGJBANDBOGKPGCHA += ILBGMDJALJCGCOPHBPDBILEAHFAOHNDJJDKF;
+            FAJMHEOADCHIKCOILOHHLNPBCHFEAAHFHCHP.OnLog += LogMessage;
             var subAppView = new SubAppView() { DataContext = GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.ViewModel };
-            subAppView.LaunchRequest += CNGCIGPKMECMFHCFLCEEBFLLDBCNJHGNJALM;
-            subAppView.LaunchOldRequest += AEBDJDKCFDKLPDABDIPFGKLJENKELEAKKBIP;
-            subAppView.UpdateRequest += DAIOOJJGKEBLBANOCJPJGGKBNBEIDEAMJPJP;
-            subAppView.LaunchAlphaRequest += GBIAJEOLGDJHAODBFHEMAIDKKGDCIFANKOKM;
-            subAppView.LaunchBetaRequest += GDNKPADEEBKAKBFIIJMCFPPKBGJHPCMIGBIM;
+            subAppView.LaunchRequest += OnLaunchCommand;
+            subAppView.LaunchOldRequest += OnLaunchCommandFirstFlag;
+            subAppView.UpdateRequest += OnFlowCommand;
+            subAppView.LaunchAlphaRequest += OnLaunchCommandThirdFlag;
+            subAppView.LaunchBetaRequest += OnLaunchCommandSecondFlag;
 
-            var csView = new CScalpControl() { ItemsSource = PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Exchanges };
+            var csView = new CScalpControl() { ItemsSource = _mainWindow.Exchanges };
             subAppView.AdditionalContent = csView;
             subAppView.AboutOverlayContent = new SubAppOverlaySettings(Properties.Resources.lcl_txt_CScalp_GetLicenseExplain);
             subAppView.SettingsOverlayContent = new SubAppOverlaySettings(
                 Properties.Resources.lcl_txt_SettingsOverlay_Info,
-                GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.LJACFNGGMGIGCGJBHDOCPHGKBLMFEBKMBGEM()
+                GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.OverlayContent
             );
-            subAppView.OverlayRequest += JPIIEIFIDJJOBNNNKPOELNOHONOMAFOFFALP;
+            subAppView.OverlayRequest += OnDrawOverlayRequested;
 
 
-            PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.cntrl_MainAppPanel.Children.Add(subAppView);
+            _mainWindow.cntrl_MainAppPanel.Children.Add(subAppView);
             #endregion
 
             #region PB Init
 
-            MABMGGEAAFABCEOLAOKMOBLGGHJCOGBIBKEG = new SubAppLauncher();
-            MABMGGEAAFABCEOLAOKMOBLGGHJCOGBIBKEG.DHMFMCIPBAJFCFDDIKNLKKJIDECBPHHMHJNE().UID = (Properties.Settings.Default.BeldaRex_UID);
+            MABMGGEAAFABCEOLAOKMOBLGGHJCOGBIBKEG = new SubApp();
+            MABMGGEAAFABCEOLAOKMOBLGGHJCOGBIBKEG.MainInfo.UID = (Properties.Settings.Default.BeldaRex_UID);
             MABMGGEAAFABCEOLAOKMOBLGGHJCOGBIBKEG.ViewModel.Icon = resourceDictionary[@"vector_logo_pb"] as DrawingImage;
             MABMGGEAAFABCEOLAOKMOBLGGHJCOGBIBKEG.ViewModel.Title = Properties.Resources.lcl_txt_BeldaRex_Title;
             MABMGGEAAFABCEOLAOKMOBLGGHJCOGBIBKEG.ViewModel.LaunchInfo = Properties.Resources.lcl_txt_BeldaRex_Info;
@@ -232,7 +241,7 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
                 if (e is SubAppView view) HyperlinkHelper.StartUriProccess(new Uri(view.UrlContent));
             };
             
-            PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.cntrl_SecondAppPanel.Children.Add(subAppViewPrBroke);
+            _mainWindow.cntrl_SecondAppPanel.Children.Add(subAppViewPrBroke);
 
             #endregion
 
@@ -240,8 +249,8 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
 
             #region Trade diary
 
-            var diaryView = new SubAppLauncher();
-            diaryView.DHMFMCIPBAJFCFDDIKNLKKJIDECBPHHMHJNE().UID = "Link";
+            var diaryView = new SubApp();
+            diaryView.MainInfo.UID = "Link";
             diaryView.ViewModel.Icon = resourceDictionary[@"vector_logo_td"] as DrawingImage;
             diaryView.ViewModel.Title = Resources.lcl_txt_Diary_Title;
             diaryView.ViewModel.LaunchInfo = Resources.lcl_txt_Diary_Info;
@@ -254,7 +263,7 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
 
             var diarySubAppView = new SubAppView() { DataContext = diaryView.ViewModel };
             diarySubAppView.AboutOverlayContent = new SubAppOverlaySettings(Resources.lcl_txt_TradeDiary_RegistrationDiary);
-            diarySubAppView.OverlayRequest += MKPAIBCGFEFMJMOPAJPFDAKCMFMJBNIJDCNJ;
+            diarySubAppView.OverlayRequest += OnDrawSubAppOverlayRequested;
             diarySubAppView.UrlContent = Resources.lcl_txt_Diary_Url;
             diarySubAppView.AdditionalUrlContent = Resources.lcl_txt_Diary_AdditionalUrl;
             diarySubAppView.LaunchRequest += e =>
@@ -268,12 +277,12 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
 
             #endregion
 
-            PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.AddSubApp(diarySubAppView, diaryView.ViewModel.Title, Project.DiaryTraider);
+            _mainWindow.AddSubApp(diarySubAppView, diaryView.ViewModel.Title, Project.DiaryTraider);
 
             #region Propbroker
 
-            var propBrokerLauncher = new SubAppLauncher();
-            propBrokerLauncher.DHMFMCIPBAJFCFDDIKNLKKJIDECBPHHMHJNE().UID = "Link";
+            var propBrokerLauncher = new SubApp();
+            propBrokerLauncher.MainInfo.UID = "Link";
             propBrokerLauncher.ViewModel.Title = Resources.lcl_txt_PropBroker_Title;
             propBrokerLauncher.ViewModel.LaunchInfo = Resources.lcl_txt_PropBroker_Info;
             propBrokerLauncher.ViewModel.LaunchText = Resources.lcl_txt_PropBroker_LaunchText;
@@ -291,11 +300,11 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
 
             #endregion
 
-            PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.AddSubApp(propBrokerSubAppView, propBrokerLauncher.ViewModel.Title, Project.PropBroker);
+            _mainWindow.AddSubApp(propBrokerSubAppView, propBrokerLauncher.ViewModel.Title, Project.PropBroker);
 
             #endregion
 
-            var neededModule = new AppModule[] { AppModule.CScalp };
+            var neededModule = new SearchPathType[] { SearchPathType.Subdirectory };
 
             var dirFile = Directory.GetFiles(Environment.CurrentDirectory);
 
@@ -303,22 +312,22 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
             {
                 if (item.Contains(Properties.Settings.Default.CScalp_ExeName) || item.Contains(Properties.Settings.Default.BeldaRex_ExeName))
                 {
-                    neededModule = new AppModule[] { AppModule.PropBroker, AppModule.CorrectAnaliz, AppModule.DiaryTraider, AppModule.CScalp };
+                    neededModule = new SearchPathType[] { SearchPathType.CurrentDirectory, SearchPathType.Registry, SearchPathType.Uninstall, SearchPathType.Subdirectory };
                     break;
                 }
             }
 
-            if (PLALODHMPOGHALKOJDJCDNPALEDCGJMKGAMA(GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB, neededModule, out var isHasMain, out var csFile, out AppModule project, out var isHasNew, out var newFile, out var isHasBeta, out var betaFile, out var hasAlphaFile, out var alphaFile))
+            if (TrySearchSubApp(GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB, neededModule, out var isHasMain, out var csFile, out SearchPathType project, out var isHasNew, out var newFile, out var isHasBeta, out var betaFile, out var hasAlphaFile, out var alphaFile))
             {
                 if (isHasMain && !isHasNew)
                 {
-                    GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.DHMFMCIPBAJFCFDDIKNLKKJIDECBPHHMHJNE().Path = csFile;
+                    GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.MainInfo.Path = csFile;
                     GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.ViewModel.CanLaunch = File.Exists(csFile);
                     if (GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.ViewModel.CanLaunch)
                     {
-                        GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.DHMFMCIPBAJFCFDDIKNLKKJIDECBPHHMHJNE().Version = EHOGKEBPIOKLAPKCJDPIKAIIBHFBJOBFPGOL(csFile);
-                        GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.ViewModel.Version = IAEJLHGLLABCHAKJDKEFPGCKPIMIJEALABDE(csFile);
-                        if (FAJMHEOADCHIKCOILOHHLNPBCHFEAAHFHCHP.COJCNFOKGFMCDAOFNMDODELEOIMCENPAFIDH())
+                        GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.MainInfo.Version = GetApplicationVersionFromPath(csFile);
+                        GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.ViewModel.Version = GetFileTitleFromVersion(csFile);
+                        if (FAJMHEOADCHIKCOILOHHLNPBCHFEAAHFHCHP.IsMigrationRequired())
                         {
                             GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.ViewModel.ButtonsBlockSet = ButtonsBlockSet.StandartWithUpdate;
                         }
@@ -326,57 +335,327 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
                 }
                 else if (isHasNew && !isHasMain)
                 {
-                    GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.DHMFMCIPBAJFCFDDIKNLKKJIDECBPHHMHJNE().Path = newFile;
+                    GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.MainInfo.Path = newFile;
                     GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.ViewModel.CanLaunch = File.Exists(newFile);
                     if (GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.ViewModel.CanLaunch)
                     {
-                        GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.DHMFMCIPBAJFCFDDIKNLKKJIDECBPHHMHJNE().Version = EHOGKEBPIOKLAPKCJDPIKAIIBHFBJOBFPGOL(newFile);
-                        GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.ViewModel.Version = IAEJLHGLLABCHAKJDKEFPGCKPIMIJEALABDE(newFile);
+                        GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.MainInfo.Version = GetApplicationVersionFromPath(newFile);
+                        GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.ViewModel.Version = GetFileTitleFromVersion(newFile);
                     }
                 }
                 else if (isHasMain & isHasNew)
                 {
-                    GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.DHMFMCIPBAJFCFDDIKNLKKJIDECBPHHMHJNE().Path = newFile;
+                    GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.MainInfo.Path = newFile;
                     GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.ViewModel.CanLaunch = File.Exists(newFile);
                     if (GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.ViewModel.CanLaunch)
                     {
-                        GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.DHMFMCIPBAJFCFDDIKNLKKJIDECBPHHMHJNE().Version = EHOGKEBPIOKLAPKCJDPIKAIIBHFBJOBFPGOL(newFile);
-                        GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.ViewModel.Version = IAEJLHGLLABCHAKJDKEFPGCKPIMIJEALABDE(newFile);
+                        GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.MainInfo.Version = GetApplicationVersionFromPath(newFile);
+                        GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.ViewModel.Version = GetFileTitleFromVersion(newFile);
                     }
-                    GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.DHMFMCIPBAJFCFDDIKNLKKJIDECBPHHMHJNE().OldPath = csFile;
+                    GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.MainInfo.OldPath = csFile;
                     GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.ViewModel.CanLaunchOld = false;
                 }
 
                 if (isHasBeta)
                 {
-                    GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.DHMFMCIPBAJFCFDDIKNLKKJIDECBPHHMHJNE().BetaPath = betaFile;
-                    GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.DHMFMCIPBAJFCFDDIKNLKKJIDECBPHHMHJNE().BetaVersion = EHOGKEBPIOKLAPKCJDPIKAIIBHFBJOBFPGOL(betaFile);
-                    SpecialVersion actualBetaVersion = NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.CHLFGBPANPICNBNHPKIMJDINMEOBHDPFGFKO(MigrationApp.CScalp, SpecialVersionType.Beta);
+                    GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.MainInfo.BetaPath = betaFile;
+                    GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.MainInfo.BetaVersion = GetApplicationVersionFromPath(betaFile);
+                    SpecialVersion actualBetaVersion = ContentService.GetSpecialVersion(MigrationApp.CScalp, SpecialVersionType.Beta);
                     if (actualBetaVersion != null)
                     {
-                        GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.DHMFMCIPBAJFCFDDIKNLKKJIDECBPHHMHJNE().BetaNeedDownload = GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.DHMFMCIPBAJFCFDDIKNLKKJIDECBPHHMHJNE().BetaVersion < actualBetaVersion.MinimalVersion;
+                        GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.MainInfo.BetaNeedDownload = GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.MainInfo.BetaVersion < actualBetaVersion.MinimalVersion;
                     }
                 }
                 else
                 {
-                    GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.DHMFMCIPBAJFCFDDIKNLKKJIDECBPHHMHJNE().BetaNeedDownload = true;
+                    GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.MainInfo.BetaNeedDownload = true;
                 }
                 if (hasAlphaFile)
                 {
-                    GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.DHMFMCIPBAJFCFDDIKNLKKJIDECBPHHMHJNE().AlphaPath = alphaFile;
-                    GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.DHMFMCIPBAJFCFDDIKNLKKJIDECBPHHMHJNE().AlphaVersion = EHOGKEBPIOKLAPKCJDPIKAIIBHFBJOBFPGOL(alphaFile);
-                    SpecialVersion actualAlphaVersion = NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.CHLFGBPANPICNBNHPKIMJDINMEOBHDPFGFKO(MigrationApp.CScalp, SpecialVersionType.Alpha);
+                    GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.MainInfo.AlphaPath = alphaFile;
+                    GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.MainInfo.AlphaVersion = GetApplicationVersionFromPath(alphaFile);
+                    SpecialVersion actualAlphaVersion = ContentService.GetSpecialVersion(MigrationApp.CScalp, SpecialVersionType.Alpha);
                     if (actualAlphaVersion != null)
                     {
-                        GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.DHMFMCIPBAJFCFDDIKNLKKJIDECBPHHMHJNE().AlphaNeedDownload = GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.DHMFMCIPBAJFCFDDIKNLKKJIDECBPHHMHJNE().AlphaVersion < actualAlphaVersion.MinimalVersion;
+                        GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.MainInfo.AlphaNeedDownload = GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.MainInfo.AlphaVersion < actualAlphaVersion.MinimalVersion;
                     }
                 }
                 else
                 {
-                    GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.DHMFMCIPBAJFCFDDIKNLKKJIDECBPHHMHJNE().AlphaNeedDownload = true;
+                    GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.MainInfo.AlphaNeedDownload = true;
                 }
             }
 
+        }
+
+        /// <summary>
+        /// Every Show and Process method follows the same pattern. The list is parsed or received
+        /// on the calling thread, then cleared and rebuilt inside a delegate queued on the view
+        /// model's dispatcher. A newer push therefore fully replaces the earlier content instead of
+        /// merging with it.
+        /// </summary>
+        private void ShowSignals(List<SignalBlockEntity> avsig)
+        {
+            Action invokeMethod = delegate {
+                this._mainWindow.ClearSignals();
+                foreach (SignalBlockEntity entity in avsig)
+                {
+                    SignalBlockViewModel item = new SignalBlockViewModel();
+                    // The view model is created before the check, but an entry with an invalid URL
+                    // is dropped instead of being shown half-filled.
+                    if (Uri.IsWellFormedUriString(entity.Url, UriKind.Absolute))
+                    {
+                        item.Id = entity.Id;
+                        item.Priority = entity.Priority;
+                        item.Header = entity.Header;
+                        item.Body = entity.Body;
+                        item.ButtonText = entity.ButtonText;
+                        // Unlike courses, the signal URL goes through
+                        // TryParseUrl instead of new Uri. Only entries
+                        // with an absolute, well-formed URL get that far.
+                        item.Url = this.TryParseUrl(entity.Url);
+                        item.DefaultContent = entity.DefaultContent;
+                        this._mainWindow.AvailableSignalsContent.Add(item);
+                    }
+                }
+            };
+            // InvokeAsync queues the work and does not wait for it. Items appear after this method
+            // returns, and the order of pushes is kept by the dispatcher queue.
+            this._mainWindow.InvokeAsync(invokeMethod, DispatcherPriority.Normal);
+        }
+
+        private void ShowReferralPrograms(List<ReferralBlockEntity> programs)
+        {
+            Action invokeMethod = delegate {
+                this._mainWindow.ClearReferralPrograms();
+                foreach (ReferralBlockEntity entity in programs)
+                {
+                    ReferralProgramViewModel item = new ReferralProgramViewModel();
+                    item.Id = entity.Id;
+                    item.Priority = entity.Prioruty;
+                    item.Text = entity.Text;
+                    item.Url = entity.Url;
+                    item.LightImageUrl = entity.Image;
+                    // Unlike banners, the dark URL here is not validated; when ImageAlt is null it
+                    // falls back to Image. Neither URL is checked, so referral entries are never
+                    // filtered out.
+                    item.DarkImageUrl = entity.ImageAlt ?? entity.Image;
+                    item.DefaultContent = entity.DefaultContent;
+                    // The theme is read once per item when the list arrives. Changing the theme
+                    // afterwards does not update these items unless something else calls
+                    // SetDarkTheme or SetLightTheme.
+                    if (SaveReader.Settings.Theme == Theme.Dark)
+                    {
+                        item.SetDarkTheme();
+                    }
+                    else
+                    {
+                        item.SetLightTheme();
+                    }
+                    this._mainWindow.AvailableReferralProgramsContent.Add(item);
+                }
+            };
+            this._mainWindow.InvokeAsync(invokeMethod, DispatcherPriority.Normal);
+        }
+
+        private void ProcessHelpCoursesEvent(EventDispatcherEntity message)
+        {
+            // Parsing happens before the dispatch, so malformed JSON surfaces here, on the
+            // receiving thread, and the current courses stay untouched.
+            List<CourseBlockEntity> avcourse = JsonParser.ParseCourses(message.EventData);
+            Action invokeMethod = delegate {
+                this._mainWindow.ClearCourses();
+                foreach (CourseBlockEntity entity in avcourse)
+                {
+                    CourseBlockViewModel item = new CourseBlockViewModel();
+                    if (Uri.IsWellFormedUriString(entity.Url, UriKind.Absolute))
+                    {
+                        item.Id = entity.Id;
+                        item.Priority = entity.Priority;
+                        item.Header = entity.Header;
+                        item.Body = entity.Body;
+                        item.ButtonText = entity.ButtonText;
+                        // The URL was validated as absolute just above, so this constructor is not
+                        // expected to throw.
+                        item.Url = new Uri(entity.Url);
+                        item.DefaultContent = entity.DefaultContent;
+                        this._mainWindow.AvailableCourseContent.Add(item);
+                    }
+                }
+            };
+            this._mainWindow.InvokeAsync(invokeMethod, DispatcherPriority.Normal);
+        }
+
+        private void ProcessLauncherBannersEvents(EventDispatcherEntity message)
+        {
+            List<BannerEntity> banners = JsonParser.ParseBanners(message.EventData);
+            Action invokeMethod = delegate {
+                // Banners is replaced rather than cleared, so bindings follow it only if the
+                // property raises a change notification. Code that kept the old instance will not
+                // see the new items.
+                this._mainWindow.Banners = new ObservableCollection<BannerViewModel>();
+                foreach (BannerEntity entity in banners)
+                {
+                    BannerViewModel item = new BannerViewModel();
+                    // Both Url and Image must be absolute URIs, because Image is the fallback for
+                    // UriSource in every theme. An entry that fails either check is left out
+                    // without any notice.
+                    if (Uri.IsWellFormedUriString(entity.Url, UriKind.Absolute) && Uri.IsWellFormedUriString(entity.Image, UriKind.Absolute))
+                    {
+                        item.Id = entity.Id;
+                        item.Url = new Uri(entity.Url);
+                        item.BannerId = entity.BannerId;
+                        item.DefaultContent = entity.DefaultContent;
+                        if (SaveReader.Settings.Theme == Theme.Dark)
+                        {
+                            // In dark theme the alternative image is used only when it is a
+                            // well-formed absolute URI. Otherwise the code falls back to Image,
+                            // which the outer check has already validated.
+                            if (string.IsNullOrEmpty(entity.AlternativeImage) || !Uri.IsWellFormedUriString(entity.AlternativeImage, UriKind.Absolute))
+                            {
+                                item.UriSource = new Uri(entity.Image);
+                            }
+                            else
+                            {
+                                item.UriSource = new Uri(entity.AlternativeImage);
+                            }
+                        }
+                        else
+                        {
+                            item.UriSource = new Uri(entity.Image);
+                        }
+                        this._mainWindow.Banners.Add(item);
+                    }
+                }
+            };
+            this._mainWindow.InvokeAsync(invokeMethod, DispatcherPriority.Normal);
+        }
+
+        private void ProcessLauncherFooterButtonsEvents(EventDispatcherEntity message)
+        {
+            List<FooterButtonEntity> footers = JsonParser.ParseFooterButtons(message.EventData);
+            Action invokeMethod = delegate {
+                this._mainWindow.FooterButtons.Clear();
+                foreach (FooterButtonEntity entity in footers)
+                {
+                    FooterButtonViewModel item = new FooterButtonViewModel();
+                    // Same rule as for banners: Image must be valid because it is the default
+                    // icon, and AlternativeImage is optional.
+                    if (Uri.IsWellFormedUriString(entity.Url, UriKind.Absolute) && Uri.IsWellFormedUriString(entity.Image, UriKind.Absolute))
+                    {
+                        item.Id = entity.Id;
+                        item.Priority = entity.Priority;
+                        item.Url = new Uri(entity.Url);
+                        item.ToolTip = entity.Title;
+                        item.DefaultContent = entity.DefaultContent;
+                        if (SaveReader.Settings.Theme == Theme.Dark)
+                        {
+                            if (string.IsNullOrEmpty(entity.AlternativeImage) || !Uri.IsWellFormedUriString(entity.AlternativeImage, UriKind.Absolute))
+                            {
+                                item.UriSource = new Uri(entity.Image);
+                            }
+                            else
+                            {
+                                item.UriSource = new Uri(entity.AlternativeImage);
+                            }
+                        }
+                        else
+                        {
+                            item.UriSource = new Uri(entity.Image);
+                        }
+                        this._mainWindow.FooterButtons.Add(item);
+                    }
+                }
+            };
+            this._mainWindow.InvokeAsync(invokeMethod, DispatcherPriority.Normal);
+        }
+
+        private void ProcessLauncherFooterExchangesEvents(EventDispatcherEntity message)
+        {
+            List<ExchangeEntity> exchanges = JsonParser.ParseFooterExchanges(message.EventData);
+            Action invokeMethod = delegate {
+                // Exchanges without a valid absolute URL are skipped. Priority is copied as-is and
+                // not sorted here.
+                this._mainWindow.Exchanges.Clear();
+                foreach (ExchangeEntity entity in exchanges)
+                {
+                    ExchangeViewModel item = new ExchangeViewModel();
+                    if (Uri.IsWellFormedUriString(entity.Url, UriKind.Absolute))
+                    {
+                        item.Id = entity.Id;
+                        item.Url = new Uri(entity.Url);
+                        item.Name = entity.Name;
+                        item.Priority = entity.Priority;
+                        item.DefaultContent = entity.DefaultContent;
+                        this._mainWindow.Exchanges.Add(item);
+                    }
+                }
+            };
+            this._mainWindow.InvokeAsync(invokeMethod, DispatcherPriority.Normal);
+        }
+
+        private void ProcessRealTimeSignals(EventDispatcherEntity message)
+        {
+            List<RealTimeSignalEntity> signals = JsonParser.ParseSignals(message.EventData);
+            Action invokeMethod = delegate {
+                this._mainWindow.RealTimeSignals.Clear();
+                // IsSignalsAvailable is only ever set to true here; an empty or null list leaves
+                // it at whatever it was before. The foreach below throws if signals is null, and
+                // this check does not guard against that.
+                if ((signals != null) && (signals.Count > 0))
+                {
+                    this._mainWindow.IsSignalsAvailable = true;
+                }
+                List<RealTimeSignalViewModel> ds = new List<RealTimeSignalViewModel>();
+                foreach (RealTimeSignalEntity item in signals)
+                {
+                    RealTimeSignalViewModel viewModel = new RealTimeSignalViewModel();
+                    if (Uri.IsWellFormedUriString(item.Url, UriKind.Absolute))
+                    {
+                        viewModel.Uri = new Uri(item.Url);
+                        viewModel.Symbol = item.Symbol;
+                        viewModel.Created = item.Created;
+                        // Anything other than Down, including any value added later, is shown as
+                        // upward.
+                        viewModel.IsUpSide = item.Side != SignalSide.@short;
+                        ds.Add(viewModel);
+                    }
+                }
+                // The list is built off to the side and then swapped in as a new collection, so
+                // bindings see one replacement instead of one change per item. Clear() above
+                // already emptied the old collection, so anyone holding a reference to it now has
+                // an empty list.
+                this._mainWindow.RealTimeSignals = new ObservableCollection<RealTimeSignalViewModel>(ds);
+            };
+            this._mainWindow.InvokeAsync(invokeMethod, DispatcherPriority.Normal);
+        }
+
+        private void ProcessUsefulBooks(EventDispatcherEntity message)
+        {
+            List<BookEntity> books = JsonParser.ParseBooks(message.EventData);
+            Action invokeMethod = delegate {
+                this._mainWindow.Books.Clear();
+                // Books is the only list with an explicit null check. A null parse result just
+                // leaves the shelf empty.
+                if (books != null)
+                {
+                    foreach (BookEntity entity in books)
+                    {
+                        BookViewModel item = new BookViewModel();
+                        if (Uri.IsWellFormedUriString(entity.NavigateUrl, UriKind.Absolute) && Uri.IsWellFormedUriString(entity.CoverUriSource, UriKind.Absolute))
+                        {
+                            item.Id = entity.Id;
+                            item.Header = entity.Header;
+                            item.Description = entity.Description;
+                            item.NavigateUrl = new Uri(entity.NavigateUrl);
+                            item.CoverUriSource = new Uri(entity.CoverUriSource);
+                            item.DefaultContent = entity.DefaultContent;
+                            this._mainWindow.Books.Add(item);
+                        }
+                    }
+                }
+            };
+            this._mainWindow.InvokeAsync(invokeMethod, DispatcherPriority.Normal);
         }
     }
 }

@@ -10,7 +10,6 @@ using System.Security.Cryptography;
 using System.Security.Policy;
 using System.Security.Principal;
 using System.Threading;
-using System.Web.SessionState;
 using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Media;
@@ -18,9 +17,9 @@ using Launcher;
 using Launcher.Extensions;
 using Launcher.Helper;
 using Launcher.Models;
-using Launcher.RealTime;
-using Launcher.Rpc;
-using Launcher.RPC;
+using Launcher.Entity;
+using Launcher.Services;
+using Launcher.SubApps;
 using Launcher.Service;
 using Launcher.Updater;
 using Launcher.Properties;
@@ -28,11 +27,6 @@ using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE;
-using OverlaySystem.Share.Messages.Consts;
-using OverlaySystem.Share.Messages.Data;
-using OverlaySystem.Share.Messages.Data.Overlay;
-using OverlaySystem.Share.Messages.Data.Smart;
-using OverlaySystem.Share.Messages.Data.Smart.Items;
 using RestSharp;
 
 namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE;
@@ -41,22 +35,22 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 {
 	private void RemoveFooterButton(Launcher.Models.FooterButton footer)
 	{
-		if (PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI != null)
+		if (_mainWindow != null)
 		{
-			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			_mainWindow.Execute(delegate
 			{
 				// The stored entity list and the displayed view list are updated in two separate
 				// Execute calls, so the footer is dropped from both.
-				List<FooterButtonEntity> footerButtons = NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.FooterContent.FooterButtons;
+				List<FooterButtonEntity> footerButtons = ContentService.FooterContent.FooterButtons;
 				FooterButtonEntity footerButtonEntity = footerButtons?.FirstOrDefault((FooterButtonEntity x) => x.Id == footer.id);
 				if (footerButtonEntity != null)
 				{
 					footerButtons.Remove(footerButtonEntity);
 				}
 			});
-			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			_mainWindow.Execute(delegate
 			{
-				System.Collections.ObjectModel.ObservableCollection<FooterButtonViewModel> footerButtons = PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.FooterButtons;
+				System.Collections.ObjectModel.ObservableCollection<FooterButtonViewModel> footerButtons = _mainWindow.FooterButtons;
 				FooterButtonViewModel footerButtonViewModel = footerButtons?.FirstOrDefault((FooterButtonViewModel x) => x.Id == footer.id);
 				if (footerButtonViewModel != null)
 				{
@@ -66,7 +60,7 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 				// it is null.
 				if (footerButtons?.Count == 0)
 				{
-					NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.AHGKADEBKEHMHNHLNMGBJFLFFLAGCFIPMGMO();
+					ContentService.ResetFooter();
 				}
 			});
 		}
@@ -74,9 +68,9 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 
 	private void UpdateSignalContent(Launcher.Models.ContentButton content)
 	{
-		if (PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI != null)
+		if (_mainWindow != null)
 		{
-			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			_mainWindow.Execute(delegate
 			{
 				// A missing, malformed or relative url makes the whole update a no-op, and any
 				// existing entry stays as it was.
@@ -91,7 +85,7 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 						ButtonText = content.button,
 						Url = new Uri(content.url)
 					};
-					ObservableCollectionNoReset<SignalBlockViewModel> signals = PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.AvailableSignalsContent;
+					ObservableCollectionNoReset<SignalBlockViewModel> signals = _mainWindow.AvailableSignalsContent;
 					SignalBlockViewModel signalBlockViewModel2 = signals?.FirstOrDefault((SignalBlockViewModel x) => x.Id == content.id);
 					if (signalBlockViewModel2 != null)
 					{
@@ -125,7 +119,7 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 					// null, ?.Count yields null, which is not equal to 0.
 					if (signals?.Count == 0)
 					{
-						NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.FDJBHFHADMNBDJHDCGINOENJLCODAEDIPBIN();
+						ContentService.ResetSignals();
 					}
 				}
 			});
@@ -134,11 +128,11 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 
 	private void RemoveSignalContent(Launcher.Models.ContentButton content)
 	{
-		if (PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI != null)
+		if (_mainWindow != null)
 		{
-			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			_mainWindow.Execute(delegate
 			{
-				ObservableCollectionNoReset<SignalBlockViewModel> availableSignalsContent = PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.AvailableSignalsContent;
+				ObservableCollectionNoReset<SignalBlockViewModel> availableSignalsContent = _mainWindow.AvailableSignalsContent;
 				SignalBlockViewModel signalBlockViewModel = availableSignalsContent?.FirstOrDefault((SignalBlockViewModel x) => x.Id == content.id);
 				if (signalBlockViewModel != null)
 				{
@@ -146,7 +140,7 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 				}
 				if (availableSignalsContent?.Count == 0)
 				{
-					NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.FDJBHFHADMNBDJHDCGINOENJLCODAEDIPBIN();
+					ContentService.ResetSignals();
 				}
 			});
 		}
@@ -154,12 +148,12 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 
 	private void UpdateStaticBanner(Launcher.Models.Banner bannerInfo)
 	{
-		if (PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI != null)
+		if (_mainWindow != null)
 		{
 			// The id is built once, outside the delegate, as "static_banner_" plus a new Guid.
 			// Every static banner therefore gets a unique id, and RemoveBroadcastBanner skips it.
 			string guid = string.Format("static_banner_{0}", Guid.NewGuid());
-			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			_mainWindow.Execute(delegate
 			{
 				BannerViewModel item = new BannerViewModel
 				{
@@ -167,16 +161,16 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 					Url = new Uri(bannerInfo.url),
 					UriSource = new Uri(bannerInfo.image)
 				};
-				PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Banners.Add(item);
+				_mainWindow.Banners.Add(item);
 			});
 			// This removes the banner whose Id equals bannerInfo.id. The banner just added carries
 			// the generated id, so it only matches if bannerInfo.id happens to equal that string.
-			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			_mainWindow.Execute(delegate
 			{
-				BannerViewModel bannerViewModel = PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Banners.FirstOrDefault((BannerViewModel x) => x.Id == bannerInfo.id);
+				BannerViewModel bannerViewModel = _mainWindow.Banners.FirstOrDefault((BannerViewModel x) => x.Id == bannerInfo.id);
 				if (bannerViewModel != null)
 				{
-					PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Banners.Remove(bannerViewModel);
+					_mainWindow.Banners.Remove(bannerViewModel);
 				}
 			});
 		}
@@ -184,11 +178,11 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 
 	private void RemoveBanner(Launcher.Models.Banner bannerInfo)
 	{
-		if (PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI != null)
+		if (_mainWindow != null)
 		{
-			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			_mainWindow.Execute(delegate
 			{
-				System.Collections.ObjectModel.ObservableCollection<BannerViewModel> banners = PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Banners;
+				System.Collections.ObjectModel.ObservableCollection<BannerViewModel> banners = _mainWindow.Banners;
 				// Broadcast banners are matched on BannerId, not Id, in both the view list and the
 				// stored list.
 				BannerViewModel bannerViewModel = banners?.FirstOrDefault((BannerViewModel x) => x.BannerId == bannerInfo.id);
@@ -197,9 +191,9 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 					banners.Remove(bannerViewModel);
 				}
 			});
-			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			_mainWindow.Execute(delegate
 			{
-				List<BannerEntity> banner = NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.BannerContent.Banner;
+				List<BannerEntity> banner = ContentService.BannerContent.Banner;
 				BannerEntity bannerEntity = banner?.FirstOrDefault((BannerEntity x) => x.BannerId == bannerInfo.id);
 				if (bannerEntity != null)
 				{
@@ -207,7 +201,7 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 				}
 				if (banner?.Count == 0)
 				{
-					NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.FMAFNEGDABOMFLEMHGMBBPCLAOBLNPAPEILJ();
+					ContentService.ResetBanners();
 				}
 			});
 		}
@@ -215,9 +209,9 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 
 	private void UpdateBook(Launcher.Models.Book bookInfo)
 	{
-		if (PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI != null)
+		if (_mainWindow != null)
 		{
-			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			_mainWindow.Execute(delegate
 			{
 				if (Uri.IsWellFormedUriString(bookInfo.url, UriKind.Absolute))
 				{
@@ -229,7 +223,7 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 						CoverUriSource = new Uri(bookInfo.image),
 						NavigateUrl = new Uri(bookInfo.url)
 					};
-					System.Collections.ObjectModel.ObservableCollection<BookViewModel> books = PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Books;
+					System.Collections.ObjectModel.ObservableCollection<BookViewModel> books = _mainWindow.Books;
 					System.Collections.ObjectModel.ObservableCollection<BookViewModel> value = books;
 					BookViewModel bookViewModel = ((value != null) ? value.FirstOrDefault((BookViewModel x) => x.Id == bookInfo.id) : null);
 					if (bookViewModel != null)
@@ -246,7 +240,7 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 					}
 					if (books?.Count == 0)
 					{
-						NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.AKHMMAONPEJOJCAAFGMOEKGJIBECEHKPBMGF();
+						ContentService.ResetBooks();
 					}
 				}
 			});
@@ -255,11 +249,11 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 
 	private void RemoveBook(Launcher.Models.Book bookInfo)
 	{
-		if (PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI != null)
+		if (_mainWindow != null)
 		{
-			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			_mainWindow.Execute(delegate
 			{
-				System.Collections.ObjectModel.ObservableCollection<BookViewModel> books = PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Books;
+				System.Collections.ObjectModel.ObservableCollection<BookViewModel> books = _mainWindow.Books;
 				BookViewModel bookViewModel = books?.FirstOrDefault((BookViewModel x) => x.Id == bookInfo.id);
 				if (bookViewModel != null)
 				{
@@ -267,7 +261,7 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 				}
 				if (books?.Count == 0)
 				{
-					NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.AKHMMAONPEJOJCAAFGMOEKGJIBECEHKPBMGF();
+					ContentService.ResetBooks();
 				}
 			});
 		}
@@ -275,9 +269,9 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 
 	private void AddBroadcastBanner(BroadcastBannerEntity broadcast)
 	{
-		if (PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI != null)
+		if (_mainWindow != null)
 		{
-			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			_mainWindow.Execute(delegate
 			{
 				BannerViewModel banner = new BannerViewModel
 				{
@@ -286,42 +280,42 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 					BannerId = broadcast.BannerId,
 					DefaultContent = false
 				};
-				PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Banners.Add(banner);
+				_mainWindow.Banners.Add(banner);
 			});
 		}
 	}
 
 	private void RemoveBroadcastBanner(string broadcastId)
 	{
-		PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+		_mainWindow.Execute(delegate
 		{
 			// Only broadcast banners are matched here. Ids beginning with "static_banner" are
 			// skipped, so banners added by UpdateStaticBanner are never removed by a broadcast id.
-			BannerViewModel bannerViewModel = PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Banners.FirstOrDefault((BannerViewModel x) => !string.IsNullOrEmpty(x.Id) && !x.Id.StartsWith("static_banner") && x.Id == broadcastId);
+			BannerViewModel bannerViewModel = _mainWindow.Banners.FirstOrDefault((BannerViewModel x) => !string.IsNullOrEmpty(x.Id) && !x.Id.StartsWith("static_banner") && x.Id == broadcastId);
 			if (bannerViewModel != null)
 			{
-				PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Banners.Remove(bannerViewModel);
+				_mainWindow.Banners.Remove(bannerViewModel);
 			}
-			BannerEntity bannerEntity = NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.BannerContent.Banner.FirstOrDefault((BannerEntity x) => !string.IsNullOrEmpty(x.Id) && !x.Id.StartsWith("static_banner") && x.Id == broadcastId);
+			BannerEntity bannerEntity = ContentService.BannerContent.Banner.FirstOrDefault((BannerEntity x) => !string.IsNullOrEmpty(x.Id) && !x.Id.StartsWith("static_banner") && x.Id == broadcastId);
 			if (bannerEntity != null)
 			{
-				NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.BannerContent.Banner.Remove(bannerEntity);
+				ContentService.BannerContent.Banner.Remove(bannerEntity);
 			}
 		});
 	}
 
 	private void ApplyTheme(ThemeName theme)
 	{
-		List<BannerEntity> banners = NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.BannerContent.Banner;
-		List<FooterButtonEntity> footers = NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.FooterContent.FooterButtons;
+		List<BannerEntity> banners = ContentService.BannerContent.Banner;
+		List<FooterButtonEntity> footers = ContentService.FooterContent.FooterButtons;
 		switch (theme)
 		{
 		case ThemeName.Light:
-			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			_mainWindow.Execute(delegate
 			{
 				// Banners receives a new collection instance, while FooterButtons is cleared in
 				// place. Anything holding the old Banners reference stops seeing changes.
-				PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Banners = new System.Collections.ObjectModel.ObservableCollection<BannerViewModel>();
+				_mainWindow.Banners = new System.Collections.ObjectModel.ObservableCollection<BannerViewModel>();
 				foreach (BannerEntity banner in banners)
 				{
 					BannerViewModel item = new BannerViewModel
@@ -332,9 +326,9 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 						BannerId = banner.BannerId,
 						DefaultContent = banner.DefaultContent
 					};
-					PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Banners.Add(item);
+					_mainWindow.Banners.Add(item);
 				}
-				PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.FooterButtons.Clear();
+				_mainWindow.FooterButtons.Clear();
 				foreach (FooterButtonEntity footer in footers)
 				{
 					FooterButtonViewModel item2 = new FooterButtonViewModel
@@ -346,18 +340,18 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 						ToolTip = footer.Title,
 						DefaultContent = footer.DefaultContent
 					};
-					PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.FooterButtons.Add(item2);
+					_mainWindow.FooterButtons.Add(item2);
 				}
-				foreach (ReferralProgramViewModel item3 in PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.AvailableReferralProgramsContent)
+				foreach (ReferralProgramViewModel item3 in _mainWindow.AvailableReferralProgramsContent)
 				{
 					item3.SetLightTheme();
 				}
 			});
 			break;
 		case ThemeName.Dark:
-			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			_mainWindow.Execute(delegate
 			{
-				PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Banners = new System.Collections.ObjectModel.ObservableCollection<BannerViewModel>();
+				_mainWindow.Banners = new System.Collections.ObjectModel.ObservableCollection<BannerViewModel>();
 				foreach (BannerEntity banner in banners)
 				{
 					BannerViewModel item = new BannerViewModel
@@ -377,9 +371,9 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 					{
 						item.UriSource = new Uri(banner.AlternativeImage);
 					}
-					PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Banners.Add(item);
+					_mainWindow.Banners.Add(item);
 				}
-				PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.FooterButtons.Clear();
+				_mainWindow.FooterButtons.Clear();
 				foreach (FooterButtonEntity footer in footers)
 				{
 					FooterButtonViewModel item2 = new FooterButtonViewModel
@@ -398,9 +392,9 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 					{
 						item2.UriSource = new Uri(footer.AlternativeImage);
 					}
-					PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.FooterButtons.Add(item2);
+					_mainWindow.FooterButtons.Add(item2);
 				}
-				foreach (ReferralProgramViewModel item3 in PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.AvailableReferralProgramsContent)
+				foreach (ReferralProgramViewModel item3 in _mainWindow.AvailableReferralProgramsContent)
 				{
 					item3.SetDarkTheme();
 				}
@@ -415,18 +409,18 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 		{
 		case "CommunityContent":
 		{
-			List<CmmBlockEntity> blocks3 = NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.CommunityContent.Blocks;
+			List<CmmBlockEntity> blocks3 = ContentService.CommunityContent.Blocks;
 			ResourceDictionary resourceDictionary3 = new ResourceDictionary
 			{
 				Source = new Uri(Settings.Default.Launcher_IconsResource_Path)
 			};
 			// The community list is cleared outside Execute. Each block is then added in its own
 			// Execute call, and ReCal_CmmBlockButtons runs after every single add.
-			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.ClearCommunity();
+			_mainWindow.ClearCommunity();
 			{
 				foreach (CmmBlockEntity item4 in blocks3)
 				{
-					PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+					_mainWindow.Execute(delegate
 					{
 						CmmBlockViewModel item3 = new CmmBlockViewModel
 						{
@@ -437,8 +431,8 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 							ImageUrl = item4.Image,
 							DefaultContent = item4.DefaultContent
 						};
-						PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.AvailableCmmContent.Add(item3);
-						PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.ReCal_CmmBlockButtons();
+						_mainWindow.AvailableCmmContent.Add(item3);
+						_mainWindow.ReCal_CmmBlockButtons();
 					});
 				}
 				break;
@@ -446,8 +440,8 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 		}
 		case "SignalsContent":
 		{
-			List<SignalBlockEntity> signalBlocks = NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.SignalsContent.Blocks;
-			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			List<SignalBlockEntity> signalBlocks = ContentService.SignalsContent.Blocks;
+			_mainWindow.Execute(delegate
 			{
 				foreach (SignalBlockEntity item in signalBlocks)
 				{
@@ -461,7 +455,7 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 						Url = TryParseUrl(item.UrlString),
 						DefaultContent = item.DefaultContent
 					};
-					ObservableCollectionNoReset<SignalBlockViewModel> availableSignalsContent = PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.AvailableSignalsContent;
+					ObservableCollectionNoReset<SignalBlockViewModel> availableSignalsContent = _mainWindow.AvailableSignalsContent;
 					// Only the first DefaultContent entry is removed for each loaded block, so at
 					// most one placeholder goes per entity.
 					SignalBlockViewModel signalBlockViewModel2 = availableSignalsContent?.FirstOrDefault((SignalBlockViewModel x) => x.DefaultContent);
@@ -487,14 +481,14 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 		}
 		case "ReferralProgramsContent":
 		{
-			List<ReferralProgramEntity> programs = NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.ReferralProgramsContent.ReferralPrograms;
+			List<ReferralProgramEntity> programs = ContentService.ReferralProgramsContent.ReferralPrograms;
 			ResourceDictionary resourceDictionary = new ResourceDictionary
 			{
 				Source = new Uri(Settings.Default.Launcher_IconsResource_Path)
 			};
-			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			_mainWindow.Execute(delegate
 			{
-				PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.ClearReferral_Programms();
+				_mainWindow.ClearReferral_Programms();
 				foreach (ReferralProgramEntity item in programs)
 				{
 					ReferralProgramViewModel referralProgramViewModel = new ReferralProgramViewModel
@@ -526,20 +520,20 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 						referralProgramViewModel.BackgroundUriSource = (System.Windows.Media.Brush)resourceDictionary["BackgroundReferralFSBOTCatch"];
 						referralProgramViewModel.BackgroundMargin = new System.Windows.Thickness(-110.0, 0.0, 0.0, 0.0);
 					}
-					referralProgramViewModel.OnSelectProduct = PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.OnSelectSpecialProduct;
-					referralProgramViewModel.OpenSite = PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.OpenSite;
-					referralProgramViewModel.CopyText = PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.SetClipboardText;
-					PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.AvailableReferralProgramsContent.Add(referralProgramViewModel);
+					referralProgramViewModel.OnSelectProduct = _mainWindow.OnSelectSpecialProduct;
+					referralProgramViewModel.OpenSite = _mainWindow.OpenSite;
+					referralProgramViewModel.CopyText = _mainWindow.SetClipboardText;
+					_mainWindow.AvailableReferralProgramsContent.Add(referralProgramViewModel);
 				}
 			});
 			break;
 		}
 		case "CourseContent":
 		{
-			List<CourseBlockEntity> courseBlocks = NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.CourseContent.Blocks;
-			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			List<CourseBlockEntity> courseBlocks = ContentService.CourseContent.Blocks;
+			_mainWindow.Execute(delegate
 			{
-				PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.ClearCourse();
+				_mainWindow.ClearCourse();
 				foreach (CourseBlockEntity item in courseBlocks)
 				{
 					CourseBlockViewModel courseBlockViewModel = new CourseBlockViewModel
@@ -552,17 +546,17 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 						Url = TryParseUrl(item.UrlString),
 						DefaultContent = item.DefaultContent
 					};
-					PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.AvailableCourseContent.Add(courseBlockViewModel);
+					_mainWindow.AvailableCourseContent.Add(courseBlockViewModel);
 				}
 			});
 			break;
 		}
 		case "BannerContent":
 		{
-			List<BannerEntity> banners = NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.BannerContent.Banner;
-			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			List<BannerEntity> banners = ContentService.BannerContent.Banner;
+			_mainWindow.Execute(delegate
 			{
-				PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.ClearBanner();
+				_mainWindow.ClearBanner();
 				foreach (BannerEntity banner in banners)
 				{
 					BannerViewModel item2 = new BannerViewModel
@@ -582,17 +576,17 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 					{
 						item2.UriSource = new Uri(banner.AlternativeImage);
 					}
-					PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Banners.Add(item2);
+					_mainWindow.Banners.Add(item2);
 				}
 			});
 			break;
 		}
 		case "FooterContent":
 		{
-			List<FooterButtonEntity> footers = NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.FooterContent.FooterButtons;
-			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			List<FooterButtonEntity> footers = ContentService.FooterContent.FooterButtons;
+			_mainWindow.Execute(delegate
 			{
-				PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.ClearFooterButtonss();
+				_mainWindow.ClearFooterButtonss();
 				foreach (FooterButtonEntity footer in footers)
 				{
 					FooterButtonViewModel item2 = new FooterButtonViewModel
@@ -611,17 +605,17 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 					{
 						item2.UriSource = new Uri(footer.AlternativeImage);
 					}
-					PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.FooterButtons.Add(item2);
+					_mainWindow.FooterButtons.Add(item2);
 				}
 			});
 			break;
 		}
 		case "ExchangeContent":
 		{
-			List<ExchangeEntity> exchanges = NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.ExchangeContent.Exchanges;
-			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			List<ExchangeEntity> exchanges = ContentService.ExchangeContent.Exchanges;
+			_mainWindow.Execute(delegate
 			{
-				PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.ClearExchange();
+				_mainWindow.ClearExchange();
 				foreach (ExchangeEntity item in exchanges)
 				{
 					Launcher.Models.Smart.GenericExchange item2 = new Launcher.Models.Smart.GenericExchange
@@ -638,7 +632,7 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 						PublicApiUrl = item.PublicApiUrl,
 						Url = item.Url
 					};
-					PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.AvailableExchangesContent.Add(item2);
+					_mainWindow.AvailableExchangesContent.Add(item2);
 				}
 			});
 			break;
@@ -647,10 +641,10 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 		{
 			// Sorted by Created, oldest first, before being added, so the display order follows
 			// creation time rather than server order.
-			List<RealTimeSignalEntity> signals = NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.RealTimeSignalsContent.Signals.OrderBy((RealTimeSignalEntity x) => x.Created).ToList();
-			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			List<RealTimeSignalEntity> signals = ContentService.RealTimeSignalsContent.Signals.OrderBy((RealTimeSignalEntity x) => x.Created).ToList();
+			_mainWindow.Execute(delegate
 			{
-				PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.ClearRealTimeSignals();
+				_mainWindow.ClearRealTimeSignals();
 				foreach (RealTimeSignalEntity item in signals)
 				{
 					RealTimeSignalViewModel item2 = new RealTimeSignalViewModel
@@ -668,21 +662,21 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 						CloseType = item.CloseType,
 						IsActive = item.IsActive
 					};
-					PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.RealTimeSignalsContent.Add(item2);
+					_mainWindow.RealTimeSignalsContent.Add(item2);
 				}
 			});
 			break;
 		}
 		case "BooksContent":
 		{
-			List<BookEntity> books = NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.BooksContent.Books;
-			PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Execute(delegate
+			List<BookEntity> books = ContentService.BooksContent.Books;
+			_mainWindow.Execute(delegate
 			{
 				// Count is never negative, so this branch always runs, and the return only leaves
 				// the delegate.
-				if (!(PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Books.Count < 0))
+				if (!(_mainWindow.Books.Count < 0))
 				{
-					PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.ClearBook();
+					_mainWindow.ClearBook();
 					{
 						foreach (BookEntity item in books)
 						{
@@ -695,7 +689,7 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 								NavigateUrl = new Uri(item.Url),
 								DefaultContent = item.DefaultContent
 							};
-							PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Books.Add(item2);
+							_mainWindow.Books.Add(item2);
 						}
 						return;
 					}
@@ -722,23 +716,36 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 		}
 	}
 
+	/// <summary>
+	/// Arms Stop (and so the window's Closing), shows the window, then loads the content and
+	/// checks for an update off the UI thread; each reports back through its own events.
+	/// </summary>
+	internal void Start()
+	{
+		_started = true;
+		DebugLog("Start");
+		_mainWindow.Show();
+		System.Threading.Tasks.Task.Run(() => ContentService.InitializeAsync(LoadContent));
+		System.Threading.Tasks.Task.Run(() => _updateService.CheckUpdate());
+	}
+
 	internal void Stop()
 	{
 		// The flag makes Stop effective only once. Later calls return before logging or calling
 		// Shutdown.
-		if (!GKAIBBJAEANBDADHMMAKCHDEINGHCNMAOIGP)
+		if (!_started)
 		{
 			return;
 		}
-		GKAIBBJAEANBDADHMMAKCHDEINGHCNMAOIGP = false;
-		MALFAPNKKKFFJEIOBHKAPGAOOFIMPGCLEJKI("Stop");
+		_started = false;
+		DebugLog("Stop");
 		try
 		{
 			Application.Current.Shutdown();
 		}
 		catch (Exception ex)
 		{
-			MALFAPNKKKFFJEIOBHKAPGAOOFIMPGCLEJKI(ex.ToString());
+			DebugLog(ex.ToString());
 		}
 	}
 
@@ -765,7 +772,7 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 		catch (Exception ex)
 		{
 			check_waiter.Set();
-			MALFAPNKKKFFJEIOBHKAPGAOOFIMPGCLEJKI(ex.ToString());
+			DebugLog(ex.ToString());
 		}
 		// The handler is detached on every path, so an event arriving after the timeout cannot set
 		// success for a later call.
@@ -773,17 +780,17 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 		return success;
 	}
 
-	private void ShowProductBlock(GJHMOCOPDLLKNLGDPKHCGEAFPOBMEHANCDIH app, bool isOld = false, bool isBeta = false, bool isAlpha = false)
+	private void ShowProductBlock(SubApp app, bool isOld = false, bool isBeta = false, bool isAlpha = false)
 	{
 		new Action(delegate
 		{
 			if (isOld)
 			{
-				PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.ShowOldProductBlock(app.Id);
+				_mainWindow.ShowOldProductBlock(app.Id);
 			}
 			else
 			{
-				PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.ShowNewProductBlock(app.Id, isBeta, isAlpha);
+				_mainWindow.ShowNewProductBlock(app.Id, isBeta, isAlpha);
 			}
 		})();
 	}
@@ -846,11 +853,11 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 		}
 		catch (Exception ex)
 		{
-			MALFAPNKKKFFJEIOBHKAPGAOOFIMPGCLEJKI(ex.ToString());
+			DebugLog(ex.ToString());
 		}
 		if (!flag)
 		{
-			MALFAPNKKKFFJEIOBHKAPGAOOFIMPGCLEJKI("TryOpenFileLocation: Failed - Path=" + filePath + "; SubdirName=" + subdirName);
+			DebugLog("TryOpenFileLocation: Failed - Path=" + filePath + "; SubdirName=" + subdirName);
 		}
 		return flag;
 	}

@@ -1,13 +1,16 @@
-using Launcher.Api.API.Helpers.EventFlowControll;
+using Launcher;
+using Launcher.Helpers;
+using Launcher.Services;
+using Launcher.Updater;
 using Launcher.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 
-namespace Launcher.Updater
+namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
 {
-    partial class ApplicationFlowController : IApplicationFlowController, IOverlayProvider
+    partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowController, IOverlayProvider
     {
         private void EventControll_ContentButtonReceived(ContentButton content)
         {
@@ -70,7 +73,7 @@ namespace Launcher.Updater
                 // An empty list after the update means the last real item was removed, so the
                 // default course content is restored.
                 if (courses?.Count == 0)
-                    Launcher.DefaultContextProperties.Instance.Get_courseButton();
+                    ContentService.ResetCourses();
             });
         }
 
@@ -87,11 +90,11 @@ namespace Launcher.Updater
 
                 // Deleting the last course restores the default course content.
                 if (courses?.Count == 0)
-                    Launcher.DefaultContextProperties.Instance.Get_courseButton();
+                    ContentService.ResetCourses();
             });
         }
 
-        private void EventControll_ExchangeButtonReceived(Models.Exchange exchange)
+        private void EventControll_ExchangeButtonReceived(Launcher.Models.Exchange exchange)
         {
             _mainWindow?.Execute(() =>
             {
@@ -135,11 +138,11 @@ namespace Launcher.Updater
 
                 // An empty exchange list after the update restores the default exchange buttons.
                 if (exchanges?.Count == 0)
-                    Launcher.DefaultContextProperties.Instance.Get_exchangeButton();
+                    ContentService.ResetExchanges();
             });
         }
 
-        private void EventControll_ExchangeButtonDeleted(Models.Exchange exchange)
+        private void EventControll_ExchangeButtonDeleted(Launcher.Models.Exchange exchange)
         {
             _mainWindow?.Execute(() =>
             {
@@ -152,7 +155,7 @@ namespace Launcher.Updater
 
                 // Deleting the last exchange restores the default exchange buttons.
                 if (exchanges?.Count == 0)
-                    Launcher.DefaultContextProperties.Instance.Get_exchangeButton();
+                    ContentService.ResetExchanges();
             });
         }
 
@@ -201,7 +204,7 @@ namespace Launcher.Updater
 
                 blockHGEntities.CmmBtnsEntities = btns;
 
-                var blocks = DefaultContextProperties.Instance.CommunityContent.Blocks;
+                var blocks = ContentService.CommunityContent.Blocks;
 
                 var existingBlock = blocks?.FirstOrDefault(x => x.Id == block.id);
 
@@ -293,7 +296,7 @@ namespace Launcher.Updater
                 _mainWindow.ReCal_CmmBlockButtons();
 
                 if (blocks?.Count == 0)
-                    Launcher.DefaultContextProperties.Instance.Get_cmmButton();
+                    ContentService.ResetCommunity();
             });
         }
 
@@ -303,7 +306,7 @@ namespace Launcher.Updater
             {
                 // The shared store pass only removes the block and never restores defaults; that
                 // happens in the window pass.
-                var blocks = DefaultContextProperties.Instance.CommunityContent.Blocks;
+                var blocks = ContentService.CommunityContent.Blocks;
 
                 var existingBlockHG = blocks?.FirstOrDefault(x => x.Id == block.id);
 
@@ -327,7 +330,7 @@ namespace Launcher.Updater
                 }
 
                 if (blocks?.Count == 0)
-                    Launcher.DefaultContextProperties.Instance.Get_cmmButton();
+                    ContentService.ResetCommunity();
             });
         }
 
@@ -343,7 +346,7 @@ namespace Launcher.Updater
 
                 // This takes the first block whose button list holds the id, so only one button
                 // with that id is removed, even if several blocks share it.
-                var _btns = DefaultContextProperties.Instance.AvailableCmmContent
+                var _btns = ContentService.CommunityContent.Blocks
                     .Select(block => block.CmmBtnsEntities)
                     .FirstOrDefault(x => x.Any(y => y.Id == _content.id));
 
@@ -356,7 +359,7 @@ namespace Launcher.Updater
                     // Removing a button from the shared store triggers the community content
                     // update process; removing one from the window instead triggers a button
                     // recalculation.
-                    StartUpdateProcessFor("CommunityContent");
+                    LoadContent("CommunityContent");
                 }
             });
 
@@ -400,7 +403,7 @@ namespace Launcher.Updater
                 {
                     _btns.Remove(existingBtns);
 
-                    StartUpdateProcessFor("CommunityContent");
+                    LoadContent("CommunityContent");
                 }
             });
         }
@@ -424,7 +427,7 @@ namespace Launcher.Updater
 
                 // This is the shared footer store; the window's footer view models are updated
                 // separately in the next pass.
-                var footers = DefaultContextProperties.Instance.FooterContent.FooterButtons;
+                var footers = ContentService.FooterContent.FooterButtons;
 
                 var existingFtr = footers?.FirstOrDefault(x => x.Id == footer.id);
 
@@ -471,7 +474,7 @@ namespace Launcher.Updater
 
                 // The dark theme prefers the alternative image and falls back to the main image
                 // when the alternative is empty or not an absolute URI.
-                if (DefaultContextProperties.Instance.Theme == Theme.Dark)
+                if (SaveReader.Settings.Theme == Theme.Dark)
                 {
                     if(string.IsNullOrEmpty(footer.image_alternative) || !Uri.IsWellFormedUriString(footer.image_alternative, UriKind.Absolute))
                     {
@@ -519,7 +522,7 @@ namespace Launcher.Updater
 
                 // An empty footer row restores the default footer content.
                 if (footers?.Count == 0)
-                    Launcher.DefaultContextProperties.Instance.Get_footerContent();
+                    ContentService.ResetFooter();
             });
         }
 

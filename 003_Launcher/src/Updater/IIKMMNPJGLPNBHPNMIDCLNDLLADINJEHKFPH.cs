@@ -14,6 +14,11 @@ using Launcher.Entity;
 using Launcher.Models;
 using Launcher.Service;
 using OverlaySystem;
+using Launcher;
+using Launcher.Helpers;
+using Launcher.Services;
+using Launcher.Updater;
+using Properties = Launcher.Properties;
 using Application = System.Windows.Application;
 using File = System.IO.File;
 using Path = System.IO.Path;
@@ -21,7 +26,7 @@ using Process = System.Diagnostics.Process;
 using SynchronizationContext = System.Threading.SynchronizationContext;
 using Task = System.Threading.Tasks.Task;
 
-namespace Launcher.Updater
+namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
 {
     internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowController, IOverlayProvider
     {
@@ -63,7 +68,7 @@ namespace Launcher.Updater
                 // swallowed so the overlay can never stop log collection.
                 if (synchronizationContext != null && ik != null)
                 {
-                    try { synchronizationContext.Post(NPDCLMFCMLHKGHNAADMCCNFAKBOOLCNJEPCI, null); }
+                    try { synchronizationContext.Post(NPDCLMFCMLHKGHNAADMCCNFAKBOOLCNJEPCI, ik); }
                     catch { /* ignore */ }
                 }
 
@@ -183,7 +188,7 @@ namespace Launcher.Updater
                 // second post can be issued more than once.
                 if (synchronizationContext != null && ik != null)
                 {
-                    try { synchronizationContext.Post(AMJONFABHHECLDJCFLCIALIKFPFOHIEBMCCG, null); }
+                    try { synchronizationContext.Post(AMJONFABHHECLDJCFLCIALIKFPFOHIEBMCCG, ik); }
                     catch { /* ignore */ }
                 }
             }
@@ -265,9 +270,25 @@ namespace Launcher.Updater
             }
         }
 
+        /// <summary>
+        /// Posted with the overlay manager as state: shows its progress while the logs are gathered.
+        /// </summary>
+        private static void NPDCLMFCMLHKGHNAADMCCNFAKBOOLCNJEPCI(object state)
+        {
+            ((OverlayManager)state).ProgressVisibility = Visibility.Visible;
+        }
+
+        /// <summary>
+        /// Posted with the overlay manager as state: hides the progress once the archive is done.
+        /// </summary>
+        private static void AMJONFABHHECLDJCFLCIALIKFPFOHIEBMCCG(object state)
+        {
+            ((OverlayManager)state).ProgressVisibility = Visibility.Hidden;
+        }
+
         private static void DebugLog(string message)
         {
-            KODAFDAFHPCHIIFHLIJGEHBFJCMIFGLGMBEO?.DebugPrint(message);
+            _log?.DebugPrint(message);
         }
 
         void IApplicationFlowController.ExecuteInMainThread(Action action)
@@ -320,41 +341,41 @@ namespace Launcher.Updater
             {
                 // BeginInvoke queues the call on the window's dispatcher so this callback may
                 // arrive from any thread.
-                PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI?.Dispatcher.BeginInvoke((Action)PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.ShowUpdateAvailable);
+                _mainWindow?.Dispatcher.BeginInvoke((Action)_mainWindow.ShowUpdateAvailable);
             }
         }
 
         private void OnMinimizeRequested(string value)
         {
-            PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI?.Dispatcher.BeginInvoke((Action)(() =>
+            _mainWindow?.Dispatcher.BeginInvoke((Action)(() =>
             {
-                PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.WindowState = WindowState.Minimized;
+                _mainWindow.WindowState = WindowState.Minimized;
             }));
         }
 
         private void OnLaunchCommand(object parameter)
         {
-            IAJEDDDAMEMCDGKMMPOIEJONAJOMCDBBEHKO(GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB, false, false, false);
+            LaunchSubApp(GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB, false, false, false);
         }
 
         private void OnLaunchCommandFirstFlag(object parameter)
         {
-            IAJEDDDAMEMCDGKMMPOIEJONAJOMCDBBEHKO(GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB, true, false, false);
+            LaunchSubApp(GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB, true, false, false);
         }
 
         private void OnFlowCommand(object parameter)
         {
-            FAJMHEOADCHIKCOILOHHLNPBCHFEAAHFHCHP.LAOMNIOJKCNPICHPGCJEOENIJOBKBIADLDOF();
+            FAJMHEOADCHIKCOILOHHLNPBCHFEAAHFHCHP.ShowUpdateOverlayIfSupported();
         }
 
         private void OnLaunchCommandThirdFlag(object parameter)
         {
-            IAJEDDDAMEMCDGKMMPOIEJONAJOMCDBBEHKO(GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB, false, false, true);
+            LaunchSubApp(GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB, false, false, true);
         }
 
         private void OnLaunchCommandSecondFlag(object parameter)
         {
-            IAJEDDDAMEMCDGKMMPOIEJONAJOMCDBBEHKO(GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB, false, true, false);
+            LaunchSubApp(GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB, false, true, false);
         }
 
         private void OnDrawOverlayRequested(object target, SubAppOverlaySettings overlaySettings)
@@ -373,7 +394,7 @@ namespace Launcher.Updater
             // launching is not allowed.
             if (GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB.ViewModel.CanLaunch)
             {
-                IAJEDDDAMEMCDGKMMPOIEJONAJOMCDBBEHKO(GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB, false, false, false);
+                LaunchSubApp(GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB, false, false, false);
             }
         }
 
@@ -381,13 +402,13 @@ namespace Launcher.Updater
         {
             if (MABMGGEAAFABCEOLAOKMOBLGGHJCOGBIBKEG.ViewModel.CanLaunch)
             {
-                IAJEDDDAMEMCDGKMMPOIEJONAJOMCDBBEHKO(MABMGGEAAFABCEOLAOKMOBLGGHJCOGBIBKEG, false, false, false);
+                LaunchSubApp(MABMGGEAAFABCEOLAOKMOBLGGHJCOGBIBKEG, false, false, false);
             }
         }
 
         private void OnActionRequested(object sender, EventArgs e)
         {
-            HMPGJHJJCPMGMBJCJMAJGCMEHKMEJJNGGPHG();
+            RestoreFromTray();
         }
 
         private void OnExitRequested(object sender, EventArgs e)
@@ -397,7 +418,7 @@ namespace Launcher.Updater
 
         private void OnCultureChanged(CultureInfo culture)
         {
-            JAGGOPEPCNNAFFGFABNLOIIJBNLOKHAKEJKA(culture);
+            UpdateCultureIfExisting(culture);
         }
 
         /// <summary>
@@ -457,7 +478,7 @@ namespace Launcher.Updater
                     ToolTip = this.wrapper.content.tooltip,
                 };
 
-                var block = NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.CommunityContent.Blocks.FirstOrDefault(candidate => candidate.Id == this.wrapper.blockId);
+                var block = ContentService.CommunityContent.Blocks.FirstOrDefault(candidate => candidate.Id == this.wrapper.blockId);
 
                 if (block == null) return;
 
@@ -487,7 +508,7 @@ namespace Launcher.Updater
 
                 // Change notification is raised even when access is false, so removal alone is
                 // also reported.
-                this.owner.MKBJKMGHDIHECJAFKBBGHAMKGBNOFAOALPDB(nameof(NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.CommunityContent));
+                this.owner.LoadContent(nameof(ContentService.CommunityContent));
             }
 
             /// <summary>
@@ -508,7 +529,7 @@ namespace Launcher.Updater
                     ToolTip = this.wrapper.content.tooltip
                 };
 
-                var block = this.owner.PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.AvailableCmmContent.FirstOrDefault(candidate => candidate.Id == this.wrapper.blockId);
+                var block = this.owner._mainWindow.AvailableCmmContent.FirstOrDefault(candidate => candidate.Id == this.wrapper.blockId);
 
                 if (block == null) return;
 
@@ -569,7 +590,7 @@ namespace Launcher.Updater
                     BannerId = this.context.banner.id
                 };
 
-                var banners = NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.BannerContent.Banner;
+                var banners = ContentService.BannerContent.Banner;
                 var existing = banners?.FirstOrDefault(item => item.BannerId == this.context.banner.id);
 
                 if (this.context.banner.access)
@@ -612,7 +633,7 @@ namespace Launcher.Updater
                 bannerViewModel.Url = new Uri(this.context.banner.url);
                 bannerViewModel.BannerId = this.context.banner.id;
 
-                if (FHOBHFMOLBHAAPIEKLBFKOGNCAKJKOFMBODP.BNCDEFFGOMKKICNKDJNMDMDDGGAFJLIANJGI().Theme == Theme.Dark)
+                if (SaveReader.Settings.Theme == Theme.Dark)
                 {
                     // In the dark theme the alternative image is used only when it is a valid
                     // absolute URI; otherwise the regular image is the fallback.
@@ -624,7 +645,7 @@ namespace Launcher.Updater
                 }
                 else { bannerViewModel.UriSource = new Uri(this.context.banner.image); }
 
-                var banners = this.context.owner.PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Banners;
+                var banners = this.context.owner._mainWindow.Banners;
                 var existing = banners?.FirstOrDefault(item => item.BannerId == this.context.banner.id);
 
                 if (this.context.banner.access)
@@ -656,7 +677,7 @@ namespace Launcher.Updater
                 // without banners.
                 if (banners?.Count == 0)
                 {
-                    NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.FMAFNEGDABOMFLEMHGMBBPCLAOBLNPAPEILJ();
+                    ContentService.ResetBanners();
                 }
             }
         }
@@ -669,18 +690,18 @@ namespace Launcher.Updater
             {
                 // Broadcasts are keyed by VideoId against banner Ids, so the same broadcast is
                 // added at most once.
-                if (NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.BannerContent.Banner.Select(y => y.Id).Contains(this.broadcast.VideoId)) return;
+                if (ContentService.BannerContent.Banner.Select(y => y.Id).Contains(this.broadcast.VideoId)) return;
 
                 var entity = new BannerEntity
                 {
                     Id = this.broadcast.VideoId,
                     Url = this.broadcast.Url,
-                    Image = UrlHelper.Combine(NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.MLPDMAICCMPLKPCPMBPNNOJIBIHCLDAANHHA, this.broadcast.Image),
-                    AlternativeImage = UrlHelper.Combine(NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.MLPDMAICCMPLKPCPMBPNNOJIBIHCLDAANHHA, this.broadcast.AlternativeImage),
+                    Image = UrlHelper.Combine(ContentService.BaseUrl, this.broadcast.Image),
+                    AlternativeImage = UrlHelper.Combine(ContentService.BaseUrl, this.broadcast.AlternativeImage),
                     BannerId = int.MaxValue
                 };
 
-                NLHPMBELCKOLEAIOAEJNLIJCFOEJFDDDHFBC.BannerContent.Banner.Insert(0, entity);
+                ContentService.BannerContent.Banner.Insert(0, entity);
                 this.Render(entity);
             }
 
@@ -694,7 +715,7 @@ namespace Launcher.Updater
                 bannerViewModel.Id = toRender.Id;
                 bannerViewModel.Url = new Uri(toRender.Url);
                 bannerViewModel.BannerId = toRender.BannerId;
-                if (FHOBHFMOLBHAAPIEKLBFKOGNCAKJKOFMBODP.BNCDEFFGOMKKICNKDJNMDMDDGGAFJLIANJGI().Theme == Theme.Dark)
+                if (SaveReader.Settings.Theme == Theme.Dark)
                 {
                     if (string.IsNullOrEmpty(toRender.AlternativeImage) || !Uri.IsWellFormedUriString(toRender.AlternativeImage, UriKind.Absolute))
                     {
@@ -703,7 +724,7 @@ namespace Launcher.Updater
                     else { bannerViewModel.UriSource = new Uri(toRender.AlternativeImage); }
                 }
                 else { bannerViewModel.UriSource = new Uri(toRender.Image); }
-                this.owner.PELNGEDJOKMDMFLCHLOJIICKJCLMHPAAHKPI.Banners.Insert(0, bannerViewModel);
+                this.owner._mainWindow.Banners.Insert(0, bannerViewModel);
             }
         }
         private sealed partial class bc
