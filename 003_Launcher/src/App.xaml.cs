@@ -161,7 +161,7 @@ namespace Launcher
                         }));
                     }
                 });
-                OverlayService.Configure(logic);
+                OverlayService.SetController(logic);
                 logic.Start();
             }
             catch (Exception ex)

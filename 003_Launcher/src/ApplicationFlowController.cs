@@ -16,6 +16,7 @@ using Launcher.Properties;
 using Launcher.Service;
 using Launcher.Updater;
 using Theme = Launcher.Theme;
+using Properties = Launcher.Properties;
 
 namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
 {

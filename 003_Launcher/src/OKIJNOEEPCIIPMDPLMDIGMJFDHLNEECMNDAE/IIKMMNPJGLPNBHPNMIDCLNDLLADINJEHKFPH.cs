@@ -9,6 +9,8 @@ using Launcher.Controls;
 using Launcher.Metadata;
 using Launcher.Migration;
 using Launcher.Services;
+using Launcher.Helpers;
+using Launcher.SignalR;
 using Launcher.SubApps;
 using ElsaRex.Network;
 using System;

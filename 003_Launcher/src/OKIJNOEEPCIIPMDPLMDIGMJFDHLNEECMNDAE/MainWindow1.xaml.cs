@@ -786,11 +786,11 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 		{
 			if (isOld)
 			{
-				_mainWindow.ShowOldProductBlock(app.Id);
+				_mainWindow.ShowOldProductBlock(app.MainInfo.UID);
 			}
 			else
 			{
-				_mainWindow.ShowNewProductBlock(app.Id, isBeta, isAlpha);
+				_mainWindow.ShowNewProductBlock(app.MainInfo.UID, isBeta, isAlpha);
 			}
 		})();
 	}
