@@ -167,7 +167,7 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 			// the generated id, so it only matches if bannerInfo.id happens to equal that string.
 			_mainWindow.Execute(delegate
 			{
-				BannerViewModel bannerViewModel = _mainWindow.Banners.FirstOrDefault((BannerViewModel x) => x.Id == bannerInfo.id);
+				BannerViewModel bannerViewModel = _mainWindow.Banners.FirstOrDefault((BannerViewModel x) => x.Id == bannerInfo.id.ToString());
 				if (bannerViewModel != null)
 				{
 					_mainWindow.Banners.Remove(bannerViewModel);
@@ -786,11 +786,11 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 		{
 			if (isOld)
 			{
-				_mainWindow.ShowOldProductBlock(app.MainInfo.UID);
+				_mainWindow.ShowOldProductBlock(app.Id);
 			}
 			else
 			{
-				_mainWindow.ShowNewProductBlock(app.MainInfo.UID, isBeta, isAlpha);
+				_mainWindow.ShowNewProductBlock(app.Id, isBeta, isAlpha);
 			}
 		})();
 	}
