@@ -423,7 +423,7 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
             };
             // InvokeAsync queues the work and does not wait for it. Items appear after this method
             // returns, and the order of pushes is kept by the dispatcher queue.
-            this._mainWindow.InvokeAsync(invokeMethod, DispatcherPriority.Normal);
+            this._mainWindow.Dispatcher.InvokeAsync(invokeMethod, DispatcherPriority.Normal);
         }
 
         private void ShowReferralPrograms(List<ReferralBlockEntity> programs)
@@ -457,7 +457,7 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
                     this._mainWindow.AvailableReferralProgramsContent.Add(item);
                 }
             };
-            this._mainWindow.InvokeAsync(invokeMethod, DispatcherPriority.Normal);
+            this._mainWindow.Dispatcher.InvokeAsync(invokeMethod, DispatcherPriority.Normal);
         }
 
         private void ProcessHelpCoursesEvent(EventDispatcherEntity message)
@@ -485,7 +485,7 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
                     }
                 }
             };
-            this._mainWindow.InvokeAsync(invokeMethod, DispatcherPriority.Normal);
+            this._mainWindow.Dispatcher.InvokeAsync(invokeMethod, DispatcherPriority.Normal);
         }
 
         private void ProcessLauncherBannersEvents(EventDispatcherEntity message)
@@ -530,7 +530,7 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
                     }
                 }
             };
-            this._mainWindow.InvokeAsync(invokeMethod, DispatcherPriority.Normal);
+            this._mainWindow.Dispatcher.InvokeAsync(invokeMethod, DispatcherPriority.Normal);
         }
 
         private void ProcessLauncherFooterButtonsEvents(EventDispatcherEntity message)
@@ -569,7 +569,7 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
                     }
                 }
             };
-            this._mainWindow.InvokeAsync(invokeMethod, DispatcherPriority.Normal);
+            this._mainWindow.Dispatcher.InvokeAsync(invokeMethod, DispatcherPriority.Normal);
         }
 
         private void ProcessLauncherFooterExchangesEvents(EventDispatcherEntity message)
@@ -593,7 +593,7 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
                     }
                 }
             };
-            this._mainWindow.InvokeAsync(invokeMethod, DispatcherPriority.Normal);
+            this._mainWindow.Dispatcher.InvokeAsync(invokeMethod, DispatcherPriority.Normal);
         }
 
         private void ProcessRealTimeSignals(EventDispatcherEntity message)
@@ -629,7 +629,7 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
                 // an empty list.
                 this._mainWindow.RealTimeSignals = new ObservableCollection<RealTimeSignalViewModel>(ds);
             };
-            this._mainWindow.InvokeAsync(invokeMethod, DispatcherPriority.Normal);
+            this._mainWindow.Dispatcher.InvokeAsync(invokeMethod, DispatcherPriority.Normal);
         }
 
         private void ProcessUsefulBooks(EventDispatcherEntity message)
@@ -657,7 +657,7 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
                     }
                 }
             };
-            this._mainWindow.InvokeAsync(invokeMethod, DispatcherPriority.Normal);
+            this._mainWindow.Dispatcher.InvokeAsync(invokeMethod, DispatcherPriority.Normal);
         }
     }
 }

@@ -167,7 +167,7 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 			// the generated id, so it only matches if bannerInfo.id happens to equal that string.
 			_mainWindow.Execute(delegate
 			{
-				BannerViewModel bannerViewModel = _mainWindow.Banners.FirstOrDefault((BannerViewModel x) => x.Id == bannerInfo.id.ToString());
+				BannerViewModel bannerViewModel = _mainWindow.Banners.FirstOrDefault((BannerViewModel x) => x.BannerId == bannerInfo.id);
 				if (bannerViewModel != null)
 				{
 					_mainWindow.Banners.Remove(bannerViewModel);
@@ -277,7 +277,7 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 				{
 					Url = new Uri(broadcast.Url),
 					UriSource = new Uri(broadcast.Image),
-					BannerId = broadcast.BannerId,
+					Id = broadcast.VideoId,
 					DefaultContent = false
 				};
 				_mainWindow.Banners.Add(banner);
@@ -452,7 +452,7 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 						Header = item.Header,
 						Body = item.Body,
 						ButtonText = item.ButtonText,
-						Url = TryParseUrl(item.UrlString),
+						Url = TryParseUrl(item.Url),
 						DefaultContent = item.DefaultContent
 					};
 					ObservableCollectionNoReset<SignalBlockViewModel> availableSignalsContent = _mainWindow.AvailableSignalsContent;
@@ -481,23 +481,25 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 		}
 		case "ReferralProgramsContent":
 		{
-			List<ReferralProgramEntity> programs = ContentService.ReferralProgramsContent.ReferralPrograms;
+			List<ReferralBlockEntity> programs = ContentService.ReferralProgramsContent.ReferralPrograms;
 			ResourceDictionary resourceDictionary = new ResourceDictionary
 			{
 				Source = new Uri(Settings.Default.Launcher_IconsResource_Path)
 			};
 			_mainWindow.Execute(delegate
 			{
-				_mainWindow.ClearReferral_Programms();
-				foreach (ReferralProgramEntity item in programs)
+				_mainWindow.ClearReferralPrograms();
+				foreach (ReferralBlockEntity item in programs)
 				{
 					ReferralProgramViewModel referralProgramViewModel = new ReferralProgramViewModel
 					{
 						Id = item.Id,
-						Priority = item.Priority,
+						Priority = item.Prioruty,
 						Category = item.Category,
-						AvailableProducts = item.AvailableProducts,
-						Description = item.Description,
+						Text = item.Text,
+						Url = item.Url,
+						LightImageUrl = item.Image,
+						DarkImageUrl = item.ImageAlt ?? item.Image,
 						Access = LauncherService.Instance.HasSpecialProductAccess(item.Category),
 						DefaultContent = item.DefaultContent
 					};
@@ -520,9 +522,8 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 						referralProgramViewModel.BackgroundUriSource = (System.Windows.Media.Brush)resourceDictionary["BackgroundReferralFSBOTCatch"];
 						referralProgramViewModel.BackgroundMargin = new System.Windows.Thickness(-110.0, 0.0, 0.0, 0.0);
 					}
-					referralProgramViewModel.OnSelectProduct = _mainWindow.OnSelectSpecialProduct;
-					referralProgramViewModel.OpenSite = _mainWindow.OpenSite;
-					referralProgramViewModel.CopyText = _mainWindow.SetClipboardText;
+					referralProgramViewModel.OpenSite = HyperlinkHelper.StartUriProccess;
+					referralProgramViewModel.CopyText = Clipboard.SetText;
 					_mainWindow.AvailableReferralProgramsContent.Add(referralProgramViewModel);
 				}
 			});
@@ -533,17 +534,17 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 			List<CourseBlockEntity> courseBlocks = ContentService.CourseContent.Blocks;
 			_mainWindow.Execute(delegate
 			{
-				_mainWindow.ClearCourse();
+				_mainWindow.ClearCourses();
 				foreach (CourseBlockEntity item in courseBlocks)
 				{
 					CourseBlockViewModel courseBlockViewModel = new CourseBlockViewModel
 					{
 						Id = item.Id,
 						Priority = item.Priority,
-						Category = item.Category,
 						Header = item.Header,
-						ImageUrl = item.Image,
-						Url = TryParseUrl(item.UrlString),
+						Body = item.Body,
+						ButtonText = item.ButtonText,
+						Url = TryParseUrl(item.Url),
 						DefaultContent = item.DefaultContent
 					};
 					_mainWindow.AvailableCourseContent.Add(courseBlockViewModel);
@@ -556,7 +557,7 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 			List<BannerEntity> banners = ContentService.BannerContent.Banner;
 			_mainWindow.Execute(delegate
 			{
-				_mainWindow.ClearBanner();
+				_mainWindow.Banners.Clear();
 				foreach (BannerEntity banner in banners)
 				{
 					BannerViewModel item2 = new BannerViewModel
@@ -586,7 +587,7 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 			List<FooterButtonEntity> footers = ContentService.FooterContent.FooterButtons;
 			_mainWindow.Execute(delegate
 			{
-				_mainWindow.ClearFooterButtonss();
+				_mainWindow.FooterButtons.Clear();
 				foreach (FooterButtonEntity footer in footers)
 				{
 					FooterButtonViewModel item2 = new FooterButtonViewModel
@@ -615,24 +616,18 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 			List<ExchangeEntity> exchanges = ContentService.ExchangeContent.Exchanges;
 			_mainWindow.Execute(delegate
 			{
-				_mainWindow.ClearExchange();
+				_mainWindow.Exchanges.Clear();
 				foreach (ExchangeEntity item in exchanges)
 				{
-					Launcher.Models.Smart.GenericExchange item2 = new Launcher.Models.Smart.GenericExchange
+					ExchangeViewModel item2 = new ExchangeViewModel
 					{
 						Id = item.Id,
 						Priority = item.Priority,
 						DefaultContent = item.DefaultContent,
-						RegistrationStatus = item.RegistrationStatus,
-						ApiUrl = item.ApiUrl,
-						ImageUrl = item.ImageUrl,
-						ManageUrl = item.ManageUrl,
 						Name = item.Name,
-						NewsJsonUrl = item.NewsJsonUrl,
-						PublicApiUrl = item.PublicApiUrl,
-						Url = item.Url
+						Url = TryParseUrl(item.Url)
 					};
-					_mainWindow.AvailableExchangesContent.Add(item2);
+					_mainWindow.Exchanges.Add(item2);
 				}
 			});
 			break;
@@ -644,25 +639,17 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 			List<RealTimeSignalEntity> signals = ContentService.RealTimeSignalsContent.Signals.OrderBy((RealTimeSignalEntity x) => x.Created).ToList();
 			_mainWindow.Execute(delegate
 			{
-				_mainWindow.ClearRealTimeSignals();
+				_mainWindow.RealTimeSignals.Clear();
 				foreach (RealTimeSignalEntity item in signals)
 				{
 					RealTimeSignalViewModel item2 = new RealTimeSignalViewModel
 					{
-						Id = item.Id,
-						Currency = item.Currency,
-						DealType = item.DealType,
-						OpenPrice = item.OpenPrice,
-						StopLoss = item.StopLoss,
-						StopLossPercent = item.StopLossPercent,
-						TakeProfit1 = item.TakeProfit1,
-						TakeProfit2 = item.TakeProfit2,
-						TakeProfit3 = item.TakeProfit3,
-						Hidden = item.Hidden,
-						CloseType = item.CloseType,
-						IsActive = item.IsActive
+						Uri = TryParseUrl(item.Url),
+						Symbol = item.Symbol,
+						Created = item.Created,
+						IsUpSide = item.Side != SignalSide.@short
 					};
-					_mainWindow.RealTimeSignalsContent.Add(item2);
+					_mainWindow.RealTimeSignals.Add(item2);
 				}
 			});
 			break;
@@ -676,17 +663,17 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 				// the delegate.
 				if (!(_mainWindow.Books.Count < 0))
 				{
-					_mainWindow.ClearBook();
+					_mainWindow.Books.Clear();
 					{
 						foreach (BookEntity item in books)
 						{
 							BookViewModel item2 = new BookViewModel
 							{
 								Id = item.Id,
-								Header = item.Name,
+								Header = item.Header,
 								Description = item.Description,
-								CoverUriSource = new Uri(item.Image),
-								NavigateUrl = new Uri(item.Url),
+								CoverUriSource = new Uri(item.CoverUriSource),
+								NavigateUrl = new Uri(item.NavigateUrl),
 								DefaultContent = item.DefaultContent
 							};
 							_mainWindow.Books.Add(item2);
@@ -778,21 +765,6 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 		// success for a later call.
 		updateService.UpdateInfoReceived -= receiver;
 		return success;
-	}
-
-	private void ShowProductBlock(SubApp app, bool isOld = false, bool isBeta = false, bool isAlpha = false)
-	{
-		new Action(delegate
-		{
-			if (isOld)
-			{
-				_mainWindow.ShowOldProductBlock(app.Id);
-			}
-			else
-			{
-				_mainWindow.ShowNewProductBlock(app.Id, isBeta, isAlpha);
-			}
-		})();
 	}
 
 	private Process StartProcess(string initFilePath, string arguments, EventHandler exitHandler)
