@@ -712,6 +712,18 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 		_started = true;
 		DebugLog("Start");
 		_mainWindow.Show();
+		ContentService.ContentUpdated += LoadContent;
+		ContentService.SignalAdded += DisplayNews;
+		ContentService.ReferralProgramUpdated += DisplayReferralProgram; ContentService.ReferralProgramRemoved += HideReferralProgram;
+		ContentService.CourseContentUpdated += EventControll_ContentButtonReceived; ContentService.CourseContentRemoved += EventControll_ContentButtonDeleted;
+		ContentService.ExchangeUpdated += EventControll_ExchangeButtonReceived; ContentService.ExchangeRemoved += EventControll_ExchangeButtonDeleted;
+		ContentService.CommunityBlockUpdated += EventControll_CommunityBlockReceived; ContentService.CommunityBlockRemoved += EventControll_CommunityBlockDeleted;
+		ContentService.CommunityContentUpdated += EventControll_CommunityBlockContentModified; ContentService.CommunityContentRemoved += EventControll_CommunityButtonDeleted;
+		ContentService.FooterButtonUpdated += EventControll_FooterButtonReceived; ContentService.FooterButtonRemoved += RemoveFooterButton;
+		ContentService.SignalContentUpdated += UpdateSignalContent; ContentService.SignalContentRemoved += RemoveSignalContent;
+		ContentService.BannerUpdated += UpdateStaticBanner; ContentService.BannerRemoved += RemoveBanner;
+		ContentService.BroadcastStarted += AddBroadcastBanner; ContentService.BroadcastEnded += RemoveBroadcastBanner;
+		ContentService.BookUpdated += UpdateBook; ContentService.BookRemoved += RemoveBook;
 		System.Threading.Tasks.Task.Run(() => ContentService.InitializeAsync(LoadContent));
 		System.Threading.Tasks.Task.Run(() => _updateService.CheckUpdate());
 	}

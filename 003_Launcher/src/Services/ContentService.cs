@@ -580,9 +580,7 @@ namespace Launcher.Services
 					BannerContent bannerContent = new BannerContent();
 					bannerContent.CreateFromWeb(banner, bannerBroadcast);
 					BannerContent = bannerContent;
-					// Invoked without a null check, so at least one subscriber must be attached
-					// before any loader runs.
-					ContentUpdated("BannerContent");
+					ContentUpdated?.Invoke("BannerContent");
 					result = true;
 				}
 				else
@@ -625,7 +623,7 @@ namespace Launcher.Services
 							CommunityContent communityContent = new CommunityContent();
 							communityContent.CreateFromWeb(list);
 							CommunityContent = communityContent;
-							ContentUpdated("CommunityContent");
+							ContentUpdated?.Invoke("CommunityContent");
 							return true;
 						}
 					}
@@ -665,7 +663,7 @@ namespace Launcher.Services
 							SignalsContent signalsContent = new SignalsContent();
 							signalsContent.CreateFromWeb(list);
 							SignalsContent = signalsContent;
-							ContentUpdated("SignalsContent");
+							ContentUpdated?.Invoke("SignalsContent");
 							return true;
 						}
 					}
@@ -760,7 +758,7 @@ namespace Launcher.Services
                             ReferralProgramsContent referralProgramsContent = new ReferralProgramsContent();
                             referralProgramsContent.CreateFromWeb(list);
                             ReferralProgramsContent = referralProgramsContent;
-                            ContentUpdated("ReferralProgramsContent");
+                            ContentUpdated?.Invoke("ReferralProgramsContent");
                             return true;
                         }
                     }
@@ -809,7 +807,7 @@ namespace Launcher.Services
 					if (referralProgramsContent2 != null)
 					{
 						ReferralProgramsContent = referralProgramsContent2;
-						ContentUpdated("ReferralProgramsContent");
+						ContentUpdated?.Invoke("ReferralProgramsContent");
 					}
 				}
 			}
@@ -845,7 +843,7 @@ namespace Launcher.Services
                             CourseContent courseContent = new CourseContent();
                             courseContent.CreateFromWeb(list);
                             CourseContent = courseContent;
-                            ContentUpdated("CourseContent");
+                            ContentUpdated?.Invoke("CourseContent");
                             return true;
                         }
                     }
@@ -887,7 +885,7 @@ namespace Launcher.Services
 					if (communityContent2 != null)
 					{
 						CommunityContent = communityContent2;
-						ContentUpdated("CommunityContent");
+						ContentUpdated?.Invoke("CommunityContent");
 					}
 				}
 			}
@@ -923,7 +921,7 @@ namespace Launcher.Services
 					if (signalsContent2 != null)
 					{
 						SignalsContent = signalsContent2;
-						ContentUpdated("SignalsContent");
+						ContentUpdated?.Invoke("SignalsContent");
 					}
 				}
 			}
@@ -959,7 +957,7 @@ namespace Launcher.Services
 					if (courseContent2 != null)
 					{
 						CourseContent = courseContent2;
-						ContentUpdated("CourseContent");
+						ContentUpdated?.Invoke("CourseContent");
 					}
 				}
 			}
@@ -995,7 +993,7 @@ namespace Launcher.Services
 					if (bannerContent2 != null)
 					{
 						BannerContent = bannerContent2;
-						ContentUpdated("BannerContent");
+						ContentUpdated?.Invoke("BannerContent");
 					}
 				}
 			}
@@ -1072,7 +1070,7 @@ namespace Launcher.Services
 							FooterContent footerContent = new FooterContent();
 							footerContent.CreateFromWeb(list);
 							FooterContent = footerContent;
-							ContentUpdated("FooterContent");
+							ContentUpdated?.Invoke("FooterContent");
 							return true;
 						}
 					}
@@ -1112,7 +1110,7 @@ namespace Launcher.Services
 					if (footerContent2 != null)
 					{
 						FooterContent = footerContent2;
-						ContentUpdated("FooterContent");
+						ContentUpdated?.Invoke("FooterContent");
 					}
 				}
 			}
@@ -1148,7 +1146,7 @@ namespace Launcher.Services
 							ExchangeContent exchangeContent = new ExchangeContent();
 							exchangeContent.CreateFromWeb(list);
 							ExchangeContent = exchangeContent;
-							ContentUpdated("ExchangeContent");
+							ContentUpdated?.Invoke("ExchangeContent");
 							return true;
 						}
 					}
@@ -1188,7 +1186,7 @@ namespace Launcher.Services
 					if (exchangeContent2 != null)
 					{
 						ExchangeContent = exchangeContent2;
-						ContentUpdated("ExchangeContent");
+						ContentUpdated?.Invoke("ExchangeContent");
 					}
 				}
 			}
@@ -1224,7 +1222,7 @@ namespace Launcher.Services
 							BooksContent booksContent = new BooksContent();
 							booksContent.CreateFromWeb(list);
 							BooksContent = booksContent;
-							ContentUpdated("BooksContent");
+							ContentUpdated?.Invoke("BooksContent");
 							return true;
 						}
 					}
@@ -1264,7 +1262,7 @@ namespace Launcher.Services
 					if (booksContent2 != null)
 					{
 						BooksContent = booksContent2;
-						ContentUpdated("BooksContent");
+						ContentUpdated?.Invoke("BooksContent");
 					}
 				}
 			}
@@ -1301,7 +1299,7 @@ namespace Launcher.Services
 							RealTimeSignalsContent realTimeSignalsContent = new RealTimeSignalsContent();
 							realTimeSignalsContent.CreateFromWeb(list);
 							RealTimeSignalsContent = realTimeSignalsContent;
-							ContentUpdated("RealTimeSignalsContent");
+							ContentUpdated?.Invoke("RealTimeSignalsContent");
 							return true;
 						}
 					}

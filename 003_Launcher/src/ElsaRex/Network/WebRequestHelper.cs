@@ -181,7 +181,7 @@ namespace ElsaRex.Network
             var select_url = string.Empty;
             var m_HttpClient = new HttpClient();
 
-            Action checkUrls = async () =>
+            Func<Task> checkUrls = async () =>
             {
                 // The last address is the fallback and is never probed; it is chosen when every
                 // earlier address fails or times out.
@@ -220,22 +220,17 @@ namespace ElsaRex.Network
                 select_url = selected;
             };
 
-            // The lambda runs through BeginInvoke, and EndInvoke in the callback observes
-            // exceptions so they are logged rather than lost.
-            checkUrls.BeginInvoke((IAsyncResult ar) =>
+            // The probe runs on the thread pool (no UI context to deadlock on) and is waited for,
+            // so select_url holds its answer; exceptions are logged rather than lost.
+            try
             {
-                try
-                {
-                    Action caller = (Action)ar.AsyncState;
-                    caller.EndInvoke(ar);
-                }
-                catch (Exception ex)
-                {
-                    Logger.Log_Debug(typeof(NetworkLocator), ex.ToString());
-                }
-            }, checkUrls);
+                Task.Run(checkUrls).Wait();
+            }
+            catch (Exception ex)
+            {
+                Logger.Log_Debug(typeof(NetworkLocator), ex.ToString());
+            }
 
-            // The method does not wait for the BeginInvoke work before it reads select_url.
             return select_url;
         }
 
