@@ -18,16 +18,15 @@ namespace Launcher.Controls
 		public event PropertyChangedEventHandler PropertyChanged;
 
 		/// <summary>
-		/// Registered as "TabControl" and kept as an instance field, so the Register call runs
-		/// again for every new panel.
+		/// Registered once as "TabControl"; MainWindow.xaml binds it to PATH_MainTabControl.
 		/// </summary>
-		public DependencyProperty TabControlObject = DependencyProperty.Register("TabControl", typeof(TabControl), typeof(MetroTabPanel), new FrameworkPropertyMetadata()
+		public static DependencyProperty TabControlObject = DependencyProperty.Register("TabControl", typeof(TabControl), typeof(MetroTabPanel), new FrameworkPropertyMetadata()
 		{
 			AffectsRender = true,
 			PropertyChangedCallback = new PropertyChangedCallback(OnTabControlChange)
 		});
 
-		public DependencyProperty CurrentHeaderProperty = DependencyProperty.Register("CurrentHeader", typeof(string), typeof(MetroTabPanel), new PropertyMetadata());
+		public static DependencyProperty CurrentHeaderProperty = DependencyProperty.Register("CurrentHeader", typeof(string), typeof(MetroTabPanel), new PropertyMetadata());
 
 		#region CallerMemberName Attribute to Notify Property Changes
 

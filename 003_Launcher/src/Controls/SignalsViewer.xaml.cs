@@ -20,7 +20,7 @@ namespace Launcher.Controls;
 public partial class SignalsViewer : UserControl, INotifyPropertyChanged
 {
     public static DependencyProperty CountSignalsProperty = DependencyProperty.Register(
-        "CountSignal", typeof(int), typeof(SignalsViewer),
+        nameof(CountSignals), typeof(int), typeof(SignalsViewer),
         new FrameworkPropertyMetadata(7) { AffectsRender = true });
 
     public int CountSignals

@@ -98,6 +98,12 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
             _mainWindow.Version = version;
             _mainWindow.Title = title;
 
+            // Saved theme and startup action come back before ApplyTheme listens (no content is loaded yet).
+            SaveReader.Load();
+            _mainWindow.SettingsLoaded();
+            _mainWindow.IsDarkThemeMode = SaveReader.Settings.Theme == Theme.Dark;
+            ThemeSystem.Base.OnThemeChanged += ApplyTheme;
+
             _mainWindow.Closing += OnWindowClosing;
 
             // Set status update if update available
@@ -238,6 +244,8 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
             
             var subAppViewPrBroke = new SubAppView() { DataContext = MABMGGEAAFABCEOLAOKMOBLGGHJCOGBIBKEG.ViewModel };
             subAppViewPrBroke.UrlContent = Resources.lcl_txt_PropBroker_Url;
+            subAppViewPrBroke.AboutOverlayContent = new SubAppOverlaySettings(Resources.lcl_txt_BeldaRex_Info);
+            subAppViewPrBroke.OverlayRequest += OnDrawSubAppOverlayRequested;
             subAppViewPrBroke.LaunchRequest += e =>
             {
                 if (e is SubAppView view) HyperlinkHelper.StartUriProccess(new Uri(view.UrlContent));

@@ -313,9 +313,9 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 		case ThemeName.Light:
 			_mainWindow.Execute(delegate
 			{
-				// Banners receives a new collection instance, while FooterButtons is cleared in
-				// place. Anything holding the old Banners reference stops seeing changes.
-				_mainWindow.Banners = new System.Collections.ObjectModel.ObservableCollection<BannerViewModel>();
+				// Banners and FooterButtons are cleared in place, so the carousel bound to Banners
+				// keeps seeing changes.
+				_mainWindow.Banners.Clear();
 				foreach (BannerEntity banner in banners)
 				{
 					BannerViewModel item = new BannerViewModel
@@ -351,7 +351,7 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 		case ThemeName.Dark:
 			_mainWindow.Execute(delegate
 			{
-				_mainWindow.Banners = new System.Collections.ObjectModel.ObservableCollection<BannerViewModel>();
+				_mainWindow.Banners.Clear();
 				foreach (BannerEntity banner in banners)
 				{
 					BannerViewModel item = new BannerViewModel

@@ -378,14 +378,41 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
             LaunchSubApp(GFPEIDDCPOFOJFINIECINNNNICDNIDBKDACB, false, true, false);
         }
 
+        /// <summary>
+        /// CScalp tile: the settings button opens SettingsOverlay (its text, the alert and the logs
+        /// action of the tile's OverlayContent), the info button CScalpOverlay (text as its link).
+        /// </summary>
         private void OnDrawOverlayRequested(object target, SubAppOverlaySettings overlaySettings)
         {
-            DrawOverlay((FrameworkElement)target, overlaySettings.Text, overlaySettings.OverlaySettings);
+            if (((FrameworkElement)target).Name == "cntrl_SettingsButton")
+            {
+                var settingsOverlay = new SettingsOverlay() { Header = overlaySettings.Text, DataContext = overlaySettings.OverlaySettings };
+                settingsOverlay.CloseOverlayRequest += _ => CloseAll();
+                settingsOverlay.OpenLocationRequest += overlaySettings.OverlaySettings.ButtonAction;
+                DrawOverlay((FrameworkElement)target, settingsOverlay);
+                return;
+            }
+            var cscalpOverlay = new CScalpOverlay() { DataContext = overlaySettings.Text };
+            cscalpOverlay.CloseOverlayRequest += _ => CloseAll();
+            DrawOverlay((FrameworkElement)target, cscalpOverlay);
         }
 
+        /// <summary>
+        /// Trade diary tile opens TradeDiaryOverlay, the BeldaRex tile BeldaRexOverlay; the button
+        /// carries its tile's view model as DataContext.
+        /// </summary>
         private void OnDrawSubAppOverlayRequested(object target, SubAppOverlaySettings overlaySettings)
         {
-            DrawOverlay((FrameworkElement)target, overlaySettings.Text, overlaySettings.OverlaySettings);
+            if (((FrameworkElement)target).DataContext == MABMGGEAAFABCEOLAOKMOBLGGHJCOGBIBKEG.ViewModel)
+            {
+                var beldaRexOverlay = new BeldaRexOverlay() { DataContext = overlaySettings.Text };
+                beldaRexOverlay.CloseOverlayRequest += _ => CloseAll();
+                DrawOverlay((FrameworkElement)target, beldaRexOverlay);
+                return;
+            }
+            var tradeDiaryOverlay = new TradeDiaryOverlay() { DataContext = overlaySettings.Text };
+            tradeDiaryOverlay.CloseOverlayRequest += _ => CloseAll();
+            DrawOverlay((FrameworkElement)target, tradeDiaryOverlay);
         }
 
         private void OnPrimaryLaunchRequested(object sender, EventArgs e)
