@@ -103,6 +103,8 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
             _mainWindow.SettingsLoaded();
             _mainWindow.IsDarkThemeMode = SaveReader.Settings.Theme == Theme.Dark;
             ThemeSystem.Base.OnThemeChanged += ApplyTheme;
+            // Once shown, the window fades its splash out (AppLoaded is called nowhere else).
+            _mainWindow.Loaded += (s, e) => _mainWindow.AppLoaded();
 
             _mainWindow.Closing += OnWindowClosing;
 
