@@ -103,6 +103,8 @@ namespace Launcher
             this.InitializeComponent();
             
             this.StateChanged += MainWindow_StateChanged;
+            // UpdateButton.Click is the control's own event (not routed), so it is joined here.
+            this.UpdBtn_StartUpdateButton.Click += UpdBtn_StartUpdateButton_Click;
             this.PATH_MainTabControl.SelectionChanged += PATH_MainTabControl_SelectionChanged;
             
             try

@@ -26,6 +26,7 @@ namespace Launcher.Migration
         private IApplicationFlowController applicationFlowController;
         private MainWindow mainWindow;
         private IUpdater updater;
+        private readonly UpdateOwner updateOwner;
         private UpdateCoreViewContent updateCoreView;
         private PreUpdateViewModel preUpdateViewModel;
         private UpdaterCoreOverlay updaterCoreOverlay;
@@ -104,9 +105,7 @@ namespace Launcher.Migration
             cancellationTokenSource = new CancellationTokenSource();
 
             LoadMigrationVersions(minimalVersion, maximalVersion, netVersion);
-            // The updater is created with the selected terminal's current version, which it uses
-            // to compare against the update it finds.
-            updater = new AutoUpdaterAdapter(this.launcherController.MainInfo.Version, true, updateOwner);
+            this.updateOwner = updateOwner;
             this.applicationFlowController.Application.Exit += OnApplicationExit;
 
             this.mainWindow = mainWindow;
@@ -427,6 +426,9 @@ namespace Launcher.Migration
                     launcherController.ViewModel.CanLaunch = false;
                     await ExtensionWPF.WaitHandleExtensions.AsTask(terminalExitHandle);
 
+                    // The wait is over: closing the window cancels its source, which must not count
+                    // as a user cancel.
+                    registration.Dispose();
                     preUpdateWindow.Close();
                     launcherController.ViewModel.CanLaunch = true;
 
@@ -458,6 +460,11 @@ namespace Launcher.Migration
                     registration.Dispose();
                 }
             }
+
+            // The updater is created with the selected terminal's current version, which it uses
+            // to compare against the update it finds. It is read here, as the search sets it after
+            // this object is made.
+            updater = new AutoUpdaterAdapter(launcherController.MainInfo.Version, true, updateOwner);
 
             // If the selected application matches neither UID, no migration runs and the update
             // button stays disabled.
@@ -501,7 +508,8 @@ namespace Launcher.Migration
             var beldaRexDirectoryName = Environment.CurrentDirectory + @"\" + Launcher.Properties.Settings.Default.BeldaRex_SubdirName;
             CopySettings(beldaRexOldDirectoryName, beldaRexDirectoryName, innerUpdate);
 
-            updater.CheckUpdate(beldaRexMigrationInfoUrl, UpdateOwner.BeldaRex);
+            // The adapter only takes results for the owner it was made for.
+            updater.CheckUpdate(beldaRexMigrationInfoUrl, updateOwner);
 
             isMigrationPending = true;
 
