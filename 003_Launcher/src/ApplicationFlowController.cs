@@ -61,7 +61,7 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
                     {
                         if (application.MainInfo.UID == Settings.Default.CScalp_UID)
                         {
-                            var oldPath = Environment.CurrentDirectory + "\\" + Settings.Default.CScalpOld_SubdirName + "\\" + Settings.Default.CScalp_ExeName;
+                            var oldPath = Path.Combine(Environment.CurrentDirectory, Settings.Default.CScalpOld_SubdirName, Settings.Default.CScalp_ExeName);
                             if (File.Exists(oldPath))
                             {
                                 foundPathType = searchPathType;
@@ -70,7 +70,7 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
                                 isFound = true;
                             }
 
-                            var newPath = Environment.CurrentDirectory + "\\" + Settings.Default.CScalp_SubdirName + "\\" + Settings.Default.CScalp_ExeName;
+                            var newPath = Path.Combine(Environment.CurrentDirectory, Settings.Default.CScalp_SubdirName, Settings.Default.CScalp_ExeName);
                             if (File.Exists(newPath))
                             {
                                 releasePath = newPath;
@@ -78,7 +78,7 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
                                 isFound = true;
                             }
 
-                            var newBetaPath = Environment.CurrentDirectory + "\\" + Settings.Default.CScalpBeta_SubdirName + "\\" + Settings.Default.CScalp_ExeName;
+                            var newBetaPath = Path.Combine(Environment.CurrentDirectory, Settings.Default.CScalpBeta_SubdirName, Settings.Default.CScalp_ExeName);
                             if (File.Exists(newBetaPath))
                             {
                                 betaPath = newBetaPath;
@@ -86,7 +86,7 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
                                 isFound = true;
                             }
 
-                            var newAlphaPath = Environment.CurrentDirectory + "\\" + Settings.Default.CScalpAlpha_SubdirName + "\\" + Settings.Default.CScalp_ExeName;
+                            var newAlphaPath = Path.Combine(Environment.CurrentDirectory, Settings.Default.CScalpAlpha_SubdirName, Settings.Default.CScalp_ExeName);
                             if (File.Exists(newAlphaPath))
                             {
                                 alphaPath = newAlphaPath;

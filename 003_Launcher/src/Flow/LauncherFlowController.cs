@@ -86,10 +86,7 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
 					if (isBeta && app.MainInfo.BetaNeedDownload)
 					{
 						CancellationTokenSource cts = new CancellationTokenSource();
-						Task download_task = this.SpecialVersionDownloader.StartDownload(DownloadAppType.BetaCS, cts.Token);
-						download_box = new DownloadMessageBox(DownloadAppType.BetaCS, download_task, cts);
-						this.SpecialVersionDownloader.OnDownloadProgress += download_box.OnDownloadProgressChanged;
-						this.SpecialVersionDownloader.OnDownloadComplete += download_box.OnDownloadComplete;
+						download_box = new DownloadMessageBox(DownloadAppType.BetaCS, this.SpecialVersionDownloader, cts);
 						// Blocks on the dialog until the download finishes, fails or is cancelled;
 						// its result picks one of three outcomes below.
 						DownloadMessageBoxResult downloadMessageBoxResult = download_box.Show(this._mainWindow);
@@ -113,10 +110,7 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
 					else if (isAlpha && app.MainInfo.AlphaNeedDownload)
 					{
 						CancellationTokenSource cts2 = new CancellationTokenSource();
-						Task download_task2 = this.SpecialVersionDownloader.StartDownload(DownloadAppType.AlphaCS, cts2.Token);
-						download_box = new DownloadMessageBox(DownloadAppType.AlphaCS, download_task2, cts2);
-						this.SpecialVersionDownloader.OnDownloadProgress += download_box.OnDownloadProgressChanged;
-						this.SpecialVersionDownloader.OnDownloadComplete += download_box.OnDownloadComplete;
+						download_box = new DownloadMessageBox(DownloadAppType.AlphaCS, this.SpecialVersionDownloader, cts2);
 						DownloadMessageBoxResult downloadMessageBoxResult2 = download_box.Show(this._mainWindow);
 						if (downloadMessageBoxResult2.DownloadedCancel)
 						{

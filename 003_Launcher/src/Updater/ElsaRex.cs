@@ -352,12 +352,12 @@ namespace Launcher.Service {
                 });
             });
             // Failures from Process.Start, such as no handler for the scheme, are swallowed here.
-            dlg.BeginInvoke(new AsyncCallback(iar => {
+            System.Threading.Tasks.Task.Run(() => {
                 try {
-                    dlg.EndInvoke(iar);
+                    dlg();
                 } catch (Exception) {
                 }
-            }), (object)null);
+            });
         }
 
         public static void StartUriProccess(Uri uri) {
