@@ -12,7 +12,9 @@ namespace Program.Tests.Launcher
 {
     /// <summary>
     /// ContentService (static) against the stand-in content server and its gateway; its cache folder is a temp folder.
+    /// SubAppSearchTests swaps ContentService.ApiClient, so both run in one collection.
     /// </summary>
+    [Collection("CurrentDirectory")]
     public class ContentServiceTests : IAsyncLifetime
     {
         private static readonly string[] s_CachedKinds = { "BannerContent", "CommunityContent", "SignalsContent", "CourseContent",
