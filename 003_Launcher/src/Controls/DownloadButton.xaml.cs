@@ -317,12 +317,12 @@ namespace Launcher.Controls
                     // fallback target.
                     if (Directory.Exists(fullpath))
                     {
-                        System.Diagnostics.Process.Start(fullpath);
+                        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(fullpath) { UseShellExecute = true });
                         isProccessed = true;
                     }
                     else if (Directory.Exists(basePath))
                     {
-                        System.Diagnostics.Process.Start(basePath);
+                        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(basePath) { UseShellExecute = true });
                         isProccessed = true;
                     }
                 }
@@ -389,12 +389,12 @@ namespace Launcher.Controls
 
                     if (Directory.Exists(fullpath))
                     {
-                        System.Diagnostics.Process.Start(fullpath);
+                        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(fullpath) { UseShellExecute = true });
                         isProccessed = true;
                     }
                     else if (Directory.Exists(basePath))
                     {
-                        System.Diagnostics.Process.Start(basePath);
+                        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(basePath) { UseShellExecute = true });
                         isProccessed = true;
                     }
                 }

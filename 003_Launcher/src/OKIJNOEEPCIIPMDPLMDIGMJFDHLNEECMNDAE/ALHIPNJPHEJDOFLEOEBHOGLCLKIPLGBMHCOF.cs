@@ -59,8 +59,12 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
 
         private bool HasGateway() => !string.IsNullOrEmpty(gatewayUrl);
         private void OnGatewaySelected(string a) {
+            // A later selection (another update check) only changes the gateway; the loop already runs.
+            bool isRunning = HasGateway();
             gatewayUrl = a;
-            ProcessQueue();
+            if(!isRunning) {
+                ProcessQueue();
+            }
         }
         /// <summary>
         /// This registers a provider and gives it a fresh GUID as its ID if it has none.
@@ -88,7 +92,7 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
         }
         /// <summary>
         /// This loop runs for as long as a gateway is set and takes one request every 500 ms, so
-        /// downloads never overlap. Each new gateway selection starts another loop.
+        /// downloads never overlap. Only the first gateway selection starts it.
         /// </summary>
         private async void ProcessQueue() {
             while (HasGateway()) {
@@ -100,7 +104,10 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
                     d.DownloadProgressChanged += (object sender, DownloadProgressChangedEventArgs args) => {
                         provider.AKPJLNOLACKEPILOMLHLJJPIJJDPIFGADBDD(args.BytesReceived, args.ProgressPercentage);
                     };
-                    d.DownloadDataCompleted += OnDownloadCompleted;
+                    // The request's NotifiToTray (When a tray notification is shown) is honoured for Never.
+                    if(y.Item2.NotifiToTray != NotifyTrayType.Never) {
+                        d.DownloadDataCompleted += OnDownloadCompleted;
+                    }
                     try {
                         provider.PEBCDKNGJEDPBHKLDGEEAAAJMMHFDJDEHHLL();
                         string url = await DownloadFileAsync(d, y.Item2);
