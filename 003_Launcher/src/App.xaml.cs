@@ -122,8 +122,8 @@ namespace Launcher
             IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH logic = new IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH(e.Args);
             try
             {
-                // The launch report runs asynchronously via BeginInvoke so a slow or unreachable
-                // server never delays startup; failures only reach the log.
+                // The launch report runs on a pool task so a slow or unreachable server never
+                // delays startup; failures only reach the log.
                 Action a = new Action(() =>
                 {
                     var l_url = Settings.Default.LaunchReport_Url;
@@ -147,7 +147,7 @@ namespace Launcher
 
 
                 });
-                a.BeginInvoke(null, null);
+                Task.Run(a);
                 Task.Factory.StartNew(() =>
                 {
                     // The auto-reset event wakes this loop once per Set from a second launch; the
@@ -188,7 +188,7 @@ namespace Launcher
             ReleaseMutex();
             //Memory cleanup
             MemoryCleanup.CostilCleanup();
-            Process.Start(ResourceAssembly.Location);
+            Process.Start(Environment.ProcessPath);
             Current.Shutdown();
         }
 
@@ -223,6 +223,7 @@ namespace Launcher
 
                 // The log is written in windows-1251 rather than the default encoding, so readers
                 // must decode it the same way.
+                Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
                 StreamWriter writer = new StreamWriter(fileStream, System.Text.Encoding.GetEncoding("windows-1251"));
                 writer.BaseStream.Seek(0, SeekOrigin.End);
                 writer.Write(content);
@@ -257,7 +258,7 @@ namespace Launcher
                     bool bUpdateAttemp = IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH.ZipLogsAndOpenArchiveLocation(launcherExeLocation, "launcher", null, null, CompressionLevel.Optimal, null, null, null);
                     if (!bUpdateAttemp)
                     {
-                        Process.Start(Path.Combine(Path.GetDirectoryName(launcherExeLocation), "Log"));
+                        Process.Start(new ProcessStartInfo(Path.Combine(Path.GetDirectoryName(launcherExeLocation), "Log")) { UseShellExecute = true });
                     }
                 }
             }
@@ -361,7 +362,8 @@ namespace Launcher
             var l_request = new RestRequest(Method.POST);
             // The nonce is the current UTC time in Unix milliseconds, so each request body differs
             // even when mark, type and version repeat.
-            l_request.AddJsonBody(new LaunchPayload() { Mark = fsrm, Type = type, Version = version.ToString(), Nonce = DateTime.UtcNow.ToUnixMilliseconds() });
+            // Serialized by Newtonsoft so the body carries the [JsonProperty] names (mark, type, ...).
+            l_request.AddParameter("application/json", JsonConvert.SerializeObject(new LaunchPayload() { Mark = fsrm, Type = type, Version = version.ToString(), Nonce = DateTime.UtcNow.ToUnixMilliseconds() }), ParameterType.RequestBody);
             IRestResponse l_response = l_client.Execute(l_request);
             return l_response.Content;
         }

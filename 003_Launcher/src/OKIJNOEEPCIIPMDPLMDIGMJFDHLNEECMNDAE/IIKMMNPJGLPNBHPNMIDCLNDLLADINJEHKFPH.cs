@@ -100,6 +100,17 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
 
             _mainWindow.Closing += OnWindowClosing;
 
+            // The culture combo lists the cultures App loaded, shows the current one, and a choice
+            // goes to UpdateCultureIfExisting; a declined change puts the combo back.
+            foreach (var culture in ((App)Application.Current).AvailableCultures)
+            {
+                _mainWindow.AvailableCultures.Add(culture);
+            }
+            _mainWindow.CmbBx_AvailableCultures.ItemsSource = _mainWindow.AvailableCultures;
+            _mainWindow.MainWindow_ErrChangeCultureRequest(Thread.CurrentThread.CurrentUICulture);
+            _mainWindow.ChangeCultureRequest += OnCultureChanged;
+            FlowChanged += _mainWindow.MainWindow_ErrChangeCultureRequest;
+
             // Set status update if update available
             if (_updateService.LastReceivedUpdateInfo?.IsUpdateAvailable ?? false)
             {

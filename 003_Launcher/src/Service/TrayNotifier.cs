@@ -156,7 +156,7 @@ namespace Launcher.Service
                 {
                     // Process.Start on a directory opens it in the shell.
                     if (Directory.Exists(_directoryPath))
-                        Process.Start(_directoryPath);
+                        Process.Start(new ProcessStartInfo(_directoryPath) { UseShellExecute = true });
                 }
                 finally
                 {

@@ -148,7 +148,7 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
                         // earlier delete is required. Passing false keeps the temp folder name out
                         // of the archive, so entries start at CS, CS_a or CS_b.
                         ZipFile.CreateFromDirectory(tempDirectoryPath, archiveAbsoluteFilePath, compressionLevel, false);
-                        Process.Start(archiveDirectoryPath);
+                        Process.Start(new ProcessStartInfo(archiveDirectoryPath) { UseShellExecute = true });
                         // The result reflects whether the zip file exists on disk, not just
                         // whether copying ran; Process.Start on a folder path opens it in the
                         // shell before this check.

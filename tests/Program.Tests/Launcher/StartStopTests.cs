@@ -1,0 +1,39 @@
+using System.Reflection;
+using OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE;
+using Xunit;
+
+namespace Program.Tests.Launcher
+{
+    /// <summary>
+    /// The log archive (ZipLogsAndOpenArchiveLocation, behind the tile's "logs" button and the crash handler).
+    /// That method takes an OverlayManager (a WPF UserControl), so it cannot be entered without WPF; this runs
+    /// the step it rests on, as it joins it: GetClientDataPaths(exe).logPath copied by CopyDirectory into the
+    /// archive's "CS" folder, before ZipFile.CreateFromDirectory.
+    /// </summary>
+    public class StartStopTests : IDisposable
+    {
+        private readonly string m_Dir = Path.Combine(Path.GetTempPath(), "s9-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            Directory.Delete(m_Dir, true);
+        }
+
+        [Fact]
+        public void LogArchiveFolderHoldsTheLogFiles()
+        {
+            string client = Directory.CreateDirectory(Path.Combine(m_Dir, "CScalp")).FullName;
+            Directory.CreateDirectory(Path.Combine(client, "Log", "Day"));
+            File.WriteAllText(Path.Combine(client, "Log", "UnhandledEx.txt"), "crash");
+            File.WriteAllText(Path.Combine(client, "Log", "Day", "CScalp.html"), "entry");
+            string archived = Path.Combine(m_Dir, "tmp", "CS");
+
+            var paths = IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH.GetClientDataPaths(Path.Combine(client, "CScalp.exe"));
+            typeof(IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH).GetMethod("CopyDirectory", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { paths.logPath, archived, string.Empty, new HashSet<string>() });
+
+            Assert.Equal("crash", File.ReadAllText(Path.Combine(archived, "UnhandledEx.txt")));
+            Assert.Equal("entry", File.ReadAllText(Path.Combine(archived, "Day", "CScalp.html")));
+        }
+    }
+}
