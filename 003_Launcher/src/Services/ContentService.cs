@@ -866,7 +866,7 @@ namespace Launcher.Services
 				CommunityContent communityContent = new CommunityContent();
 				// Defaults for community, signals, courses, footer and books are culture-specific.
 				// Referral programs, exchanges and banners are not.
-				communityContent.CreateDefault(currentCulture.Name);
+				communityContent.CreateDefault(currentCulture.TwoLetterISOLanguageName);
 				string value = JsonConvert.SerializeObject(communityContent, Formatting.Indented);
 				using (FileStream fileStream = new FileStream(path, FileMode.OpenOrCreate))
 				{
@@ -902,7 +902,7 @@ namespace Launcher.Services
 			if (!File.Exists(path))
 			{
 				SignalsContent signalsContent = new SignalsContent();
-				signalsContent.CreateDefault(currentCulture.Name);
+				signalsContent.CreateDefault(currentCulture.TwoLetterISOLanguageName);
 				string value = JsonConvert.SerializeObject(signalsContent, Formatting.Indented);
 				using (FileStream fileStream = new FileStream(path, FileMode.OpenOrCreate))
 				{
@@ -938,7 +938,7 @@ namespace Launcher.Services
 			if (!File.Exists(path))
 			{
 				CourseContent courseContent = new CourseContent();
-				courseContent.CreateDefault(currentCulture.Name);
+				courseContent.CreateDefault(currentCulture.TwoLetterISOLanguageName);
 				string value = JsonConvert.SerializeObject(courseContent, Formatting.Indented);
 				using (FileStream fileStream = new FileStream(path, FileMode.OpenOrCreate))
 				{
@@ -1091,7 +1091,7 @@ namespace Launcher.Services
 			if (!File.Exists(path))
 			{
 				FooterContent footerContent = new FooterContent();
-				footerContent.CreateDefault(currentCulture.Name);
+				footerContent.CreateDefault(currentCulture.TwoLetterISOLanguageName);
 				string value = JsonConvert.SerializeObject(footerContent, Formatting.Indented);
 				using (FileStream fileStream = new FileStream(path, FileMode.OpenOrCreate))
 				{
@@ -1243,7 +1243,7 @@ namespace Launcher.Services
 			if (!File.Exists(path))
 			{
 				BooksContent booksContent = new BooksContent();
-				booksContent.CreateDefault(currentCulture.Name);
+				booksContent.CreateDefault(currentCulture.TwoLetterISOLanguageName);
 				string value = JsonConvert.SerializeObject(booksContent, Formatting.Indented);
 				using (FileStream fileStream = new FileStream(path, FileMode.OpenOrCreate))
 				{
@@ -1543,7 +1543,7 @@ namespace Launcher.Services
 		{
 			CourseContent?.Blocks?.Clear();
 			// Before LoadCulture has run, currentCulture is null and CreateDefault receives null.
-			CourseContent?.CreateDefault(currentCulture?.Name);
+			CourseContent?.CreateDefault(currentCulture?.TwoLetterISOLanguageName);
 			ContentUpdated?.Invoke("CourseContent");
 		}
 
@@ -1557,21 +1557,21 @@ namespace Launcher.Services
 		public static void ResetCommunity()
 		{
 			CommunityContent?.Blocks?.Clear();
-			CommunityContent?.CreateDefault(currentCulture?.Name);
+			CommunityContent?.CreateDefault(currentCulture?.TwoLetterISOLanguageName);
 			ContentUpdated?.Invoke("CommunityContent");
 		}
 
 		public static void ResetSignals()
 		{
 			SignalsContent?.Blocks?.Clear();
-			SignalsContent?.CreateDefault(currentCulture?.Name);
+			SignalsContent?.CreateDefault(currentCulture?.TwoLetterISOLanguageName);
 			ContentUpdated?.Invoke("SignalsContent");
 		}
 
 		public static void ResetFooter()
 		{
 			FooterContent?.FooterButtons?.Clear();
-			FooterContent?.CreateDefault(currentCulture?.Name);
+			FooterContent?.CreateDefault(currentCulture?.TwoLetterISOLanguageName);
 			ContentUpdated?.Invoke("FooterContent");
 		}
 
@@ -1585,7 +1585,7 @@ namespace Launcher.Services
 		public static void ResetBooks()
 		{
 			BooksContent?.Books?.Clear();
-			BooksContent?.CreateDefault(currentCulture?.Name);
+			BooksContent?.CreateDefault(currentCulture?.TwoLetterISOLanguageName);
 			ContentUpdated?.Invoke("BooksContent");
 		}
 

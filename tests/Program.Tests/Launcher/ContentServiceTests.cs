@@ -112,6 +112,10 @@ namespace Program.Tests.Launcher
             Assert.Null(ContentService.ActiveCulture);
             Assert.Equal(s_CachedKinds, m_Updated);
             Assert.Equal(cached.Exchanges.Select(e => e.Name), ContentService.ExchangeContent.Exchanges.Select(e => e.Name));
+
+            // A Russian start with no cache gets the Russian defaults: they are chosen by the two-letter code.
+            Start("ru-RU");
+            Assert.Equal(4, ContentService.BooksContent.Books.Count);
         }
     }
 }
