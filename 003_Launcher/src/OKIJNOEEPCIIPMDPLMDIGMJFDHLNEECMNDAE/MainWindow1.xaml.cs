@@ -825,12 +825,12 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 				// parent folder is used.
 				if (Directory.Exists(text2))
 				{
-					Process.Start(text2);
+					Process.Start(new ProcessStartInfo(text2) { UseShellExecute = true });
 					flag = true;
 				}
 				else if (Directory.Exists(text))
 				{
-					Process.Start(text);
+					Process.Start(new ProcessStartInfo(text) { UseShellExecute = true });
 					flag = true;
 				}
 			}
