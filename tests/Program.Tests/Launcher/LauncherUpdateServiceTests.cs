@@ -19,7 +19,8 @@ namespace Program.Tests.Launcher
     }
 
     /// <summary>
-    /// The launcher's self-update (UpdateService in Updater/ElsaRex.cs) against the stand-in update mirror.
+    /// The launcher's self-update (UpdateService in Updater/ElsaRex.cs) and the migration's check of the migration
+    /// info XML (CoreMigrationUpdater's AutoUpdaterAdapter) against the stand-in update mirror.
     /// </summary>
     [Collection("UpdateRoutes")]
     public class LauncherUpdateServiceTests : IAsyncLifetime
@@ -106,6 +107,19 @@ namespace Program.Tests.Launcher
             // AutoUpdater runs synchronously here, so the check is over when CheckUpdate returns.
             adapter.CheckUpdate(m_Base + "/updates/csc/release_migration/info.xml");
             Assert.Null(received);
+        }
+
+        [Fact]
+        public void AdapterCheck_MigrationXml_IsTakenByMigrationAdapter()
+        {
+            UpdateRoutes.Version = "2.0.0.0";
+            // As StartMigration makes it: the terminal's version, is_net_migration, the owner the migration was made for.
+            using var adapter = new AutoUpdaterAdapter(new Version(1, 2, 30), true, UpdateOwner.CScalp);
+            UpdateInfo received = null;
+            adapter.UpdateCheckDone += info => received = info;
+            adapter.CheckUpdate(m_Base + "/updates/csc/release_migration/info.xml", UpdateOwner.CScalp);
+            Assert.True(received.IsUpdateAvailable);
+            Assert.Equal(new Version(2, 0, 0, 0), received.NewVersion);
         }
         #endregion
 
