@@ -194,7 +194,7 @@ namespace NetworkCommsDotNet.Connections
                     {
                         payload = m_options.DataProcessors[i].Reverse(payload);
                     }
-                    Dispatch(new PacketHeader(Encoding.UTF8.GetString(frame, 0, typeLength), payloadLength), payload);
+                    Dispatch(new PacketHeader(Encoding.UTF8.GetString(frame, 0, typeLength)), payload);
                 }
             }
             catch (Exception ex) when (ex is IOException || ex is ObjectDisposedException || ex is EndOfStreamException)

@@ -30,15 +30,12 @@ namespace NetworkCommsDotNet
 
     public class PacketHeader
     {
-        public PacketHeader(string packetType, int totalPayloadSize)
+        public PacketHeader(string packetType)
         {
             PacketType = packetType;
-            TotalPayloadSize = totalPayloadSize;
         }
 
         public string PacketType { get; }
-
-        public int TotalPayloadSize { get; }
     }
 
     public class ConnectionInfo
@@ -65,14 +62,11 @@ namespace NetworkCommsDotNet
         {
             DataSerializer = dataSerializer;
             DataProcessors = dataProcessors;
-            Options = options;
         }
 
         public DataSerializer DataSerializer { get; }
 
         /// <summary>Applied in order when sending, in reverse order when receiving.</summary>
         public List<DataProcessor> DataProcessors { get; }
-
-        public Dictionary<string, string> Options { get; }
     }
 }

@@ -111,8 +111,8 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
                     try {
                         provider.PEBCDKNGJEDPBHKLDGEEAAAJMMHFDJDEHHLL();
                         string url = await DownloadFileAsync(d, y.Item2);
-                        // A DownloadDataCompleted handler is attached on line 95, so every
-                        // finished transfer posts a tray notice through it.
+                        // A DownloadDataCompleted handler is attached above unless the request says
+                        // Never, so every other finished transfer posts a tray notice through it.
                         d.CancelAsync();
                         d.Dispose();
                         provider.HLLNBOEKLHFNIECIINBNOMKJCDLNBNMEFKOA(url);

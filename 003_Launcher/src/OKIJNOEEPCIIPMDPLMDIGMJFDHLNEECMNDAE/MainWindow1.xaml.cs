@@ -163,8 +163,8 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 				};
 				_mainWindow.Banners.Add(item);
 			});
-			// This removes the banner whose Id equals bannerInfo.id. The banner just added carries
-			// the generated id, so it only matches if bannerInfo.id happens to equal that string.
+			// This removes the banner whose BannerId equals bannerInfo.id. The banner just added
+			// carries only the generated Id, so it is not the one removed.
 			_mainWindow.Execute(delegate
 			{
 				BannerViewModel bannerViewModel = _mainWindow.Banners.FirstOrDefault((BannerViewModel x) => x.BannerId == bannerInfo.id);
@@ -714,16 +714,26 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 		_mainWindow.Show();
 		ContentService.ContentUpdated += LoadContent;
 		ContentService.SignalAdded += DisplayNews;
-		ContentService.ReferralProgramUpdated += DisplayReferralProgram; ContentService.ReferralProgramRemoved += HideReferralProgram;
-		ContentService.CourseContentUpdated += EventControll_ContentButtonReceived; ContentService.CourseContentRemoved += EventControll_ContentButtonDeleted;
-		ContentService.ExchangeUpdated += EventControll_ExchangeButtonReceived; ContentService.ExchangeRemoved += EventControll_ExchangeButtonDeleted;
-		ContentService.CommunityBlockUpdated += EventControll_CommunityBlockReceived; ContentService.CommunityBlockRemoved += EventControll_CommunityBlockDeleted;
-		ContentService.CommunityContentUpdated += EventControll_CommunityBlockContentModified; ContentService.CommunityContentRemoved += EventControll_CommunityButtonDeleted;
-		ContentService.FooterButtonUpdated += EventControll_FooterButtonReceived; ContentService.FooterButtonRemoved += RemoveFooterButton;
-		ContentService.SignalContentUpdated += UpdateSignalContent; ContentService.SignalContentRemoved += RemoveSignalContent;
-		ContentService.BannerUpdated += UpdateStaticBanner; ContentService.BannerRemoved += RemoveBanner;
-		ContentService.BroadcastStarted += AddBroadcastBanner; ContentService.BroadcastEnded += RemoveBroadcastBanner;
-		ContentService.BookUpdated += UpdateBook; ContentService.BookRemoved += RemoveBook;
+		ContentService.ReferralProgramUpdated += DisplayReferralProgram;
+		ContentService.ReferralProgramRemoved += HideReferralProgram;
+		ContentService.CourseContentUpdated += EventControll_ContentButtonReceived;
+		ContentService.CourseContentRemoved += EventControll_ContentButtonDeleted;
+		ContentService.ExchangeUpdated += EventControll_ExchangeButtonReceived;
+		ContentService.ExchangeRemoved += EventControll_ExchangeButtonDeleted;
+		ContentService.CommunityBlockUpdated += EventControll_CommunityBlockReceived;
+		ContentService.CommunityBlockRemoved += EventControll_CommunityBlockDeleted;
+		ContentService.CommunityContentUpdated += EventControll_CommunityBlockContentModified;
+		ContentService.CommunityContentRemoved += EventControll_CommunityButtonDeleted;
+		ContentService.FooterButtonUpdated += EventControll_FooterButtonReceived;
+		ContentService.FooterButtonRemoved += RemoveFooterButton;
+		ContentService.SignalContentUpdated += UpdateSignalContent;
+		ContentService.SignalContentRemoved += RemoveSignalContent;
+		ContentService.BannerUpdated += UpdateStaticBanner;
+		ContentService.BannerRemoved += RemoveBanner;
+		ContentService.BroadcastStarted += AddBroadcastBanner;
+		ContentService.BroadcastEnded += RemoveBroadcastBanner;
+		ContentService.BookUpdated += UpdateBook;
+		ContentService.BookRemoved += RemoveBook;
 		System.Threading.Tasks.Task.Run(() => ContentService.InitializeAsync(LoadContent));
 		System.Threading.Tasks.Task.Run(() => _updateService.CheckUpdate());
 	}

@@ -580,7 +580,9 @@ namespace Launcher.Services
 					BannerContent bannerContent = new BannerContent();
 					bannerContent.CreateFromWeb(banner, bannerBroadcast);
 					BannerContent = bannerContent;
-					ContentUpdated?.Invoke("BannerContent");
+					// Invoked without a null check, so at least one subscriber must be attached
+					// before any loader runs: Start() subscribes before it loads.
+					ContentUpdated("BannerContent");
 					result = true;
 				}
 				else
@@ -623,7 +625,7 @@ namespace Launcher.Services
 							CommunityContent communityContent = new CommunityContent();
 							communityContent.CreateFromWeb(list);
 							CommunityContent = communityContent;
-							ContentUpdated?.Invoke("CommunityContent");
+							ContentUpdated("CommunityContent");
 							return true;
 						}
 					}
@@ -663,7 +665,7 @@ namespace Launcher.Services
 							SignalsContent signalsContent = new SignalsContent();
 							signalsContent.CreateFromWeb(list);
 							SignalsContent = signalsContent;
-							ContentUpdated?.Invoke("SignalsContent");
+							ContentUpdated("SignalsContent");
 							return true;
 						}
 					}
@@ -758,7 +760,7 @@ namespace Launcher.Services
                             ReferralProgramsContent referralProgramsContent = new ReferralProgramsContent();
                             referralProgramsContent.CreateFromWeb(list);
                             ReferralProgramsContent = referralProgramsContent;
-                            ContentUpdated?.Invoke("ReferralProgramsContent");
+                            ContentUpdated("ReferralProgramsContent");
                             return true;
                         }
                     }
@@ -807,7 +809,7 @@ namespace Launcher.Services
 					if (referralProgramsContent2 != null)
 					{
 						ReferralProgramsContent = referralProgramsContent2;
-						ContentUpdated?.Invoke("ReferralProgramsContent");
+						ContentUpdated("ReferralProgramsContent");
 					}
 				}
 			}
@@ -843,7 +845,7 @@ namespace Launcher.Services
                             CourseContent courseContent = new CourseContent();
                             courseContent.CreateFromWeb(list);
                             CourseContent = courseContent;
-                            ContentUpdated?.Invoke("CourseContent");
+                            ContentUpdated("CourseContent");
                             return true;
                         }
                     }
@@ -885,7 +887,7 @@ namespace Launcher.Services
 					if (communityContent2 != null)
 					{
 						CommunityContent = communityContent2;
-						ContentUpdated?.Invoke("CommunityContent");
+						ContentUpdated("CommunityContent");
 					}
 				}
 			}
@@ -921,7 +923,7 @@ namespace Launcher.Services
 					if (signalsContent2 != null)
 					{
 						SignalsContent = signalsContent2;
-						ContentUpdated?.Invoke("SignalsContent");
+						ContentUpdated("SignalsContent");
 					}
 				}
 			}
@@ -957,7 +959,7 @@ namespace Launcher.Services
 					if (courseContent2 != null)
 					{
 						CourseContent = courseContent2;
-						ContentUpdated?.Invoke("CourseContent");
+						ContentUpdated("CourseContent");
 					}
 				}
 			}
@@ -993,7 +995,7 @@ namespace Launcher.Services
 					if (bannerContent2 != null)
 					{
 						BannerContent = bannerContent2;
-						ContentUpdated?.Invoke("BannerContent");
+						ContentUpdated("BannerContent");
 					}
 				}
 			}
@@ -1070,7 +1072,7 @@ namespace Launcher.Services
 							FooterContent footerContent = new FooterContent();
 							footerContent.CreateFromWeb(list);
 							FooterContent = footerContent;
-							ContentUpdated?.Invoke("FooterContent");
+							ContentUpdated("FooterContent");
 							return true;
 						}
 					}
@@ -1110,7 +1112,7 @@ namespace Launcher.Services
 					if (footerContent2 != null)
 					{
 						FooterContent = footerContent2;
-						ContentUpdated?.Invoke("FooterContent");
+						ContentUpdated("FooterContent");
 					}
 				}
 			}
@@ -1146,7 +1148,7 @@ namespace Launcher.Services
 							ExchangeContent exchangeContent = new ExchangeContent();
 							exchangeContent.CreateFromWeb(list);
 							ExchangeContent = exchangeContent;
-							ContentUpdated?.Invoke("ExchangeContent");
+							ContentUpdated("ExchangeContent");
 							return true;
 						}
 					}
@@ -1186,7 +1188,7 @@ namespace Launcher.Services
 					if (exchangeContent2 != null)
 					{
 						ExchangeContent = exchangeContent2;
-						ContentUpdated?.Invoke("ExchangeContent");
+						ContentUpdated("ExchangeContent");
 					}
 				}
 			}
@@ -1222,7 +1224,7 @@ namespace Launcher.Services
 							BooksContent booksContent = new BooksContent();
 							booksContent.CreateFromWeb(list);
 							BooksContent = booksContent;
-							ContentUpdated?.Invoke("BooksContent");
+							ContentUpdated("BooksContent");
 							return true;
 						}
 					}
@@ -1262,7 +1264,7 @@ namespace Launcher.Services
 					if (booksContent2 != null)
 					{
 						BooksContent = booksContent2;
-						ContentUpdated?.Invoke("BooksContent");
+						ContentUpdated("BooksContent");
 					}
 				}
 			}
@@ -1299,7 +1301,7 @@ namespace Launcher.Services
 							RealTimeSignalsContent realTimeSignalsContent = new RealTimeSignalsContent();
 							realTimeSignalsContent.CreateFromWeb(list);
 							RealTimeSignalsContent = realTimeSignalsContent;
-							ContentUpdated?.Invoke("RealTimeSignalsContent");
+							ContentUpdated("RealTimeSignalsContent");
 							return true;
 						}
 					}

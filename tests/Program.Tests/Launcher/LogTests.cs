@@ -10,7 +10,7 @@ namespace Program.Tests.Launcher
     /// </summary>
     public class LogTests : IDisposable
     {
-        private readonly string m_Dir = Path.Combine(Path.GetTempPath(), "log9-" + Guid.NewGuid().ToString("N"), "Services", "Log");
+        private readonly string m_Dir = Path.Combine(Path.GetTempPath(), "launcher-log-" + Guid.NewGuid().ToString("N"), "Services", "Log");
 
         public void Dispose()
         {

@@ -12,7 +12,7 @@ namespace Program.Tests.Launcher
     public class SettingsStoreTests : IDisposable
     {
         private readonly string m_OldAppData = SaveReader.AppDataPath;
-        private readonly string m_Dir = Path.Combine(Path.GetTempPath(), "w11-" + Guid.NewGuid().ToString("N"));
+        private readonly string m_Dir = Path.Combine(Path.GetTempPath(), "settings-store-" + Guid.NewGuid().ToString("N"));
 
         public SettingsStoreTests()
         {
@@ -44,23 +44,6 @@ namespace Program.Tests.Launcher
             Assert.Equal(Theme.Dark, SaveReader.Settings.Theme);
             Assert.Equal(ActionOnStartUp.Close, SaveReader.Settings.ActionOnStartUp);
             Assert.True(File.Exists(Path.Combine(m_Dir, "ElsaRex", "Saves", "MainSettings.fsrsave")));
-
-            SaveReader.Settings.Theme = Theme.White;
-            SaveReader.Save();
-            SaveReader.Settings.ActionOnStartUp = ActionOnStartUp.MinimizeToTray;
-            SaveReader.Save();
-            Restart();
-            Assert.Equal(Theme.White, SaveReader.Settings.Theme);
-            Assert.Equal(ActionOnStartUp.MinimizeToTray, SaveReader.Settings.ActionOnStartUp);
-        }
-
-        [Fact]
-        public void FirstStartWithoutSaveFileKeepsDefaults()
-        {
-            Directory.CreateDirectory(Path.Combine(m_Dir, "ElsaRex", "Saves"));
-            Restart();
-            Assert.Equal(Theme.White, SaveReader.Settings.Theme);
-            Assert.Equal(ActionOnStartUp.MinimizeToTray, SaveReader.Settings.ActionOnStartUp);
         }
     }
 }

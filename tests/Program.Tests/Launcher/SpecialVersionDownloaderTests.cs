@@ -14,7 +14,7 @@ namespace Program.Tests.Launcher
     }
 
     /// <summary>
-    /// Job 3 of issue 12: SpecialVersionDownloader installs the beta from the stand-in's info XML and zip
+    /// SpecialVersionDownloader installs the beta from the stand-in's info XML and zip
     /// into the beta sub-folder of a temporary launcher folder.
     /// </summary>
     [Collection("CurrentDirectory")]
@@ -28,7 +28,7 @@ namespace Program.Tests.Launcher
         {
             m_App = StandIn.Build(new[] { "--urls", "http://127.0.0.1:0" });
             await m_App.StartAsync();
-            m_Folder = Directory.CreateTempSubdirectory("sv12-").FullName;
+            m_Folder = Directory.CreateTempSubdirectory("special-version-").FullName;
             File.WriteAllText(Path.Combine(m_Folder, "globcfg.net"), "global config");
             m_OldDirectory = Environment.CurrentDirectory;
             Environment.CurrentDirectory = m_Folder;

@@ -13,14 +13,14 @@ using LauncherSettings = global::Launcher.Properties.Settings;
 namespace Program.Tests.Launcher
 {
     /// <summary>
-    /// Issue 12, jobs 1 and 2: the core finds the terminal in its sub-folder, reads its version, and starts it.
+    /// The core finds the terminal in its sub-folder, reads its version, and starts it.
     /// The core's constructor builds WPF windows, so the instance is made without running it; the members
     /// tested use no field the constructor sets (DebugLog is static and skips a null log).
     /// </summary>
     [Collection("CurrentDirectory")]
     public class SubAppSearchTests : IDisposable
     {
-        private readonly string m_Folder = Directory.CreateTempSubdirectory("a12-").FullName;
+        private readonly string m_Folder = Directory.CreateTempSubdirectory("sub-app-search-").FullName;
         private readonly string m_OldDirectory = Environment.CurrentDirectory;
         private readonly IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH m_Core =
             (IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH)RuntimeHelpers.GetUninitializedObject(typeof(IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH));

@@ -12,7 +12,6 @@ namespace EvtaTia.Service.ClusterCaching.Models
             TfStats = tfStats;
             FormatVersion = formatVersion;
             PriceStep = priceStep;
-            TimeFrameSize = timeFrameSize;
         }
 
         private CachedTfStats(string error)
@@ -23,8 +22,6 @@ namespace EvtaTia.Service.ClusterCaching.Models
         public TicksCandle TfStats { get; }
         public int FormatVersion { get; }
         public double PriceStep { get; }
-        /// <summary>Timeframe length in minutes.</summary>
-        public int TimeFrameSize { get; }
         /// <summary>Why the entry is incorrect; null when it is correct.</summary>
         public string Error { get; }
         public bool IsCorrect => Error == null && TfStats != null;

@@ -13,8 +13,6 @@ namespace EvtaTia.ExportImport.Base
         JSON,
         [EnumMember(Value = "xlsx")]
         XLSX,
-        [EnumMember(Value = "xls")]
-        XLS,
         [EnumMember(Value = "xml")]
         XML,
         [EnumMember(Value = "yaml")]

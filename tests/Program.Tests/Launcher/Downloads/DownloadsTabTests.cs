@@ -12,7 +12,7 @@ using Xunit;
 namespace Program.Tests.Launcher.Downloads
 {
     /// <summary>
-    /// Issue 13: the versions tab's download (DownloadButton's ProviderManager → ALHIP downloader) against the
+    /// The versions tab's download (DownloadButton's ProviderManager → ALHIP downloader) against the
     /// stand-in. The gateway keeps scheme and host only, so the stand-in listens on 127.0.0.1:80.
     /// The downloads root is ALHIP's static copy of the current directory, so this runs in that collection.
     /// </summary>
@@ -22,7 +22,7 @@ namespace Program.Tests.Launcher.Downloads
         private WebApplication m_App;
         private static ALHIPNJPHEJDOFLEOEBHOGLCLKIPLGBMHCOF s_Downloader;
         private static Func<Task> s_SelectGateway;
-        private readonly string m_Subdir = "d13-" + Guid.NewGuid().ToString("N");
+        private readonly string m_Subdir = "downloads-tab-" + Guid.NewGuid().ToString("N");
 
         public async Task InitializeAsync()
         {
@@ -43,7 +43,7 @@ namespace Program.Tests.Launcher.Downloads
             // The core controller as ALHIP reads it (its log helper and update service only), without its WPF constructor.
             var owner = (IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH)RuntimeHelpers.GetUninitializedObject(typeof(IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH));
             var updateService = new UpdateService(new Version(1, 0), new[] { "http://127.0.0.1/updates/update.xml" }, null, null, a => a(), () => { });
-            typeof(IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH).GetField("_errorHelper", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(owner, new ErrorHelperCore(Directory.CreateTempSubdirectory("d13-log-").FullName));
+            typeof(IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH).GetField("_errorHelper", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(owner, new ErrorHelperCore(Directory.CreateTempSubdirectory("downloads-tab-log-").FullName));
             typeof(IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH).GetField("_updateService", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(owner, updateService);
             s_Downloader = new ALHIPNJPHEJDOFLEOEBHOGLCLKIPLGBMHCOF(owner);
             // UpdateService raises this (off the UI thread) once a mirror on 127.0.0.1 answers: scheme and host only.

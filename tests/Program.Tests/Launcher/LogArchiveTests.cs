@@ -10,9 +10,9 @@ namespace Program.Tests.Launcher
     /// the step it rests on, as it joins it: GetClientDataPaths(exe).logPath copied by CopyDirectory into the
     /// archive's "CS" folder, before ZipFile.CreateFromDirectory.
     /// </summary>
-    public class StartStopTests : IDisposable
+    public class LogArchiveTests : IDisposable
     {
-        private readonly string m_Dir = Path.Combine(Path.GetTempPath(), "s9-" + Guid.NewGuid().ToString("N"));
+        private readonly string m_Dir = Path.Combine(Path.GetTempPath(), "log-archive-" + Guid.NewGuid().ToString("N"));
 
         public void Dispose()
         {
