@@ -318,26 +318,26 @@ namespace OverlaySystem
         }
 
         /// <summary>
-        /// Runs on a thread-pool thread through the delegate's BeginInvoke, so Process.Start does
-        /// not stall the UI. StartingUriProccess is called first, on that same background thread.
+        /// Runs on a thread-pool task, so Process.Start does not stall the UI. StartingUriProccess
+        /// is called first, on that same background thread.
         /// </summary>
         public static void StartUriProccess(string uri_string)
         {
             Action dlg = () =>
             {
                 StartingUriProccess?.Invoke(uri_string);
-                Process.Start(uri_string);
+                Process.Start(new ProcessStartInfo(uri_string) { UseShellExecute = true });
             };
-            dlg.BeginInvoke(iar =>
+            System.Threading.Tasks.Task.Run(() =>
             {
-                // EndInvoke is called so that exceptions from the callback or from Process.Start
-                // are observed, and they are then discarded.
+                // Exceptions from the callback or from Process.Start are observed here and
+                // discarded.
                 try
                 {
-                    dlg.EndInvoke(iar);
+                    dlg();
                 }
                 catch (Exception) { }
-            }, null);
+            });
         }
 
         public static void StartUriProccess(Uri uri) => StartUriProccess(uri?.ToString());

@@ -9,7 +9,7 @@ namespace Launcher
     {
         private readonly string _BooksContent = "BooksContent";
 
-        private List<BookEntity> _Books;
+        private List<BookEntity> _Books = new List<BookEntity>();
 
         public List<BookEntity> Books
         {
@@ -24,7 +24,7 @@ namespace Launcher
 
         /// <summary>
         /// Only the "ru" culture gets default books; for any other culture Books keeps its previous
-        /// value, which may be null.
+        /// value, an empty list unless books were loaded before.
         /// </summary>
         public void CreateDefault(string culture)
         {

@@ -12,7 +12,8 @@ namespace Launcher.Properties
     [global::System.CodeDom.Compiler.GeneratedCode("System.Resources.Tools.StronglyTypedResourceBuilder", "17.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCode()]
     [global::System.Runtime.CompilerServices.CompilerGenerated()]
-    internal class Resources
+    // Public, as are the menu headers: MainWindow.xaml reads those through x:Static.
+    public class Resources
     {
         private static ResourceManager resourceMan;
 
@@ -364,16 +365,16 @@ namespace Launcher.Properties
         /// <summary>Looks up a localized string similar to Quik.</summary>
         internal static string lcl_txt_Exchanges_Quik => ResourceManager.GetString("lcl_txt_Exchanges_Quik", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to vector_discord.</summary>
+        /// <summary>Looks up a localized string similar to https://vendor.example/images/footer-image-discord.png.</summary>
         internal static string lcl_txt_FooterImage_Discord => ResourceManager.GetString("lcl_txt_FooterImage_Discord", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to vector_telegram.</summary>
+        /// <summary>Looks up a localized string similar to https://vendor.example/images/footer-image-telegram.png.</summary>
         internal static string lcl_txt_FooterImage_Telegram => ResourceManager.GetString("lcl_txt_FooterImage_Telegram", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to vector_vk.</summary>
+        /// <summary>Looks up a localized string similar to https://vendor.example/images/footer-image-vk.png.</summary>
         internal static string lcl_txt_FooterImage_VK => ResourceManager.GetString("lcl_txt_FooterImage_VK", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to vector_youtube.</summary>
+        /// <summary>Looks up a localized string similar to https://vendor.example/images/footer-image-youtube.png.</summary>
         internal static string lcl_txt_FooterImage_YouTube => ResourceManager.GetString("lcl_txt_FooterImage_YouTube", resourceCulture);
 
         /// <summary>Looks up a localized string similar to https://vendor.example/links/footer-links-discord.</summary>
@@ -427,8 +428,20 @@ namespace Launcher.Properties
         /// <summary>Looks up a localized string similar to Collect logs.</summary>
         internal static string lcl_txt_LogsLocation => ResourceManager.GetString("lcl_txt_LogsLocation", resourceCulture);
 
+        /// <summary>Looks up a localized string similar to Community.</summary>
+        public static string lcl_txt_Menu_CommunityTab => ResourceManager.GetString("lcl_txt_Menu_CommunityTab", resourceCulture);
+
+        /// <summary>Looks up a localized string similar to Home.</summary>
+        public static string lcl_txt_Menu_MainTab => ResourceManager.GetString("lcl_txt_Menu_MainTab", resourceCulture);
+
+        /// <summary>Looks up a localized string similar to Settings.</summary>
+        public static string lcl_txt_Menu_SettingsTab => ResourceManager.GetString("lcl_txt_Menu_SettingsTab", resourceCulture);
+
         /// <summary>Looks up a localized string similar to Download completed.</summary>
         internal static string lcl_txt_Menu_VersionsCSTab_DownloadingCompleted => ResourceManager.GetString("lcl_txt_Menu_VersionsCSTab_DownloadingCompleted", resourceCulture);
+
+        /// <summary>Looks up a localized string similar to Versions.</summary>
+        public static string lcl_txt_Menu_VersionsTab => ResourceManager.GetString("lcl_txt_Menu_VersionsTab", resourceCulture);
 
         /// <summary>Looks up a localized string similar to Error.</summary>
         internal static string lcl_txt_MessageBox_Error_Title => ResourceManager.GetString("lcl_txt_MessageBox_Error_Title", resourceCulture);

@@ -89,6 +89,17 @@ namespace Program.Tests.Launcher
             Assert.Equal(new[] { "ETHUSDT" }, received.Distinct());
         }
 
+        /// <summary>
+        /// What the window's LoadContent makes of the built-in footer buttons and books: a Uri of each footer image
+        /// and link, and one entry per book.
+        /// </summary>
+        private static void AssertDefaultsShow(int books)
+        {
+            Assert.NotEmpty(ContentService.FooterContent.FooterButtons);
+            Assert.All(ContentService.FooterContent.FooterButtons, f => Assert.True(new Uri(f.Image).IsAbsoluteUri && new Uri(f.Url).IsAbsoluteUri));
+            Assert.Equal(books, ContentService.BooksContent.Books.Count);
+        }
+
         [Fact]
         public async Task CultureWithoutContentGetsDefaults_WhichTheCacheServesWithTheServerDown()
         {
@@ -98,6 +109,7 @@ namespace Program.Tests.Launcher
             Assert.Equal(s_CachedKinds, m_Updated);
             Assert.All(ContentService.ExchangeContent.Exchanges, e => Assert.True(e.DefaultContent));
             Assert.All(ContentService.SignalsContent.Blocks, b => Assert.True(b.DefaultContent));
+            AssertDefaultsShow(0);
             Assert.Equal(8, Directory.GetFiles(Path.Combine(m_Folder, ContentService.ContentsFolder), "*_de-DE_es4.fsrsave").Length);
 
             // The next start reads the cache file: one exchange dropped from it shows.
@@ -113,9 +125,12 @@ namespace Program.Tests.Launcher
             Assert.Equal(s_CachedKinds, m_Updated);
             Assert.Equal(cached.Exchanges.Select(e => e.Name), ContentService.ExchangeContent.Exchanges.Select(e => e.Name));
 
-            // A Russian start with no cache gets the Russian defaults: they are chosen by the two-letter code.
+            // With the server down and no cache, an English start gets the built-in content; a Russian one gets the
+            // Russian defaults: they are chosen by the two-letter code.
+            Start("en-US");
+            AssertDefaultsShow(0);
             Start("ru-RU");
-            Assert.Equal(4, ContentService.BooksContent.Books.Count);
+            AssertDefaultsShow(4);
         }
     }
 }
