@@ -53,6 +53,7 @@ namespace Launcher
         private EventWaitHandle _launchEvent;
         private string globalCfgPath = Path.Combine(Environment.CurrentDirectory, "globcfg.net");
         private readonly List<System.Globalization.CultureInfo> m_availableCultures = new List<System.Globalization.CultureInfo>();
+        private IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH m_logic;
 
         #endregion
 
@@ -120,6 +121,7 @@ namespace Launcher
             }
 
             IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH logic = new IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH(e.Args);
+            m_logic = logic;
             try
             {
                 // The launch report runs on a pool task so a slow or unreachable server never
@@ -175,6 +177,8 @@ namespace Launcher
             ReleaseMutex();
             TrayNotifier.Instance.Dispose();
             base.OnExit(e);
+            // base.OnExit has run the Exit handlers, which log too; the launcher's logs close last.
+            m_logic?.ErrorHelper.Close();
         }
 
         #endregion

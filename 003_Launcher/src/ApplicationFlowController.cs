@@ -25,7 +25,7 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
         /// <summary>
         /// Looks for a sub-application's executable using several strategies. It returns true if
         /// any of them found a file. Only the Subdirectory strategy can set the release, beta and
-        /// alpha outputs. The other strategies set only path and foundPathType.
+        /// alpha outputs. The other strategies set only path, foundPathType and isOldPathFound.
         /// </summary>
         private bool TrySearchSubApp(SubApp application, SearchPathType[] searchPathTypes,
             out bool isOldPathFound, out string path, out SearchPathType foundPathType,
@@ -141,7 +141,7 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
                         string exePath;
                         if (application.MainInfo.UID == Settings.Default.CScalp_UID)
                         {
-                            exePath = Environment.CurrentDirectory + "\\" + Settings.Default.CScalp_ExeName;
+                            exePath = Path.Combine(Environment.CurrentDirectory, Settings.Default.CScalp_ExeName);
                             if (!File.Exists(exePath))
                             {
                                 continue;
@@ -149,13 +149,14 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
 
                             path = exePath;
                             foundPathType = searchPathType;
+                            isOldPathFound = true;
                             isFound = true;
                             break;
                         }
 
                         if (application.MainInfo.UID == Settings.Default.BeldaRex_UID)
                         {
-                            exePath = Environment.CurrentDirectory + "\\" + Settings.Default.BeldaRex_ExeName;
+                            exePath = Path.Combine(Environment.CurrentDirectory, Settings.Default.BeldaRex_ExeName);
                             if (!File.Exists(exePath))
                             {
                                 continue;
@@ -163,6 +164,7 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
 
                             path = exePath;
                             foundPathType = searchPathType;
+                            isOldPathFound = true;
                             isFound = true;
                             break;
                         }
@@ -187,6 +189,7 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
 
                             path = activePath;
                             foundPathType = searchPathType;
+                            isOldPathFound = true;
                             isFound = true;
                             break;
                         }
@@ -201,6 +204,7 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
 
                             path = activePath;
                             foundPathType = searchPathType;
+                            isOldPathFound = true;
                             isFound = true;
                             break;
                         }
@@ -233,7 +237,7 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
 
                             // InstallLocation is taken as stored and the exe name is appended. The
                             // file check below rejects a location that does not resolve.
-                            exePath = installLocation + "\\" + Settings.Default.CScalp_ExeName;
+                            exePath = Path.Combine(installLocation, Settings.Default.CScalp_ExeName);
                             if (!File.Exists(exePath))
                             {
                                 continue;
@@ -241,6 +245,7 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
 
                             path = exePath;
                             foundPathType = searchPathType;
+                            isOldPathFound = true;
                             isFound = true;
                             break;
                         }
@@ -253,7 +258,7 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
                                 continue;
                             }
 
-                            exePath = installLocation + "\\" + Settings.Default.BeldaRex_ExeName;
+                            exePath = Path.Combine(installLocation, Settings.Default.BeldaRex_ExeName);
                             if (!File.Exists(exePath))
                             {
                                 continue;
@@ -261,6 +266,7 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
 
                             path = exePath;
                             foundPathType = searchPathType;
+                            isOldPathFound = true;
                             isFound = true;
                             break;
                         }

@@ -157,6 +157,7 @@ namespace Launcher
             // every IsSelected flag.
             this.ActionSelectors.Select(x => x.IsSelected = false).ToList();
             this.ActionSelectors[Ndx].IsSelected = true;    
+            this.LauncherAction = settings.ActionOnStartUp;
         }
         public void ClearCommunity()
         {

@@ -1,7 +1,8 @@
 // Stand-in for the launcher's alpha/beta (special version) hosts: the update mirror's info XMLs
 // (<item><version/><url/></item>) and the zips they point to, and the content server's
 // GET api/terminalspecialversions (minimal special version as JSON). The zips are built in memory and hold
-// a terminal exe named as the launcher's CScalp_ExeName default ("CScalp.exe", copied from its settings).
+// a terminal exe named as the launcher's CScalp_ExeName default ("CScalp.exe", copied from its settings): the
+// stand-in terminal (stubs/StandInTerminal), whose file version is Version.
 // Extra kinds for tests: "noexe" (zip without the exe), "nolength" (no Content-Length header),
 // "stalled" (sends half the zip, then waits until the client goes away).
 using System.IO.Compression;
@@ -21,8 +22,16 @@ namespace StandInServer
                 var names = withExe ? new[] { ExeName, "data/readme.txt" } : new[] { "data/readme.txt" };
                 foreach (var name in names)
                 {
-                    using var entry = new StreamWriter(zip.CreateEntry(name).Open());
-                    entry.Write(name == ExeName ? "MZ stand-in terminal " + Version : "special version " + Version);
+                    using var entry = zip.CreateEntry(name).Open();
+                    if (name == ExeName)
+                    {
+                        using var terminal = typeof(SpecialVersionRoutes).Assembly.GetManifestResourceStream("StandInTerminal.dll");
+                        terminal.CopyTo(entry);
+                    }
+                    else
+                    {
+                        entry.Write(System.Text.Encoding.UTF8.GetBytes("special version " + Version));
+                    }
                 }
             }
             return memory.ToArray();

@@ -208,6 +208,18 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
 						eventWaitStop.Set();
 					});
 					app.ViewModel.IsStarted = true;
+					// With the terminal started, the launcher does what the settings tab says.
+					((IApplicationFlowController)this).ExecuteInMainThread(delegate
+					{
+						if (_mainWindow.LauncherAction == ActionOnStartUp.MinimizeToTray)
+						{
+							MimimizeToTray();
+						}
+						else if (_mainWindow.LauncherAction == ActionOnStartUp.Close)
+						{
+							Stop();
+						}
+					});
 				}
 				catch (Exception ex)
 				{

@@ -427,9 +427,10 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
 
         private void OnSecondaryLaunchRequested(object sender, EventArgs e)
         {
+            // PB has no exe: as its tile's launch does, the item opens its site.
             if (MABMGGEAAFABCEOLAOKMOBLGGHJCOGBIBKEG.ViewModel.CanLaunch)
             {
-                LaunchSubApp(MABMGGEAAFABCEOLAOKMOBLGGHJCOGBIBKEG, false, false, false);
+                HyperlinkHelper.StartUriProccess(Properties.Resources.lcl_txt_PropBroker_Url);
             }
         }
 

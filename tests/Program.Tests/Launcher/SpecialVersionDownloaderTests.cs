@@ -1,4 +1,6 @@
+using System.Runtime.CompilerServices;
 using Launcher.AlphaBetaController;
+using OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE;
 using Microsoft.AspNetCore.Builder;
 using StandInServer;
 using Xunit;
@@ -71,6 +73,9 @@ namespace Program.Tests.Launcher
             Assert.Equal((true, Path.Combine(beta, SpecialVersionRoutes.ExeName)), completed);
             Assert.True(File.Exists(Path.Combine(beta, "data", "readme.txt")));
             Assert.True(File.Exists(Path.Combine(beta, "globcfg.net")));
+            // The tile reads the installed terminal's version as the launcher does; it is the announced one.
+            var core = (IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH)RuntimeHelpers.GetUninitializedObject(typeof(IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH));
+            Assert.Equal(new Version(SpecialVersionRoutes.Version), core.GetApplicationVersionFromPath(completed.Value.Path));
             // The saved zip is closed again once installed.
             using (File.Open(Path.Combine(m_Folder, "Downloads", "CScalp_1.2.3_beta.zip"), FileMode.Open, FileAccess.ReadWrite, FileShare.None))
             {

@@ -38,14 +38,14 @@ namespace Program.Tests.Launcher
         }
 
         /// <summary>
-        /// The search order the constructor uses when an exe sits beside the launcher: current folder and the
-        /// registry keys find nothing (no registry on Linux), the release sub-folder holds the exe.
+        /// Puts a terminal exe (an assembly with a file version) into the given folder under the launcher's folder
+        /// and searches the CScalp tile in the order the constructor uses when an exe sits beside the launcher:
+        /// current folder, registry keys (none on Linux), uninstall keys, sub-folders. Returns the exe and the
+        /// out values: isOldPathFound, path, foundPathType, isReleasePathFound, releasePath, isBetaPathFound, betaPath...
         /// </summary>
-        [Fact]
-        public void TrySearchSubApp_ExeInReleaseSubfolder_FoundWithVersion()
+        private (string Exe, object[] Found) SearchCScalpWithExeIn(string folder)
         {
-            var sub = Directory.CreateDirectory(Path.Combine(m_Folder, LauncherSettings.Default.CScalp_SubdirName)).FullName;
-            var exe = Path.Combine(sub, LauncherSettings.Default.CScalp_ExeName);
+            var exe = Path.Combine(Directory.CreateDirectory(Path.Combine(m_Folder, folder)).FullName, LauncherSettings.Default.CScalp_ExeName);
             File.Copy(typeof(SubApp).Assembly.Location, exe);
             Environment.CurrentDirectory = m_Folder;
             // SubApp's view model holds a WPF Thickness, so the tile is made without it: the search reads MainInfo only.
@@ -55,11 +55,31 @@ namespace Program.Tests.Launcher
             var args = new object[] { app, types, null, null, null, null, null, null, null, null, null };
 
             Assert.True((bool)Call("TrySearchSubApp", args));
+            return (exe, args.Skip(2).ToArray());
+        }
 
-            // isOldPathFound, path, foundPathType, isReleasePathFound, releasePath, isBetaPathFound, betaPath...
-            Assert.Equal(new object[] { false, null, SearchPathType.None, true, exe, false, null, false, null }, args.Skip(2));
+        [Fact]
+        public void TrySearchSubApp_ExeInReleaseSubfolder_FoundWithVersion()
+        {
+            var (exe, found) = SearchCScalpWithExeIn(LauncherSettings.Default.CScalp_SubdirName);
+
+            Assert.Equal(new object[] { false, null, SearchPathType.None, true, exe, false, null, false, null }, found);
             Assert.Equal(new Version(1, 0, 0, 0), Call("GetApplicationVersionFromPath", exe));
             Assert.Equal("v1.0.0.0", Call("GetFileTitleFromVersion", exe));
+        }
+
+        /// <summary>
+        /// An exe beside the launcher is found first and reported as the path the constructor gives the tile
+        /// (it reads isOldPathFound), so the tile gets its path and version.
+        /// </summary>
+        [Fact]
+        public void TrySearchSubApp_ExeInCurrentFolder_FoundAsTilePathWithVersion()
+        {
+            var (exe, found) = SearchCScalpWithExeIn(".");
+
+            Assert.Equal(new object[] { true, Path.Combine(m_Folder, LauncherSettings.Default.CScalp_ExeName), SearchPathType.CurrentDirectory,
+                false, null, false, null, false, null }, found);
+            Assert.Equal(new Version(1, 0, 0, 0), Call("GetApplicationVersionFromPath", found[1]));
         }
 
         /// <summary>

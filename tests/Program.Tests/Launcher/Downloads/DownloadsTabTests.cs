@@ -1,4 +1,3 @@
-using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using global::Launcher;
@@ -13,7 +12,7 @@ namespace Program.Tests.Launcher.Downloads
 {
     /// <summary>
     /// The versions tab's download (DownloadButton's ProviderManager → ALHIP downloader) against the
-    /// stand-in. The gateway keeps scheme and host only, so the stand-in listens on 127.0.0.1:80.
+    /// stand-in on a free port; the test raises the gateway selection with that port itself.
     /// The downloads root is ALHIP's static copy of the current directory, so this runs in that collection.
     /// </summary>
     [Collection("CurrentDirectory")]
@@ -21,35 +20,31 @@ namespace Program.Tests.Launcher.Downloads
     {
         private WebApplication m_App;
         private static ALHIPNJPHEJDOFLEOEBHOGLCLKIPLGBMHCOF s_Downloader;
-        private static Func<Task> s_SelectGateway;
+        private static Func<string, Task> s_SelectGateway;
+        private string m_Gateway;
         private readonly string m_Subdir = "downloads-tab-" + Guid.NewGuid().ToString("N");
 
         public async Task InitializeAsync()
         {
-            m_App = StandIn.Build(new[] { "--urls", "http://127.0.0.1:80" });
-            try
-            {
-                await m_App.StartAsync();
-            }
-            catch (IOException ex) when (ex.InnerException is SocketException || ex.Message.Contains("address already in use"))
-            {
-                throw new InvalidOperationException("Port 80 on 127.0.0.1 is busy (or needs root); the download gateway can only reach port 80.", ex);
-            }
+            m_App = StandIn.Build(new[] { "--urls", "http://127.0.0.1:0" });
+            await m_App.StartAsync();
+            m_Gateway = m_App.Urls.First();
             if (s_Downloader != null)
             {
+                await s_SelectGateway(m_Gateway);
                 return;
             }
             // One downloader for the class, as the program makes one: its loop runs from the first gateway selection on.
             // The core controller as ALHIP reads it (its log helper and update service only), without its WPF constructor.
             var owner = (IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH)RuntimeHelpers.GetUninitializedObject(typeof(IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH));
-            var updateService = new UpdateService(new Version(1, 0), new[] { "http://127.0.0.1/updates/update.xml" }, null, null, a => a(), () => { });
+            var updateService = new UpdateService(new Version(1, 0), new[] { m_Gateway + "/updates/update.xml" }, null, null, a => a(), () => { });
             typeof(IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH).GetField("_errorHelper", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(owner, new ErrorHelperCore(Directory.CreateTempSubdirectory("downloads-tab-log-").FullName));
             typeof(IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH).GetField("_updateService", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(owner, updateService);
             s_Downloader = new ALHIPNJPHEJDOFLEOEBHOGLCLKIPLGBMHCOF(owner);
-            // UpdateService raises this (off the UI thread) once a mirror on 127.0.0.1 answers: scheme and host only.
-            s_SelectGateway = () => Task.Run(() => ((UpdateService.GatewaySelectedHandler)typeof(UpdateService)
-                .GetField("OnGatewaySelected", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(updateService))("http://127.0.0.1"));
-            await s_SelectGateway();
+            // UpdateService raises this (off the UI thread) once a mirror answers.
+            s_SelectGateway = gateway => Task.Run(() => ((UpdateService.GatewaySelectedHandler)typeof(UpdateService)
+                .GetField("OnGatewaySelected", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(updateService))(gateway));
+            await s_SelectGateway(m_Gateway);
         }
 
         public async Task DisposeAsync()
@@ -110,7 +105,7 @@ namespace Program.Tests.Launcher.Downloads
         [Fact]
         public async Task Download_GatewaySelectedAgain_DownloadsStillOneAtATime()
         {
-            await s_SelectGateway();
+            await s_SelectGateway(m_Gateway);
             var events = new List<string>();
 
             await Task.WhenAll(DownloadAsync("/downloads/CScalp/CScalpSetup.exe", m_Subdir + "\\a.exe", events),
