@@ -32,595 +32,398 @@ namespace Launcher.Properties
             set { resourceCulture = value; }
         }
 
-        /// <summary>Looks up a localized string similar to Terminal for prop trading..</summary>
         internal static string lcl_txt_BeldaRex_Info => ResourceManager.GetString("lcl_txt_BeldaRex_Info", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Launch.</summary>
         internal static string lcl_txt_BeldaRex_LaunchText => ResourceManager.GetString("lcl_txt_BeldaRex_LaunchText", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to BeldaRex.</summary>
         internal static string lcl_txt_BeldaRex_Title => ResourceManager.GetString("lcl_txt_BeldaRex_Title", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/binance-referral-link.</summary>
         internal static string lcl_txt_BinanceReferralLink => ResourceManager.GetString("lcl_txt_BinanceReferralLink", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/images/books-open-cypto-prop-cover.png.</summary>
         internal static string lcl_txt_Books_OpenCyptoProp_Cover => ResourceManager.GetString("lcl_txt_Books_OpenCyptoProp_Cover", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Open Cypto Prop: more information..</summary>
         internal static string lcl_txt_Books_OpenCyptoProp_Description => ResourceManager.GetString("lcl_txt_Books_OpenCyptoProp_Description", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Open Cypto Prop.</summary>
         internal static string lcl_txt_Books_OpenCyptoProp_Header => ResourceManager.GetString("lcl_txt_Books_OpenCyptoProp_Header", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/books-open-cypto-prop-url.</summary>
         internal static string lcl_txt_Books_OpenCyptoProp_Url => ResourceManager.GetString("lcl_txt_Books_OpenCyptoProp_Url", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/images/books-prop-trading-cover.png.</summary>
         internal static string lcl_txt_Books_PropTrading_Cover => ResourceManager.GetString("lcl_txt_Books_PropTrading_Cover", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Prop Trading: more information..</summary>
         internal static string lcl_txt_Books_PropTrading_Description => ResourceManager.GetString("lcl_txt_Books_PropTrading_Description", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Prop Trading.</summary>
         internal static string lcl_txt_Books_PropTrading_Header => ResourceManager.GetString("lcl_txt_Books_PropTrading_Header", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/books-prop-trading-url.</summary>
         internal static string lcl_txt_Books_PropTrading_Url => ResourceManager.GetString("lcl_txt_Books_PropTrading_Url", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/images/books-risk-manager-cover.png.</summary>
         internal static string lcl_txt_Books_RiskManager_Cover => ResourceManager.GetString("lcl_txt_Books_RiskManager_Cover", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Risk Manager: more information..</summary>
         internal static string lcl_txt_Books_RiskManager_Description => ResourceManager.GetString("lcl_txt_Books_RiskManager_Description", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Risk Manager.</summary>
         internal static string lcl_txt_Books_RiskManager_Header => ResourceManager.GetString("lcl_txt_Books_RiskManager_Header", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/books-risk-manager-url.</summary>
         internal static string lcl_txt_Books_RiskManager_Url => ResourceManager.GetString("lcl_txt_Books_RiskManager_Url", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/images/books-scalping-cover.png.</summary>
         internal static string lcl_txt_Books_Scalping_Cover => ResourceManager.GetString("lcl_txt_Books_Scalping_Cover", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Scalping: more information..</summary>
         internal static string lcl_txt_Books_Scalping_Description => ResourceManager.GetString("lcl_txt_Books_Scalping_Description", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Scalping.</summary>
         internal static string lcl_txt_Books_Scalping_Header => ResourceManager.GetString("lcl_txt_Books_Scalping_Header", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/books-scalping-url.</summary>
         internal static string lcl_txt_Books_Scalping_Url => ResourceManager.GetString("lcl_txt_Books_Scalping_Url", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/bybit-referral-link.</summary>
         internal static string lcl_txt_BybitReferralLink => ResourceManager.GetString("lcl_txt_BybitReferralLink", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to A licence is needed to use CScalp. Get one on the website..</summary>
         internal static string lcl_txt_CScalp_GetLicenseExplain => ResourceManager.GetString("lcl_txt_CScalp_GetLicenseExplain", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/c-scalp-get-license-link.</summary>
         internal static string lcl_txt_CScalp_GetLicenseLink => ResourceManager.GetString("lcl_txt_CScalp_GetLicenseLink", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Trading terminal for scalping..</summary>
         internal static string lcl_txt_CScalp_Info => ResourceManager.GetString("lcl_txt_CScalp_Info", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Launch.</summary>
         internal static string lcl_txt_CScalp_LaunchText => ResourceManager.GetString("lcl_txt_CScalp_LaunchText", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Launch.</summary>
         internal static string lcl_txt_CScalp_ShortLaunchText => ResourceManager.GetString("lcl_txt_CScalp_ShortLaunchText", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to CScalp.</summary>
         internal static string lcl_txt_CScalp_Title => ResourceManager.GetString("lcl_txt_CScalp_Title", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to The launcher will restart to change the language. Continue?.</summary>
         internal static string lcl_txt_ChangeLanguage => ResourceManager.GetString("lcl_txt_ChangeLanguage", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to The language could not be changed..</summary>
         internal static string lcl_txt_ChangeLanguage_Error => ResourceManager.GetString("lcl_txt_ChangeLanguage_Error", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Open.</summary>
         internal static string lcl_txt_CommunityTab_Discord_ButtonText => ResourceManager.GetString("lcl_txt_CommunityTab_Discord_ButtonText", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Discord.</summary>
         internal static string lcl_txt_CommunityTab_Discord_Header => ResourceManager.GetString("lcl_txt_CommunityTab_Discord_Header", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Discord: more information..</summary>
         internal static string lcl_txt_CommunityTab_Discord_Info => ResourceManager.GetString("lcl_txt_CommunityTab_Discord_Info", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/community-tab-discord-url.</summary>
         internal static string lcl_txt_CommunityTab_Discord_Url => ResourceManager.GetString("lcl_txt_CommunityTab_Discord_Url", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Open.</summary>
         internal static string lcl_txt_CommunityTab_Instagram_ButtonText => ResourceManager.GetString("lcl_txt_CommunityTab_Instagram_ButtonText", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Instagram.</summary>
         internal static string lcl_txt_CommunityTab_Instagram_Header => ResourceManager.GetString("lcl_txt_CommunityTab_Instagram_Header", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Instagram: more information..</summary>
         internal static string lcl_txt_CommunityTab_Instagram_Info => ResourceManager.GetString("lcl_txt_CommunityTab_Instagram_Info", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/community-tab-instagram-url.</summary>
         internal static string lcl_txt_CommunityTab_Instagram_Url => ResourceManager.GetString("lcl_txt_CommunityTab_Instagram_Url", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Open.</summary>
         internal static string lcl_txt_CommunityTab_Telegram_CScalpBot_ButtonText => ResourceManager.GetString("lcl_txt_CommunityTab_Telegram_CScalpBot_ButtonText", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Telegram C Scalp Bot.</summary>
         internal static string lcl_txt_CommunityTab_Telegram_CScalpBot_Header => ResourceManager.GetString("lcl_txt_CommunityTab_Telegram_CScalpBot_Header", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Telegram C Scalp Bot: more information..</summary>
         internal static string lcl_txt_CommunityTab_Telegram_CScalpBot_Info => ResourceManager.GetString("lcl_txt_CommunityTab_Telegram_CScalpBot_Info", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Community Tab Telegram C Scalp Bot Tool Tip.</summary>
         internal static string lcl_txt_CommunityTab_Telegram_CScalpBot_ToolTip => ResourceManager.GetString("lcl_txt_CommunityTab_Telegram_CScalpBot_ToolTip", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/community-tab-telegram-c-scalp-bot-url.</summary>
         internal static string lcl_txt_CommunityTab_Telegram_CScalpBot_Url => ResourceManager.GetString("lcl_txt_CommunityTab_Telegram_CScalpBot_Url", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Open.</summary>
         internal static string lcl_txt_CommunityTab_Telegram_ChatStock_ButtonText => ResourceManager.GetString("lcl_txt_CommunityTab_Telegram_ChatStock_ButtonText", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Telegram Chat Stock.</summary>
         internal static string lcl_txt_CommunityTab_Telegram_ChatStock_Header => ResourceManager.GetString("lcl_txt_CommunityTab_Telegram_ChatStock_Header", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Telegram Chat Stock: more information..</summary>
         internal static string lcl_txt_CommunityTab_Telegram_ChatStock_Info => ResourceManager.GetString("lcl_txt_CommunityTab_Telegram_ChatStock_Info", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/community-tab-telegram-chat-stock-url.</summary>
         internal static string lcl_txt_CommunityTab_Telegram_ChatStock_Url => ResourceManager.GetString("lcl_txt_CommunityTab_Telegram_ChatStock_Url", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Open.</summary>
         internal static string lcl_txt_CommunityTab_Telegram_Chat_ButtonText => ResourceManager.GetString("lcl_txt_CommunityTab_Telegram_Chat_ButtonText", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Telegram Chat.</summary>
         internal static string lcl_txt_CommunityTab_Telegram_Chat_Header => ResourceManager.GetString("lcl_txt_CommunityTab_Telegram_Chat_Header", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Telegram Chat: more information..</summary>
         internal static string lcl_txt_CommunityTab_Telegram_Chat_Info => ResourceManager.GetString("lcl_txt_CommunityTab_Telegram_Chat_Info", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/community-tab-telegram-chat-url.</summary>
         internal static string lcl_txt_CommunityTab_Telegram_Chat_Url => ResourceManager.GetString("lcl_txt_CommunityTab_Telegram_Chat_Url", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Open.</summary>
         internal static string lcl_txt_CommunityTab_Telegram_SignalsStock_ButtonText => ResourceManager.GetString("lcl_txt_CommunityTab_Telegram_SignalsStock_ButtonText", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Telegram Stock.</summary>
         internal static string lcl_txt_CommunityTab_Telegram_SignalsStock_Header => ResourceManager.GetString("lcl_txt_CommunityTab_Telegram_SignalsStock_Header", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Telegram Stock: more information..</summary>
         internal static string lcl_txt_CommunityTab_Telegram_SignalsStock_Info => ResourceManager.GetString("lcl_txt_CommunityTab_Telegram_SignalsStock_Info", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/community-tab-telegram-signals-stock-url.</summary>
         internal static string lcl_txt_CommunityTab_Telegram_SignalsStock_Url => ResourceManager.GetString("lcl_txt_CommunityTab_Telegram_SignalsStock_Url", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Open.</summary>
         internal static string lcl_txt_CommunityTab_Telegram_Signals_ButtonText => ResourceManager.GetString("lcl_txt_CommunityTab_Telegram_Signals_ButtonText", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Telegram.</summary>
         internal static string lcl_txt_CommunityTab_Telegram_Signals_Header => ResourceManager.GetString("lcl_txt_CommunityTab_Telegram_Signals_Header", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Telegram: more information..</summary>
         internal static string lcl_txt_CommunityTab_Telegram_Signals_Info => ResourceManager.GetString("lcl_txt_CommunityTab_Telegram_Signals_Info", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/community-tab-telegram-signals-url.</summary>
         internal static string lcl_txt_CommunityTab_Telegram_Signals_Url => ResourceManager.GetString("lcl_txt_CommunityTab_Telegram_Signals_Url", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Open.</summary>
         internal static string lcl_txt_CommunityTab_Telegram_SupportBot_ButtonText => ResourceManager.GetString("lcl_txt_CommunityTab_Telegram_SupportBot_ButtonText", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Telegram Support Bot.</summary>
         internal static string lcl_txt_CommunityTab_Telegram_SupportBot_Header => ResourceManager.GetString("lcl_txt_CommunityTab_Telegram_SupportBot_Header", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Telegram Support Bot: more information..</summary>
         internal static string lcl_txt_CommunityTab_Telegram_SupportBot_Info => ResourceManager.GetString("lcl_txt_CommunityTab_Telegram_SupportBot_Info", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Community Tab Telegram Support Bot Tool Tip.</summary>
         internal static string lcl_txt_CommunityTab_Telegram_SupportBot_ToolTip => ResourceManager.GetString("lcl_txt_CommunityTab_Telegram_SupportBot_ToolTip", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/community-tab-telegram-support-bot-url.</summary>
         internal static string lcl_txt_CommunityTab_Telegram_SupportBot_Url => ResourceManager.GetString("lcl_txt_CommunityTab_Telegram_SupportBot_Url", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Open.</summary>
         internal static string lcl_txt_CommunityTab_Telegram_Traders_ButtonText => ResourceManager.GetString("lcl_txt_CommunityTab_Telegram_Traders_ButtonText", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Telegram Traders.</summary>
         internal static string lcl_txt_CommunityTab_Telegram_Traders_Header => ResourceManager.GetString("lcl_txt_CommunityTab_Telegram_Traders_Header", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Telegram Traders: more information..</summary>
         internal static string lcl_txt_CommunityTab_Telegram_Traders_Info => ResourceManager.GetString("lcl_txt_CommunityTab_Telegram_Traders_Info", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/community-tab-telegram-traders-url.</summary>
         internal static string lcl_txt_CommunityTab_Telegram_Traders_Url => ResourceManager.GetString("lcl_txt_CommunityTab_Telegram_Traders_Url", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Open.</summary>
         internal static string lcl_txt_CommunityTab_Telegram_Trading_ButtonText => ResourceManager.GetString("lcl_txt_CommunityTab_Telegram_Trading_ButtonText", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Telegram Trading.</summary>
         internal static string lcl_txt_CommunityTab_Telegram_Trading_Header => ResourceManager.GetString("lcl_txt_CommunityTab_Telegram_Trading_Header", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Telegram Trading: more information..</summary>
         internal static string lcl_txt_CommunityTab_Telegram_Trading_Info => ResourceManager.GetString("lcl_txt_CommunityTab_Telegram_Trading_Info", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/community-tab-telegram-trading-url.</summary>
         internal static string lcl_txt_CommunityTab_Telegram_Trading_Url => ResourceManager.GetString("lcl_txt_CommunityTab_Telegram_Trading_Url", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Open.</summary>
         internal static string lcl_txt_CommunityTab_Youtube_Channel_ButtonText => ResourceManager.GetString("lcl_txt_CommunityTab_Youtube_Channel_ButtonText", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Youtube Channel.</summary>
         internal static string lcl_txt_CommunityTab_Youtube_Channel_Header => ResourceManager.GetString("lcl_txt_CommunityTab_Youtube_Channel_Header", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Youtube Channel: more information..</summary>
         internal static string lcl_txt_CommunityTab_Youtube_Channel_Info => ResourceManager.GetString("lcl_txt_CommunityTab_Youtube_Channel_Info", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/community-tab-youtube-channel-url.</summary>
         internal static string lcl_txt_CommunityTab_Youtube_Channel_Url => ResourceManager.GetString("lcl_txt_CommunityTab_Youtube_Channel_Url", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to The update was cancelled automatically..</summary>
         internal static string lcl_txt_CoreUpdater_AutoCancelUpdate => ResourceManager.GetString("lcl_txt_CoreUpdater_AutoCancelUpdate", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Update cancelled.</summary>
         internal static string lcl_txt_CoreUpdater_CancelUpdate_Header => ResourceManager.GetString("lcl_txt_CoreUpdater_CancelUpdate_Header", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Access to a file or folder was denied: {replace}.</summary>
         internal static string lcl_txt_CoreUpdater_FileOrDirectoryAccesDenied => ResourceManager.GetString("lcl_txt_CoreUpdater_FileOrDirectoryAccesDenied", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Update is not possible.</summary>
         internal static string lcl_txt_CoreUpdater_UpdateNotPosible_Header => ResourceManager.GetString("lcl_txt_CoreUpdater_UpdateNotPosible_Header", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to You cancelled the update..</summary>
         internal static string lcl_txt_CoreUpdater_UserCancelUpdate => ResourceManager.GetString("lcl_txt_CoreUpdater_UserCancelUpdate", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Open.</summary>
         internal static string lcl_txt_CourseTab_Crypto_ButtonText => ResourceManager.GetString("lcl_txt_CourseTab_Crypto_ButtonText", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Crypto.</summary>
         internal static string lcl_txt_CourseTab_Crypto_Header => ResourceManager.GetString("lcl_txt_CourseTab_Crypto_Header", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Crypto: more information..</summary>
         internal static string lcl_txt_CourseTab_Crypto_Info => ResourceManager.GetString("lcl_txt_CourseTab_Crypto_Info", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/course-tab-crypto-url.</summary>
         internal static string lcl_txt_CourseTab_Crypto_Url => ResourceManager.GetString("lcl_txt_CourseTab_Crypto_Url", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Open.</summary>
         internal static string lcl_txt_CourseTab_Stock_ButtonText => ResourceManager.GetString("lcl_txt_CourseTab_Stock_ButtonText", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Stock.</summary>
         internal static string lcl_txt_CourseTab_Stock_Header => ResourceManager.GetString("lcl_txt_CourseTab_Stock_Header", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Stock: more information..</summary>
         internal static string lcl_txt_CourseTab_Stock_Info => ResourceManager.GetString("lcl_txt_CourseTab_Stock_Info", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/course-tab-stock-url.</summary>
         internal static string lcl_txt_CourseTab_Stock_Url => ResourceManager.GetString("lcl_txt_CourseTab_Stock_Url", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/crypto-chat-button-url.</summary>
         internal static string lcl_txt_CryptoChat_Button_Url => ResourceManager.GetString("lcl_txt_CryptoChat_Button_Url", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Register.</summary>
         internal static string lcl_txt_Diary_AdditionalLaunchText => ResourceManager.GetString("lcl_txt_Diary_AdditionalLaunchText", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/diary-additional-url.</summary>
         internal static string lcl_txt_Diary_AdditionalUrl => ResourceManager.GetString("lcl_txt_Diary_AdditionalUrl", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Keep a journal of your trades..</summary>
         internal static string lcl_txt_Diary_Info => ResourceManager.GetString("lcl_txt_Diary_Info", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Open.</summary>
         internal static string lcl_txt_Diary_LaunchText => ResourceManager.GetString("lcl_txt_Diary_LaunchText", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Trade Diary.</summary>
         internal static string lcl_txt_Diary_Title => ResourceManager.GetString("lcl_txt_Diary_Title", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/diary-url.</summary>
         internal static string lcl_txt_Diary_Url => ResourceManager.GetString("lcl_txt_Diary_Url", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Cancel download.</summary>
         internal static string lcl_txt_DownloadMessageBox_Cancel_Caution => ResourceManager.GetString("lcl_txt_DownloadMessageBox_Cancel_Caution", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Do you want to cancel the download?.</summary>
         internal static string lcl_txt_DownloadMessageBox_Cancel_Message => ResourceManager.GetString("lcl_txt_DownloadMessageBox_Cancel_Message", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Download the alpha version?.</summary>
         internal static string lcl_txt_DownloadMessageBox_IsDownloadAlpha => ResourceManager.GetString("lcl_txt_DownloadMessageBox_IsDownloadAlpha", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Download the beta version?.</summary>
         internal static string lcl_txt_DownloadMessageBox_IsDownloadBeta => ResourceManager.GetString("lcl_txt_DownloadMessageBox_IsDownloadBeta", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Alpha version.</summary>
         internal static string lcl_txt_DownloadMessageBox_Title_Alpha => ResourceManager.GetString("lcl_txt_DownloadMessageBox_Title_Alpha", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Beta version.</summary>
         internal static string lcl_txt_DownloadMessageBox_Title_Beta => ResourceManager.GetString("lcl_txt_DownloadMessageBox_Title_Beta", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Binance.</summary>
         internal static string lcl_txt_Exchanges_Binance => ResourceManager.GetString("lcl_txt_Exchanges_Binance", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Bitfinex.</summary>
         internal static string lcl_txt_Exchanges_Bitfinex => ResourceManager.GetString("lcl_txt_Exchanges_Bitfinex", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Bybit.</summary>
         internal static string lcl_txt_Exchanges_Bybit => ResourceManager.GetString("lcl_txt_Exchanges_Bybit", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Dydx.</summary>
         internal static string lcl_txt_Exchanges_Dydx => ResourceManager.GetString("lcl_txt_Exchanges_Dydx", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Exmo.</summary>
         internal static string lcl_txt_Exchanges_Exmo => ResourceManager.GetString("lcl_txt_Exchanges_Exmo", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Finam.</summary>
         internal static string lcl_txt_Exchanges_Finam => ResourceManager.GetString("lcl_txt_Exchanges_Finam", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Huobi.</summary>
         internal static string lcl_txt_Exchanges_Huobi => ResourceManager.GetString("lcl_txt_Exchanges_Huobi", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Iti.</summary>
         internal static string lcl_txt_Exchanges_Iti => ResourceManager.GetString("lcl_txt_Exchanges_Iti", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Okex.</summary>
         internal static string lcl_txt_Exchanges_Okex => ResourceManager.GetString("lcl_txt_Exchanges_Okex", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Quik.</summary>
         internal static string lcl_txt_Exchanges_Quik => ResourceManager.GetString("lcl_txt_Exchanges_Quik", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/images/footer-image-discord.png.</summary>
         internal static string lcl_txt_FooterImage_Discord => ResourceManager.GetString("lcl_txt_FooterImage_Discord", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/images/footer-image-telegram.png.</summary>
         internal static string lcl_txt_FooterImage_Telegram => ResourceManager.GetString("lcl_txt_FooterImage_Telegram", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/images/footer-image-vk.png.</summary>
         internal static string lcl_txt_FooterImage_VK => ResourceManager.GetString("lcl_txt_FooterImage_VK", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/images/footer-image-youtube.png.</summary>
         internal static string lcl_txt_FooterImage_YouTube => ResourceManager.GetString("lcl_txt_FooterImage_YouTube", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/footer-links-discord.</summary>
         internal static string lcl_txt_FooterLinks_Discord => ResourceManager.GetString("lcl_txt_FooterLinks_Discord", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/footer-links-telegram.</summary>
         internal static string lcl_txt_FooterLinks_Telegram => ResourceManager.GetString("lcl_txt_FooterLinks_Telegram", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/footer-links-vk.</summary>
         internal static string lcl_txt_FooterLinks_VK => ResourceManager.GetString("lcl_txt_FooterLinks_VK", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/footer-links-you-tube.</summary>
         internal static string lcl_txt_FooterLinks_YouTube => ResourceManager.GetString("lcl_txt_FooterLinks_YouTube", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Discord.</summary>
         internal static string lcl_txt_FooterTooltips_Discord => ResourceManager.GetString("lcl_txt_FooterTooltips_Discord", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Telegram.</summary>
         internal static string lcl_txt_FooterTooltips_Telegram => ResourceManager.GetString("lcl_txt_FooterTooltips_Telegram", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to VK.</summary>
         internal static string lcl_txt_FooterTooltips_VK => ResourceManager.GetString("lcl_txt_FooterTooltips_VK", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Youtube.</summary>
         internal static string lcl_txt_FooterTooltips_Youtube => ResourceManager.GetString("lcl_txt_FooterTooltips_Youtube", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/huobi-referral-link.</summary>
         internal static string lcl_txt_HuobiReferralLink => ResourceManager.GetString("lcl_txt_HuobiReferralLink", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Alpha version.</summary>
         internal static string lcl_txt_LaunchApp_Alpha_InstallErorr_Caption => ResourceManager.GetString("lcl_txt_LaunchApp_Alpha_InstallErorr_Caption", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to The alpha version could not be installed..</summary>
         internal static string lcl_txt_LaunchApp_Alpha_InstallErorr_Message => ResourceManager.GetString("lcl_txt_LaunchApp_Alpha_InstallErorr_Message", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Beta version.</summary>
         internal static string lcl_txt_LaunchApp_Beta_InstallErorr_Caption => ResourceManager.GetString("lcl_txt_LaunchApp_Beta_InstallErorr_Caption", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to The beta version could not be installed..</summary>
         internal static string lcl_txt_LaunchApp_Beta_InstallErorr_Message => ResourceManager.GetString("lcl_txt_LaunchApp_Beta_InstallErorr_Message", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Launch error.</summary>
         internal static string lcl_txt_LaunchApp_LaunchError_Caption => ResourceManager.GetString("lcl_txt_LaunchApp_LaunchError_Caption", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to The application could not be started..</summary>
         internal static string lcl_txt_LaunchApp_LaunchError_Message => ResourceManager.GetString("lcl_txt_LaunchApp_LaunchError_Message", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Launcher.</summary>
         internal static string lcl_txt_Launcher_Title => ResourceManager.GetString("lcl_txt_Launcher_Title", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Collect logs.</summary>
         internal static string lcl_txt_LogsLocation => ResourceManager.GetString("lcl_txt_LogsLocation", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Community.</summary>
         public static string lcl_txt_Menu_CommunityTab => ResourceManager.GetString("lcl_txt_Menu_CommunityTab", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Home.</summary>
         public static string lcl_txt_Menu_MainTab => ResourceManager.GetString("lcl_txt_Menu_MainTab", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Settings.</summary>
         public static string lcl_txt_Menu_SettingsTab => ResourceManager.GetString("lcl_txt_Menu_SettingsTab", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Download completed.</summary>
         internal static string lcl_txt_Menu_VersionsCSTab_DownloadingCompleted => ResourceManager.GetString("lcl_txt_Menu_VersionsCSTab_DownloadingCompleted", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Versions.</summary>
         public static string lcl_txt_Menu_VersionsTab => ResourceManager.GetString("lcl_txt_Menu_VersionsTab", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Error.</summary>
         internal static string lcl_txt_MessageBox_Error_Title => ResourceManager.GetString("lcl_txt_MessageBox_Error_Title", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Update to the new version.</summary>
         internal static string lcl_txt_MigrationUpdate => ResourceManager.GetString("lcl_txt_MigrationUpdate", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/okx-referral-link.</summary>
         internal static string lcl_txt_OKXReferralLink => ResourceManager.GetString("lcl_txt_OKXReferralLink", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Open folder.</summary>
         internal static string lcl_txt_Overlays_Action_OpenFolder => ResourceManager.GetString("lcl_txt_Overlays_Action_OpenFolder", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/phemex-referral-link.</summary>
         internal static string lcl_txt_PhemexReferralLink => ResourceManager.GetString("lcl_txt_PhemexReferralLink", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Trade with the capital of a prop company..</summary>
         internal static string lcl_txt_PropBroker_Info => ResourceManager.GetString("lcl_txt_PropBroker_Info", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Open.</summary>
         internal static string lcl_txt_PropBroker_LaunchText => ResourceManager.GetString("lcl_txt_PropBroker_LaunchText", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Prop Broker.</summary>
         internal static string lcl_txt_PropBroker_Title => ResourceManager.GetString("lcl_txt_PropBroker_Title", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/prop-broker-url.</summary>
         internal static string lcl_txt_PropBroker_Url => ResourceManager.GetString("lcl_txt_PropBroker_Url", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/real-time-signals-add-signals-url.</summary>
         internal static string lcl_txt_RealTimeSignals_AddSignals_Url => ResourceManager.GetString("lcl_txt_RealTimeSignals_AddSignals_Url", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Open an account with a referral bonus.</summary>
         internal static string lcl_txt_Referral_BinanceText => ResourceManager.GetString("lcl_txt_Referral_BinanceText", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Open an account with a referral bonus.</summary>
         internal static string lcl_txt_Referral_BybitText => ResourceManager.GetString("lcl_txt_Referral_BybitText", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Open an account with a referral bonus.</summary>
         internal static string lcl_txt_Referral_HuobiText => ResourceManager.GetString("lcl_txt_Referral_HuobiText", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Open an account with a referral bonus.</summary>
         internal static string lcl_txt_Referral_OKXText => ResourceManager.GetString("lcl_txt_Referral_OKXText", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Open an account with a referral bonus.</summary>
         internal static string lcl_txt_Referral_PhemexText => ResourceManager.GetString("lcl_txt_Referral_PhemexText", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Settings.</summary>
         internal static string lcl_txt_SettingsOverlay_Info => ResourceManager.GetString("lcl_txt_SettingsOverlay_Info", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Close.</summary>
         internal static string lcl_txt_SettingsTab_Launcher_Close => ResourceManager.GetString("lcl_txt_SettingsTab_Launcher_Close", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Minimize to tray.</summary>
         internal static string lcl_txt_SettingsTab_Launcher_Minimize => ResourceManager.GetString("lcl_txt_SettingsTab_Launcher_Minimize", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Open.</summary>
         internal static string lcl_txt_SignalsTab_Crypto_ButtonText => ResourceManager.GetString("lcl_txt_SignalsTab_Crypto_ButtonText", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Crypto.</summary>
         internal static string lcl_txt_SignalsTab_Crypto_Header => ResourceManager.GetString("lcl_txt_SignalsTab_Crypto_Header", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Crypto: more information..</summary>
         internal static string lcl_txt_SignalsTab_Crypto_Info => ResourceManager.GetString("lcl_txt_SignalsTab_Crypto_Info", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/signals-tab-crypto-url.</summary>
         internal static string lcl_txt_SignalsTab_Crypto_Url => ResourceManager.GetString("lcl_txt_SignalsTab_Crypto_Url", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Open.</summary>
         internal static string lcl_txt_SignalsTab_Stock_ButtonText => ResourceManager.GetString("lcl_txt_SignalsTab_Stock_ButtonText", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Stock.</summary>
         internal static string lcl_txt_SignalsTab_Stock_Header => ResourceManager.GetString("lcl_txt_SignalsTab_Stock_Header", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Stock: more information..</summary>
         internal static string lcl_txt_SignalsTab_Stock_Info => ResourceManager.GetString("lcl_txt_SignalsTab_Stock_Info", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/signals-tab-stock-url.</summary>
         internal static string lcl_txt_SignalsTab_Stock_Url => ResourceManager.GetString("lcl_txt_SignalsTab_Stock_Url", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to (empty).</summary>
         internal static string lcl_txt_SpecialCS_Alpha_Url => ResourceManager.GetString("lcl_txt_SpecialCS_Alpha_Url", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to (empty).</summary>
         internal static string lcl_txt_SpecialCS_Beta_Url => ResourceManager.GetString("lcl_txt_SpecialCS_Beta_Url", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Register on the website to use the trade diary..</summary>
         internal static string lcl_txt_TradeDiary_RegistrationDiary => ResourceManager.GetString("lcl_txt_TradeDiary_RegistrationDiary", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/trade-diary-registration-diary-link.</summary>
         internal static string lcl_txt_TradeDiary_RegistrationDiaryLink => ResourceManager.GetString("lcl_txt_TradeDiary_RegistrationDiaryLink", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Exit.</summary>
         internal static string lcl_txt_Tray_Close => ResourceManager.GetString("lcl_txt_Tray_Close", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/tray-course-url.</summary>
         internal static string lcl_txt_Tray_Course_Url => ResourceManager.GetString("lcl_txt_Tray_Course_Url", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/tray-diary-url.</summary>
         internal static string lcl_txt_Tray_Diary_Url => ResourceManager.GetString("lcl_txt_Tray_Diary_Url", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Open course.</summary>
         internal static string lcl_txt_Tray_OpenCourse => ResourceManager.GetString("lcl_txt_Tray_OpenCourse", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Open diary.</summary>
         internal static string lcl_txt_Tray_OpenDiary => ResourceManager.GetString("lcl_txt_Tray_OpenDiary", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Show launcher.</summary>
         internal static string lcl_txt_Tray_OutTray => ResourceManager.GetString("lcl_txt_Tray_OutTray", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Start CScalp.</summary>
         internal static string lcl_txt_Tray_StartCS => ResourceManager.GetString("lcl_txt_Tray_StartCS", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Start BeldaRex.</summary>
         internal static string lcl_txt_Tray_StartPB => ResourceManager.GetString("lcl_txt_Tray_StartPB", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to An unexpected error occurred..</summary>
         internal static string lcl_txt_UnhandledException => ResourceManager.GetString("lcl_txt_UnhandledException", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to An unexpected error occurred. Send the report to support?.</summary>
         internal static string lcl_txt_UnhandledException_Error => ResourceManager.GetString("lcl_txt_UnhandledException_Error", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to A new version of CScalp is available..</summary>
         internal static string lcl_txt_UpdateOverlay_Body_CS => ResourceManager.GetString("lcl_txt_UpdateOverlay_Body_CS", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to CScalp update.</summary>
         internal static string lcl_txt_UpdateOverlay_Header_CS => ResourceManager.GetString("lcl_txt_UpdateOverlay_Header_CS", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to What is new.</summary>
         internal static string lcl_txt_UpdateOverlay_InfoOfUpdate_HeaderLink_CS => ResourceManager.GetString("lcl_txt_UpdateOverlay_InfoOfUpdate_HeaderLink_CS", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/update-overlay-info-of-update-link-cs.</summary>
         internal static string lcl_txt_UpdateOverlay_InfoOfUpdate_Link_CS => ResourceManager.GetString("lcl_txt_UpdateOverlay_InfoOfUpdate_Link_CS", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to Close CScalp before collecting its logs..</summary>
         internal static string lcl_txt_Warning_Need_To_Close_CS_Message => ResourceManager.GetString("lcl_txt_Warning_Need_To_Close_CS_Message", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/images/main-tab-banner-alternative-image.png.</summary>
         internal static string lorlalin_txt_MainTab_Banner_AlternativeImage => ResourceManager.GetString("lorlalin_txt_MainTab_Banner_AlternativeImage", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/images/main-tab-banner-image.png.</summary>
         internal static string lorlalin_txt_MainTab_Banner_Image => ResourceManager.GetString("lorlalin_txt_MainTab_Banner_Image", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/main-tab-banner-url.</summary>
         internal static string lorlalin_txt_MainTab_Banner_Url => ResourceManager.GetString("lorlalin_txt_MainTab_Banner_Url", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/hyp-link-binance-fut-main.</summary>
         internal static string txt_HypLink_BinanceFutMain => ResourceManager.GetString("txt_HypLink_BinanceFutMain", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/hyp-link-bitfinex-main.</summary>
         internal static string txt_HypLink_BitfinexMain => ResourceManager.GetString("txt_HypLink_BitfinexMain", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/hyp-link-bybit-main.</summary>
         internal static string txt_HypLink_BybitMain => ResourceManager.GetString("txt_HypLink_BybitMain", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/hyp-link-exmo.</summary>
         internal static string txt_HypLink_EXMO => ResourceManager.GetString("txt_HypLink_EXMO", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/hyp-link-finam-main.</summary>
         internal static string txt_HypLink_FinamMain => ResourceManager.GetString("txt_HypLink_FinamMain", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/hyp-link-iti-capital-main.</summary>
         internal static string txt_HypLink_ItiCapitalMain => ResourceManager.GetString("txt_HypLink_ItiCapitalMain", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/hyp-link-ok-ex.</summary>
         internal static string txt_HypLink_OKEx => ResourceManager.GetString("txt_HypLink_OKEx", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/hyp-link-prop-partners.</summary>
         internal static string txt_HypLink_PropPartners => ResourceManager.GetString("txt_HypLink_PropPartners", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/hyp-link-quik.</summary>
         internal static string txt_HypLink_Quik => ResourceManager.GetString("txt_HypLink_Quik", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/hyp-link-referral-accounts.</summary>
         internal static string txt_HypLink_ReferralAccounts => ResourceManager.GetString("txt_HypLink_ReferralAccounts", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/hyp-link-d-yd-x-main.</summary>
         internal static string txt_HypLink_dYdXMain => ResourceManager.GetString("txt_HypLink_dYdXMain", resourceCulture);
 
-        /// <summary>Looks up a localized string similar to https://vendor.example/links/hyper-link-huobi.</summary>
         internal static string txt_HyperLink_Huobi => ResourceManager.GetString("txt_HyperLink_Huobi", resourceCulture);
     }
 }
