@@ -19,20 +19,14 @@ namespace StandInServer
             var memory = new MemoryStream();
             using (var zip = new ZipArchive(memory, ZipArchiveMode.Create, true))
             {
-                var names = withExe ? new[] { ExeName, "data/readme.txt" } : new[] { "data/readme.txt" };
-                foreach (var name in names)
+                if (withExe)
                 {
-                    using var entry = zip.CreateEntry(name).Open();
-                    if (name == ExeName)
-                    {
-                        using var terminal = typeof(SpecialVersionRoutes).Assembly.GetManifestResourceStream("StandInTerminal.dll");
-                        terminal.CopyTo(entry);
-                    }
-                    else
-                    {
-                        entry.Write(System.Text.Encoding.UTF8.GetBytes("special version " + Version));
-                    }
+                    using var exe = zip.CreateEntry(ExeName).Open();
+                    using var terminal = typeof(SpecialVersionRoutes).Assembly.GetManifestResourceStream("StandInTerminal.dll");
+                    terminal.CopyTo(exe);
                 }
+                using var readme = new StreamWriter(zip.CreateEntry("data/readme.txt").Open());
+                readme.Write("special version " + Version);
             }
             return memory.ToArray();
         }

@@ -29,21 +29,19 @@ namespace Program.Tests.Launcher.Downloads
             m_App = StandIn.Build(new[] { "--urls", "http://127.0.0.1:0" });
             await m_App.StartAsync();
             m_Gateway = m_App.Urls.First();
-            if (s_Downloader != null)
+            if (s_Downloader == null)
             {
-                await s_SelectGateway(m_Gateway);
-                return;
+                // One downloader for the class, as the program makes one: its loop runs from the first gateway selection on.
+                // The core controller as ALHIP reads it (its log helper and update service only), without its WPF constructor.
+                var owner = (IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH)RuntimeHelpers.GetUninitializedObject(typeof(IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH));
+                var updateService = new UpdateService(new Version(1, 0), new[] { m_Gateway + "/updates/update.xml" }, null, null, a => a(), () => { });
+                typeof(IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH).GetField("_errorHelper", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(owner, new ErrorHelperCore(Directory.CreateTempSubdirectory("downloads-tab-log-").FullName));
+                typeof(IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH).GetField("_updateService", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(owner, updateService);
+                s_Downloader = new ALHIPNJPHEJDOFLEOEBHOGLCLKIPLGBMHCOF(owner);
+                // UpdateService raises this (off the UI thread) once a mirror answers.
+                s_SelectGateway = gateway => Task.Run(() => ((UpdateService.GatewaySelectedHandler)typeof(UpdateService)
+                    .GetField("OnGatewaySelected", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(updateService))(gateway));
             }
-            // One downloader for the class, as the program makes one: its loop runs from the first gateway selection on.
-            // The core controller as ALHIP reads it (its log helper and update service only), without its WPF constructor.
-            var owner = (IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH)RuntimeHelpers.GetUninitializedObject(typeof(IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH));
-            var updateService = new UpdateService(new Version(1, 0), new[] { m_Gateway + "/updates/update.xml" }, null, null, a => a(), () => { });
-            typeof(IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH).GetField("_errorHelper", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(owner, new ErrorHelperCore(Directory.CreateTempSubdirectory("downloads-tab-log-").FullName));
-            typeof(IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH).GetField("_updateService", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(owner, updateService);
-            s_Downloader = new ALHIPNJPHEJDOFLEOEBHOGLCLKIPLGBMHCOF(owner);
-            // UpdateService raises this (off the UI thread) once a mirror answers.
-            s_SelectGateway = gateway => Task.Run(() => ((UpdateService.GatewaySelectedHandler)typeof(UpdateService)
-                .GetField("OnGatewaySelected", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(updateService))(gateway));
             await s_SelectGateway(m_Gateway);
         }
 
