@@ -1,6 +1,3 @@
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using EvtaTia.Updater;
 using Microsoft.AspNetCore.Builder;
 using StandInServer;
@@ -80,12 +77,8 @@ namespace Program.Tests.EvtaTia
         [Fact]
         public async Task CheckUpdate_DeadUrlFirst_UsesAnsweringUrl()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int dead_port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
             UpdateRoutes.Version = "3.0.0.0";
-            using var service = NewService($"http://127.0.0.1:{dead_port}/updates/update.xml", m_XmlUrl);
+            using var service = NewService(UpdateMirrorSteps.DeadUrl(), m_XmlUrl);
             var info = await CheckAsync(service);
             Assert.Equal(new Version(3, 0, 0, 0), info.NewVersion);
         }
@@ -95,25 +88,14 @@ namespace Program.Tests.EvtaTia
         [Fact]
         public async Task StartUpdateAsync_OnExit_DownloadsAndStartsInstaller()
         {
-            string name = $"{Guid.NewGuid():N}.sh";
-            string installer = Path.Combine(Path.GetTempPath(), name);
-            string marker = installer + ".started";
+            var installer = UpdateMirrorSteps.ServeMarkerInstaller();
             UpdateRoutes.Version = "2.0.0.0";
-            UpdateRoutes.InstallerName = name;
-            UpdateRoutes.Installer = Encoding.ASCII.GetBytes($"#!/bin/sh\ntouch '{marker}'\n");
             using var service = NewService(m_XmlUrl);
             await CheckAsync(service);
 
             await service.StartUpdateAsync(CancellationToken.None);
 
-            for (int i = 0; i < 100 && !File.Exists(marker); i++)
-            {
-                await Task.Delay(100);
-            }
-            Assert.True(File.Exists(installer));
-            Assert.True(File.Exists(marker));
-            File.Delete(installer);
-            File.Delete(marker);
+            await UpdateMirrorSteps.AssertInstallerRanAsync(installer);
         }
         #endregion
     }

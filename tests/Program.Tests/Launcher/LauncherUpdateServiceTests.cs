@@ -1,6 +1,3 @@
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using Launcher.Updater;
 using Microsoft.AspNetCore.Builder;
 using Newtonsoft.Json;
@@ -87,12 +84,8 @@ namespace Program.Tests.Launcher
         [Fact]
         public async Task CheckUpdate_DeadMirrorFirst_SkipsIt()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int dead_port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
             UpdateRoutes.Version = "3.0.0.0";
-            using var service = NewService($"http://127.0.0.1:{dead_port}/updates/update.xml", m_Base + "/updates/update.xml");
+            using var service = NewService(UpdateMirrorSteps.DeadUrl(), m_Base + "/updates/update.xml");
             var info = await CheckAsync(service);
             Assert.Equal(new Version(3, 0, 0, 0), info.NewVersion);
         }
@@ -127,25 +120,14 @@ namespace Program.Tests.Launcher
         [Fact]
         public async Task StartUpdate_OnExit_DownloadsAndStartsInstaller()
         {
-            string name = $"{Guid.NewGuid():N}.sh";
-            string installer = Path.Combine(Path.GetTempPath(), name);
-            string marker = installer + ".started";
+            var installer = UpdateMirrorSteps.ServeMarkerInstaller();
             UpdateRoutes.Version = "2.0.0.0";
-            UpdateRoutes.InstallerName = name;
-            UpdateRoutes.Installer = Encoding.ASCII.GetBytes($"#!/bin/sh\ntouch '{marker}'\n");
             using var service = NewService(m_Base + "/updates/update.xml");
             await CheckAsync(service);
 
             service.StartUpdate();
 
-            for (int i = 0; i < 100 && !File.Exists(marker); i++)
-            {
-                await Task.Delay(100);
-            }
-            Assert.True(File.Exists(installer));
-            Assert.True(File.Exists(marker));
-            File.Delete(installer);
-            File.Delete(marker);
+            await UpdateMirrorSteps.AssertInstallerRanAsync(installer);
         }
         #endregion
     }
