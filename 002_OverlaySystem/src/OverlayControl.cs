@@ -289,9 +289,9 @@ namespace OverlaySystem
             element.SetValue(TextMarkdownProperty, value);
         }
 
-        public static string GetTextMarkdown(DependencyObject element)
+        public static object GetTextMarkdown(DependencyObject element)
         {
-            return (string)element.GetValue(TextMarkdownProperty);
+            return element.GetValue(TextMarkdownProperty);
         }
 
         public object TextMarkdown
@@ -309,7 +309,7 @@ namespace OverlaySystem
         public static void OnBodyTextChanged(DependencyObject dependency, DependencyPropertyChangedEventArgs args)
         {
             var obj = dependency as OverlayControl;
-            obj?.ConvertMarkdown(args.NewValue.ToString());
+            obj?.ConvertMarkdown(args.NewValue?.ToString() ?? string.Empty);
         }
 
         public void Btn_Click(object sender, RoutedEventArgs e)
@@ -485,7 +485,7 @@ namespace OverlaySystem
                                 new Hyperlink(new Run(match.Groups[1].Value))
                                 {
                                     NavigateUri =
-                                        new Uri(match.Groups[2].Value.Replace("(", "").Replace(")", ""))
+                                        new Uri(match.Groups[2].Value.Replace("(", "").Replace(")", ""), UriKind.RelativeOrAbsolute)
                                 };
                             // Navigation is routed through StartUriProccess so that opening the
                             // browser does not block the UI thread.
@@ -494,6 +494,11 @@ namespace OverlaySystem
                                 StartUriProccess(args.Uri);
                             };
                             textBlock.Inlines.Add(hyper);
+                        }
+                        else
+                        {
+                            // A target the pattern rejects keeps its link text as plain text.
+                            textBlock.Inlines.Add(new Run(match.Groups[1].Value) { FontSize = 16 });
                         }
                     }
                     else

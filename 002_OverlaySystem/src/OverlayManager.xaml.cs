@@ -282,13 +282,12 @@ namespace OverlaySystem
             double x = 0;
             double y = 0;
 
-            // Centred mode places the bubble relative to the target's own size, not its position,
-            // so the coordinates come out near the canvas origin. For example, a 200×100 target
-            // with an 80×40 bubble gives (60, 30).
+            // Centred mode puts the bubble's centre on the target's centre. For example, a target
+            // centred at (300, 200) with an 80×40 bubble gives (260, 180).
             if (center)
             {
-                x = target.ActualWidth / 2 - overlay.ActualWidth / 2;
-                y = target.ActualHeight / 2 - overlay.ActualHeight / 2;
+                x = positionTarget.X - overlay.ActualWidth / 2;
+                y = positionTarget.Y - overlay.ActualHeight / 2;
 
                 Rect rectCenter = new Rect(x, y, bodySize.Width, bodySize.Height);
                 overlay.BodyPosition = BodyPosition.None;
@@ -312,9 +311,8 @@ namespace OverlaySystem
                             // target.
                             var widthBubleFits = (bodySize.Width / 2 < spaceLeftHorizontal) && (bodySize.Width / 2 < spaceRightHorizontal);
 
-                            // This compares the bubble's height against the horizontal space to
-                            // the right, not against free vertical space.
-                            if (bodySize.Height < (spaceRightHorizontal) && widthBubleFits)
+                            // The bubble's height must fit in the space below the target.
+                            if (bodySize.Height < (Cnvs_Overlays.RenderSize.Height - (positionTarget.Y + target.ActualHeight / 2)) && widthBubleFits)
                             {
                                 x = positionTarget.X - bodySize.Width / 2;
                                 y = positionTarget.Y + target.ActualHeight / 2;
@@ -330,7 +328,7 @@ namespace OverlaySystem
                         break;
                     case 1:
                         {
-                            var bottomFits = (Cnvs_Overlays.RenderSize.Height - (positionTarget.Y - (target.ActualHeight / 2))) > (bodySize.Height);
+                            var bottomFits = (Cnvs_Overlays.RenderSize.Height - (positionTarget.Y + (target.ActualHeight / 2))) > (bodySize.Height);
                             var leftFits = (Cnvs_Overlays.RenderSize.Width - (Cnvs_Overlays.RenderSize.Width - (positionTarget.X - target.ActualWidth / 2))) > bodySize.Width;
 
                             if (bottomFits && leftFits)
@@ -350,7 +348,7 @@ namespace OverlaySystem
                         break;
                     case 2:
                         {
-                            var bottomFits = (Cnvs_Overlays.RenderSize.Height - (positionTarget.Y - (target.ActualHeight / 2))) > (bodySize.Height);
+                            var bottomFits = (Cnvs_Overlays.RenderSize.Height - (positionTarget.Y + (target.ActualHeight / 2))) > (bodySize.Height);
                             var rightFits = (Cnvs_Overlays.RenderSize.Width - (positionTarget.X - target.ActualWidth / 2)) > (bodySize.Width);
 
                             if (bottomFits && rightFits)
