@@ -80,9 +80,8 @@ namespace OverlaySystem
                             // A centred callout needs half its width free on each side.
                             bool widthScreen = s1.Width / 2 < widthScreen1 && s1.Width / 2 < widthScreen2;
                             
-                            // The height is compared with the horizontal room widthScreen2, not
-                            // with vertical room.
-                            if (s1.Height < widthScreen2 && widthScreen)
+                            // The height must fit in the room below the target.
+                            if (s1.Height < Cnvs_Overlays.RenderSize.Height - (p1.Y + target.ActualHeight / 2) && widthScreen)
                             {
                                 x = p1.X - s1.Width / 2;
                                 // Below the target: the top sits on the target's bottom edge.
@@ -110,7 +109,7 @@ namespace OverlaySystem
                         break;
                     case 1:
                         {
-                            double heightScreen = Cnvs_Overlays.RenderSize.Height - (p1.Y - (target.ActualHeight / 2));
+                            double heightScreen = Cnvs_Overlays.RenderSize.Height - (p1.Y + (target.ActualHeight / 2));
                             double widthScreen = Cnvs_Overlays.RenderSize.Width - (Cnvs_Overlays.RenderSize.Width - (p1.X - (target.ActualWidth / 2)));
 
                             bool h = s1.Height < heightScreen;
@@ -142,7 +141,7 @@ namespace OverlaySystem
                         break;
                     case 2:
                         {
-                            double heightScreen = Cnvs_Overlays.RenderSize.Height - (p1.Y - (target.ActualHeight / 2));
+                            double heightScreen = Cnvs_Overlays.RenderSize.Height - (p1.Y + (target.ActualHeight / 2));
                             double widthScreen = Cnvs_Overlays.RenderSize.Width - (p1.X - (target.ActualWidth / 2));
 
                             bool h = s1.Height < heightScreen;
@@ -240,11 +239,10 @@ namespace OverlaySystem
         }
 
         /// <summary>
-        /// Returns true with the first group that is empty, or with the group where it meets a
-        /// placed rect starting right of the new rect's right edge. Returns false on the first
-        /// overlap it finds, even if a later group has room. Edges that only touch count as
-        /// overlap, because the tests use &lt;= and &gt;=. Any exception gives false and a null
-        /// group.
+        /// Returns true with the first group that is empty or has no placed rect overlapping the
+        /// new one; a group with an overlap is passed over for the next. Edges that only touch
+        /// count as overlap, because the tests use &lt;= and &gt;=. Any exception gives false and a
+        /// null group.
         /// </summary>
         private bool CheckPosition(int id, Rect rect, out OverlayChunk chunk_set)
         {
@@ -261,6 +259,7 @@ namespace OverlaySystem
                     }
                     else
                     {
+                        bool overlaps = false;
                         foreach (var overlay_object in chunk.OverlayObjects)
                         {
                             OverlayRect or = new OverlayRect(overlay_object.Rect);
@@ -272,16 +271,16 @@ namespace OverlaySystem
                                     {
                                         if (or.Second.Y >= overlay_rect.First.Y)
                                         {
-                                            return false;
+                                            overlaps = true;
                                         }
                                     }
                                 }
                             }
-                            else
-                            {
-                                chunk_set = chunk;
-                                return true;
-                            }
+                        }
+                        if (!overlaps)
+                        {
+                            chunk_set = chunk;
+                            return true;
                         }
                     }
                 }
@@ -318,17 +317,21 @@ namespace OverlaySystem
             // layout.
             overlay.Loaded += (sender, args) =>
             {
+                // Loaded fires again each time Draw re-adds the control; it is added and hooked once.
+                if (Overlays.Exists(o => o.Overlay == overlay))
+                    return;
+
                 OverlayObject overlay_object = new OverlayObject(target, overlay);
                 Overlays.Add(overlay_object);
 
                 CalculatePosition(overlay_object);
 
-                // Each render places a fresh OverlayObject that is not added to Overlays, so
-                // RecalculatePosition does not see it. Every render adds another rect to a group.
+                // Each render takes the callout out of its group and places it again.
                 overlay.OnControlRender += () => 
                 {
-                    OverlayObject render_object = new OverlayObject(target, overlay);
-                    CalculatePosition(render_object);
+                    SubOverlays.ForEach(chunk => chunk.OverlayObjects.Remove(overlay_object));
+                    drawRects.Remove(overlay_object.Rect);
+                    CalculatePosition(overlay_object);
                 };                
 
                 overlay.Visibility = Visibility.Visible;
