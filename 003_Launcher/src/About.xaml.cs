@@ -33,8 +33,9 @@ namespace Launcher
                     Verb = "open"
                 });
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE.IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH.LogMessageFor(this, ex.ToString());
             }
         }
     }

@@ -302,7 +302,8 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
             value = string.Empty;
             try
             {
-                var regValue = root.OpenSubKey(subKey)?.GetValue(valueName);
+                using var key = root.OpenSubKey(subKey);
+                var regValue = key?.GetValue(valueName);
                 if (regValue != null)
                 {
                     value = (string)regValue;
@@ -460,7 +461,8 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
                     guid = Guid.NewGuid().ToString();
                     // CreateSubKey opens the subkey if it exists and creates it otherwise, so this
                     // also works on a first run.
-                    Registry.CurrentUser.CreateSubKey(regSubkey).SetValue(guidKey, guid);
+                    using var createdKey = Registry.CurrentUser.CreateSubKey(regSubkey);
+                    createdKey.SetValue(guidKey, guid);
                     DebugLog("App GUID is created: " + guid);
                 }
 

@@ -12,7 +12,7 @@ namespace Launcher
         {
             if (maxChars <= 0)
                 throw new ArgumentOutOfRangeException(nameof(maxChars));
-            if (inputString == null || inputString.Length < maxChars)
+            if (inputString == null || inputString.Length <= maxChars)
                 return inputString;
             return inputString.Substring(0, maxChars) + postfix;
         }
@@ -21,7 +21,7 @@ namespace Launcher
         {
             if (maxChars <= 0)
                 throw new ArgumentOutOfRangeException(nameof(maxChars));
-            if (inputString == null || inputString.Length < maxChars)
+            if (inputString == null || inputString.Length <= maxChars)
                 return inputString;
             // Searches backward from index maxChars. For "hello world foo" with maxChars 8, the
             // space at index 5 gives "hello...".

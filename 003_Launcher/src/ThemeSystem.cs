@@ -32,9 +32,7 @@ public class ThemeSystem : INotifyPropertyChanged
     
     /// <summary>
     /// Assigns each brush in turn. Each assignment raises its own PropertyChanged, so bindings
-    /// update one by one, and for a short time the interface mixes old and new colours. BaseGreen_1
-    /// to BaseGreen_4 are not assigned here. After this call they keep whatever LoadWhiteTheme last
-    /// set, or stay null if it has never run.
+    /// update one by one, and for a short time the interface mixes old and new colours.
     /// </summary>
     public void LoadDarkTheme()
     {
@@ -71,6 +69,11 @@ public class ThemeSystem : INotifyPropertyChanged
 
         BaseProgressBar = new SolidColorBrush().FromHex(0x2E2C3A);
 
+        BaseGreen_1 = new SolidColorBrush().FromHex(0x77BF00);
+        BaseGreen_2 = new SolidColorBrush().FromHex(0xFFCC00);
+        BaseGreen_3 = new SolidColorBrush().FromHex(0x5C9303);
+        BaseGreen_4 = new SolidColorBrush().FromHex(0x457000);
+
         BaseRed_1 = new SolidColorBrush().FromHex(0xE20000); 
         BaseRed_2 = new SolidColorBrush().FromHex(0xCC3333); 
         BaseRed_3 = new SolidColorBrush().FromHex(0x6F0B0B); 
@@ -97,8 +100,7 @@ public class ThemeSystem : INotifyPropertyChanged
     }
 
     /// <summary>
-    /// Same order and same rules as LoadDarkTheme, but this method also assigns the four BaseGreen
-    /// brushes.
+    /// Same order and same rules as LoadDarkTheme.
     /// </summary>
     public void LoadWhiteTheme()
     {
@@ -607,8 +609,7 @@ public class ThemeSystem : INotifyPropertyChanged
     }
     
     /// <summary>
-    /// Like every brush property, this starts as null until a load method assigns it. Only
-    /// LoadWhiteTheme assigns the green brushes.
+    /// Like every brush property, this starts as null until a load method assigns it.
     /// </summary>
     private SolidColorBrush _baseGreen_1;
     public SolidColorBrush BaseGreen_1

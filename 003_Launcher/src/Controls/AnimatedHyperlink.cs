@@ -18,6 +18,7 @@ namespace Launcher.Controls
         private SolidColorBrush hoverColor;
         private SolidColorBrush currentTargetColor;
         private SolidColorBrush animatedBrush;
+        private Brush foregroundBeforeHover;
         private int animationDurationMilliseconds;
         private int animationCycles;
         private bool autoReverse;
@@ -184,6 +185,7 @@ namespace Launcher.Controls
         {
             if (HoverColor != null)
             {
+                foregroundBeforeHover = base.Foreground;
                 base.Foreground = HoverColor;
             }
         }
@@ -193,8 +195,8 @@ namespace Launcher.Controls
             if (HoverColor != null)
             {
                 // Leaving restores the animated brush, which kept animating while the hover brush
-                // was shown.
-                base.Foreground = AnimatedBrush;
+                // was shown, or the foreground from before the hover when nothing animates.
+                base.Foreground = AnimatedBrush ?? foregroundBeforeHover;
             }
         }
     }

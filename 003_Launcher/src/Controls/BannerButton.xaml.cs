@@ -41,11 +41,17 @@ namespace Launcher.Controls
             slideTimer.AutoReset = true;
             slideTimer.Elapsed += OnTimerElapsed;
             Loaded += OnLoaded;
+            Unloaded += OnUnloaded;
         }
 
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
             slideTimer.Start();
+        }
+
+        private void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            slideTimer.Stop();
         }
 
         private void OnTimerElapsed(object sender, ElapsedEventArgs e)
@@ -130,13 +136,15 @@ namespace Launcher.Controls
                     ReRender();
                     break;
                 case NotifyCollectionChangedAction.Remove:
-                    // Remove and Reset first put the strip back to X = 0 so the rebuilt slides
-                    // start from the left edge.
+                    // Remove and Reset first put the strip back to X = 0, and the current index
+                    // back to slide 0, so the rebuilt slides start from the left edge.
                     Container.RenderTransform = new TranslateTransform(0.0, 0.0);
+                    currentIndex = 0;
                     ReRender();
                     break;
                 case NotifyCollectionChangedAction.Reset:
                     Container.RenderTransform = new TranslateTransform(0.0, 0.0);
+                    currentIndex = 0;
                     ResetItems();
                     break;
                 case NotifyCollectionChangedAction.Replace:
@@ -291,9 +299,9 @@ namespace Launcher.Controls
         private void OnNavigationButtonClick(object sender, RoutedEventArgs e)
         {
             Button button = (Button)sender;
-            // Arrow clicks are ignored while a slide is moving; dot clicks and the timer do not
-            // check this flag.
-            if (isAnimating)
+            // Arrow clicks are ignored while a slide is moving or when there is no slide; dot
+            // clicks and the timer do not check the busy flag.
+            if (isAnimating || ItemsCarousel == null || ItemsCarousel.Count() == 0)
             {
                 return;
             }

@@ -448,12 +448,11 @@ namespace Launcher.Controls
                     // replace url of pattern:  https://www.something.com/
                     if (Regex.Match(match.Groups[2].Value, "(((ftp|http|https):\\/\\/)|(\\/)|(..\\/))(\\w+:{0,1}\\w*@)?(\\S+)(:[0-9]+)?(\\/|\\/([\\w#!:.?+=&%@!\\-\\/]))?").Success)
                     {
-                        // new Uri throws for a relative target such as "/x" or "../x" even though
-                        // the check above accepts it, and that exception escapes the
-                        // property-changed callback.
+                        // The check above also accepts a relative target such as "/x" or "../x",
+                        // so the Uri is built as relative or absolute.
                         var hyperLink = new Hyperlink(new Run(match.Groups[1].Value))
                         {
-                            NavigateUri = new Uri(match.Groups[2].Value.Replace("(", "").Replace(")", ""))
+                            NavigateUri = new Uri(match.Groups[2].Value.Replace("(", "").Replace(")", ""), UriKind.RelativeOrAbsolute)
                         };
 
                         // A Hyperlink inside a plain TextBlock does not navigate by itself, so
@@ -464,6 +463,11 @@ namespace Launcher.Controls
                         };
 
                         textBlock.Inlines.Add(hyperLink);
+                    }
+                    else
+                    {
+                        // A target the check rejects keeps its link text as plain text.
+                        textBlock.Inlines.Add(new Run(match.Groups[1].Value));
                     }
                 }
                 else

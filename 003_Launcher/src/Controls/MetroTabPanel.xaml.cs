@@ -64,12 +64,13 @@ namespace Launcher.Controls
 		public ObservableCollection<MetroToggleButton> RadioButtons { get { return _radionButtons; } }
 
 		/// <summary>
-		/// Adds a toggle button for each visible TabItem and then selects the first one. Nothing
-		/// clears RadioButtons first, so each call appends another set of buttons. Every item must
-		/// be a TabItem, otherwise the cast gives null and the Visibility check throws.
+		/// Replaces RadioButtons with a toggle button for each visible TabItem and then selects the
+		/// first one. Every item must be a TabItem, otherwise the cast gives null and the Visibility
+		/// check throws.
 		/// </summary>
 		public void BuildPanel()
 		{
+			_radionButtons.Clear();
 			var items = TabControl.Items;
 			int i = 0;
 			foreach (var item in items)

@@ -158,20 +158,24 @@ namespace Launcher.Controls
                 var fatMatch = Regex.Match(result, @"\#\#.*?\#\#");
                 if (urlMatch.Success)
                 {
-                    // If the target does not match this pattern, nothing is added, and the link
-                    // text is dropped from the output.
+                    // If the target does not match this pattern, the link text is kept as plain
+                    // text.
                     if (Regex.Match(urlMatch.Groups[2].Value,
                         @"(((ftp|http|https):\/\/)|(\/)|(..\/))(\w+:{0,1}\w*@)?(\S+)(:[0-9]+)?(\/|\/([\w#!:.?+=&%@!\-\/]))?").Success)
                     {
                         // Group 2 keeps its parentheses, so they are stripped before building the
-                        // Uri.
+                        // Uri, which may be relative ("/x", "../x") as the pattern allows.
                         var link = new Hyperlink(new Run(urlMatch.Groups[1].Value))
-                            {NavigateUri = new Uri(urlMatch.Groups[2].Value.Replace("(", "").Replace(")", ""))};
+                            {NavigateUri = new Uri(urlMatch.Groups[2].Value.Replace("(", "").Replace(")", ""), UriKind.RelativeOrAbsolute)};
                         link.RequestNavigate += (sender, args) =>
                         {
                             HyperlinkHelper.StartUriProccess(args.Uri);
                         };
                         textBlock.Inlines.Add(link);
+                    }
+                    else
+                    {
+                        textBlock.Inlines.Add(new Run(urlMatch.Groups[1].Value));
                     }
                 }
                 else if (boldMatch.Success)

@@ -53,11 +53,11 @@ namespace Launcher.Helper
         }
         private static readonly string[] LongSizeSuffixes = new string[]
         {
-            "byte", "Kbyte", "Mbyte", "Gbyte"
+            "byte", "Kbyte", "Mbyte", "Gbyte", "Tbyte", "Pbyte", "Ebyte"
         };
         private static readonly string[] ShortSizeSuffixes = new string[]
         {
-            "B", "KB", "MB", "GB", "TB"
+            "B", "KB", "MB", "GB", "TB", "PB", "EB"
         };
         /// <summary>
         /// Formats a byte count with binary units, e.g. 1536 with one decimal gives "1.5 Kbyte".
@@ -72,8 +72,7 @@ namespace Launcher.Helper
             // cannot be negated and overflows.
             if (value < 0L)
             {
-                // The recursion passes false, so negative values always get the long suffixes.
-                return "-" + FormatBytes(-value, decimalPlaces, false);
+                return "-" + FormatBytes(-value, decimalPlaces, shortSuffixes);
             }
             if (value == 0L)
             {
@@ -90,8 +89,6 @@ namespace Launcher.Helper
                 magnitude++;
                 adjustedSize /= new decimal(1024);
             }
-            // The long list has only four entries, so sizes of a terabyte and above index past its
-            // end unless short suffixes are used.
             string[] suffixes = LongSizeSuffixes;
             if (shortSuffixes)
             {

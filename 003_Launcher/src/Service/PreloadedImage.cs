@@ -83,7 +83,7 @@ namespace Launcher.Service
         {
             try
             {
-                WebClient Download = new WebClient();
+                using WebClient Download = new WebClient();
                 var data = Download.DownloadData(url);
                 BitmapImage img = new BitmapImage();
                 using (var myStream = new MemoryStream(data))

@@ -412,7 +412,7 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
         {
             _mainWindow?.Execute(() =>
             {
-                if (!Uri.IsWellFormedUriString(footer.url, UriKind.Absolute))
+                if (!Uri.IsWellFormedUriString(footer.url, UriKind.Absolute) || !Uri.IsWellFormedUriString(footer.image, UriKind.Absolute))
                     return;
 
                 var ftr = new FooterButtonEntity()
@@ -461,7 +461,7 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
 
             _mainWindow?.Execute(() =>
             {
-                if (!Uri.IsWellFormedUriString(footer.url, UriKind.Absolute))
+                if (!Uri.IsWellFormedUriString(footer.url, UriKind.Absolute) || !Uri.IsWellFormedUriString(footer.image, UriKind.Absolute))
                     return;
 
                 var footerBtn = new FooterButtonViewModel()

@@ -179,7 +179,7 @@ namespace ElsaRex.Network
         public static string GetUrlFromLocator(string[] urls)
         {
             var select_url = string.Empty;
-            var m_HttpClient = new HttpClient();
+            using var m_HttpClient = new HttpClient();
 
             Func<Task> checkUrls = async () =>
             {
