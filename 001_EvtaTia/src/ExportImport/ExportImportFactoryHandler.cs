@@ -79,6 +79,8 @@ namespace EvtaTia.ExportImport
         public static List<ExportImportBaseHandler> AddHandler(
             TypeExportImportHandler typeExport, CultureInfo cultureInfo = null, string delimiter = "/")
         {
+            Handlers ??= new List<ExportImportBaseHandler>();
+
             if (typeExport == TypeExportImportHandler.CSV)
             {
                 Handlers.Add(new ExportImportCsvHandler(cultureInfo, delimiter));

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Runtime.Serialization;
+using System.Xml;
 
 namespace EvtaTia.ExportImport
 {
@@ -43,18 +44,18 @@ namespace EvtaTia.ExportImport
 
         public override IEnumerable<T> Import<T>(string path)
         {
-            m_Serializer = new NetDataContractSerializer();
-
-            if (TryFindingPath(path, true))
+            if (TryFindingPath(path, false))
             {
                 try
                 {
                     DefaultInputPath = path;
 
-                    using (FileStream reader
-                        = new FileStream(DefaultInputPath, FileMode.OpenOrCreate))
+                    using (XmlReader reader = XmlReader.Create(DefaultInputPath))
                     {
-                        return (IEnumerable<T>)m_Serializer.Deserialize(reader);
+                        // Only the records of T are read from the export's wrapper; the type the file names is not built.
+                        reader.MoveToContent();
+                        reader.ReadStartElement("NetDataContract");
+                        return (IEnumerable<T>)new DataContractSerializer(typeof(List<T>)).ReadObject(reader);
                     }
 
                 }

@@ -41,7 +41,7 @@ namespace EvtaTia.ExportImport
 
         public override IEnumerable<T> Import<T>(string path)
         {
-            if (TryFindingPath(path,true))
+            if (TryFindingPath(path,false))
             {
                 try
                 {

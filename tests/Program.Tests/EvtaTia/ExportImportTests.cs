@@ -62,5 +62,14 @@ namespace Program.Tests.EvtaTia
             ExportImportFactoryHandler.DestroyFactory();
             Assert.Null(ExportImportFactoryHandler.GetCreatedType());
         }
+
+        [Fact]
+        public void AddHandler_after_DestroyFactory_starts_a_new_list()
+        {
+            ExportImportFactoryHandler.DestroyFactory();
+
+            Assert.Equal(new[] { TypeExportImportHandler.JSON },
+                ExportImportFactoryHandler.AddHandler(TypeExportImportHandler.JSON).Select(x => x.TypeHandler));
+        }
     }
 }
