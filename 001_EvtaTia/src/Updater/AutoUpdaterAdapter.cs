@@ -203,6 +203,7 @@ namespace EvtaTia.Updater
         public void Dispose()
         {
             m_bDisposed = true;
+            AutoUpdaterDotNET.AutoUpdater.ParseUpdateInfoEvent -= OnParseUpdateInfoEvent;
             AutoUpdaterDotNET.AutoUpdater.CheckForUpdateEvent -= OnCheckForUpdateEvent;
         }
         #endregion

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
@@ -209,7 +210,18 @@ namespace EvtaTia.Updater
                     {
                         OnLog($"{log_header}: N{result.Index} url selected");
                         global_cts.Cancel();
-                        return result.LocalXmlPath;
+                        // Other checks may still save their file: the files of the ones not selected are removed.
+                        foreach (var other in tasks)
+                        {
+                            _ = other.ContinueWith(t =>
+                            {
+                                if (t.Result?.LocalXmlPath != null)
+                                {
+                                    File.Delete(t.Result.LocalXmlPath);
+                                }
+                            });
+                        }
+                        return result.LocalXmlPath ?? result.OriginalUrl;
                     }
                     // Otherwise - check next.
                     result = null;
@@ -235,6 +247,19 @@ namespace EvtaTia.Updater
                         var token = linked_cts.Token;
 
                         OnLog($"{log_header}: N{index} checking url");
+                        if (url.StartsWith("ftp://", StringComparison.OrdinalIgnoreCase))
+                        {
+                            // HttpClient reads no FTP: the file is looked up with the login and password,
+                            // and the updater reads it from the url itself.
+                            var request = WebRequest.Create(url);
+                            request.Method = WebRequestMethods.Ftp.GetFileSize;
+                            request.Credentials = new NetworkCredential(m_sUpdaterUrlLogin, m_sUpdaterUrlPassword);
+                            using (token.Register(request.Abort))
+                            using (await request.GetResponseAsync())
+                            {
+                                return new UpdaterUrlCheckResult() { Index = index, OriginalUrl = url };
+                            }
+                        }
                         using (var response = await m_HttpClient.GetAsync(url,
                             cancellationToken: token))
                         {

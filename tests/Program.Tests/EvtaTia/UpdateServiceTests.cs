@@ -1,3 +1,6 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using EvtaTia.Updater;
 using Microsoft.AspNetCore.Builder;
 using StandInServer;
@@ -24,6 +27,76 @@ namespace Program.Tests.EvtaTia
                 ApplicationExit?.Invoke();
                 return Task.CompletedTask;
             }
+        }
+        #endregion
+
+        #region Test FTP host
+        /// <summary>
+        /// Serves one file over FTP (passive mode) to the given login and password; refuses other logins.
+        /// </summary>
+        private sealed class FtpHost : IDisposable
+        {
+            private readonly TcpListener m_Listener = new TcpListener(IPAddress.Loopback, 0);
+            private readonly byte[] m_File;
+            private readonly string m_Login, m_Password;
+
+            public FtpHost(string file, string login, string password)
+            {
+                (m_File, m_Login, m_Password) = (Encoding.UTF8.GetBytes(file), login, password);
+                m_Listener.Start();
+                _ = Task.Run(async () =>
+                {
+                    while (true)
+                    {
+                        var client = await m_Listener.AcceptTcpClientAsync();
+                        _ = Task.Run(() => Serve(client));
+                    }
+                });
+            }
+
+            public string Url => $"ftp://127.0.0.1:{((IPEndPoint)m_Listener.LocalEndpoint).Port}/update.xml";
+
+            private async Task Serve(TcpClient client)
+            {
+                using (client)
+                using (var reader = new StreamReader(client.GetStream()))
+                using (var writer = new StreamWriter(client.GetStream()) { AutoFlush = true, NewLine = "\r\n" })
+                {
+                    TcpListener data = null;
+                    string user = null;
+                    await writer.WriteLineAsync("220 ready");
+                    for (string line; (line = await reader.ReadLineAsync()) != null;)
+                    {
+                        string arg = line.Contains(' ') ? line[(line.IndexOf(' ') + 1)..] : "";
+                        switch (line.Split(' ')[0].ToUpperInvariant())
+                        {
+                            case "USER": user = arg; await writer.WriteLineAsync("331 password"); break;
+                            case "PASS": await writer.WriteLineAsync(user == m_Login && arg == m_Password ? "230 in" : "530 refused"); break;
+                            case "PWD": await writer.WriteLineAsync("257 \"/\""); break;
+                            case "SIZE": await writer.WriteLineAsync($"213 {m_File.Length}"); break;
+                            case "PASV":
+                                data = new TcpListener(IPAddress.Loopback, 0);
+                                data.Start();
+                                int port = ((IPEndPoint)data.LocalEndpoint).Port;
+                                await writer.WriteLineAsync($"227 passive (127,0,0,1,{port / 256},{port % 256})");
+                                break;
+                            case "RETR":
+                                await writer.WriteLineAsync("150 sending");
+                                using (var data_client = await data.AcceptTcpClientAsync())
+                                {
+                                    await data_client.GetStream().WriteAsync(m_File);
+                                }
+                                data.Stop();
+                                await writer.WriteLineAsync("226 sent");
+                                break;
+                            case "QUIT": await writer.WriteLineAsync("221 bye"); return;
+                            default: await writer.WriteLineAsync("200 ok"); break;
+                        }
+                    }
+                }
+            }
+
+            public void Dispose() { m_Listener.Stop(); }
         }
         #endregion
 
@@ -81,6 +154,17 @@ namespace Program.Tests.EvtaTia
             using var service = NewService(UpdateMirrorSteps.DeadUrl(), m_XmlUrl);
             var info = await CheckAsync(service);
             Assert.Equal(new Version(3, 0, 0, 0), info.NewVersion);
+        }
+
+        [Fact]
+        public async Task CheckUpdate_FtpUrl_ReadsItWithLoginAndPassword()
+        {
+            UpdateRoutes.Version = "4.0.0.0";
+            using var ftp = new FtpHost(await new HttpClient().GetStringAsync(m_XmlUrl), "updater", "secret");
+            using var service = new UpdateService(new Version(1, 0, 0, 0), new[] { ftp.Url }, "updater", "secret",
+                new FlowController(), 5000);
+            var info = await CheckAsync(service);
+            Assert.Equal(new Version(4, 0, 0, 0), info.NewVersion);
         }
         #endregion
 
