@@ -4,7 +4,8 @@
 // a terminal exe named as the launcher's CScalp_ExeName default ("CScalp.exe", copied from its settings): the
 // stand-in terminal (stubs/StandInTerminal), whose file version is Version.
 // Extra kinds for tests: "noexe" (zip without the exe), "nolength" (no Content-Length header),
-// "stalled" (sends half the zip, then waits until the client goes away).
+// "stalled" (sends half the zip, then waits until the client goes away), "broken" (sends half the zip, then
+// drops the connection), "missing" (no zip: 404).
 using System.IO.Compression;
 
 namespace StandInServer
@@ -40,16 +41,25 @@ namespace StandInServer
                 $"<item><version>{SpecialVersionRoutes.Version}</version><url>{r.Scheme}://{r.Host}/specialversions/{kind}.zip</url></item>", "application/xml"));
             app.MapGet("/specialversions/{kind}.zip", async (HttpContext c, string kind) =>
             {
+                if (kind == "missing")
+                {
+                    c.Response.StatusCode = StatusCodes.Status404NotFound;
+                    return;
+                }
                 var zip = SpecialVersionRoutes.Zip(kind != "noexe");
                 c.Response.ContentType = "application/zip";
                 if (kind != "nolength")
                 {
                     c.Response.ContentLength = zip.Length;
                 }
-                var sent = kind == "stalled" ? zip.Length / 2 : zip.Length;
+                var sent = kind == "stalled" || kind == "broken" ? zip.Length / 2 : zip.Length;
                 await c.Response.Body.WriteAsync(zip.AsMemory(0, sent));
                 await c.Response.Body.FlushAsync();
-                if (sent < zip.Length)
+                if (kind == "broken")
+                {
+                    c.Abort();
+                }
+                else if (sent < zip.Length)
                 {
                     await Task.Delay(Timeout.Infinite, c.RequestAborted).ContinueWith(_ => { });
                 }

@@ -125,7 +125,7 @@ namespace Launcher.AlphaBetaController
                 {
                     using (var cts = new CancellationTokenSource(3000))
                     {
-                        var response = await HttpClient.GetAsync(url, cts.Token);
+                        using var response = await HttpClient.GetAsync(url, cts.Token);
                         if (response.StatusCode == HttpStatusCode.OK)
                         {
                             WriteLog($"N{i} url status is {response.StatusCode} - select");
@@ -173,6 +173,8 @@ namespace Launcher.AlphaBetaController
             catch (Exception ex)
             {
                 WriteLog(ex.ToString());
+                if (!(ex is OperationCanceledException))
+                    OnDownloadCompleteInternal?.Invoke(false, string.Empty);
             }
         }
 
@@ -221,7 +223,7 @@ namespace Launcher.AlphaBetaController
 
             string filename_folder = $"CScalp v{version} {type}";
 
-            var response = await GetRemoteFileInfoAsync(url, cancellationToken);
+            var response = await GetRemoteFileInfoAsync(url, cancellationToken) ?? throw new HttpRequestException("No file at " + url);
 
             string filepath = Path.Combine(DownloadDirectory, $"CScalp_{version}_{type}{response.Extension}");
             using (var memory_stream = await DownloadFileWithProgressAsync(response.Size ?? 0, url, filename_folder, progressReporter, cancellationToken))
@@ -315,7 +317,7 @@ namespace Launcher.AlphaBetaController
                 var memoryStream = new MemoryStream();
                 if (!responseMessage.IsSuccessStatusCode)
                 {
-                    return memoryStream;
+                    throw new HttpRequestException("No file at " + url, null, responseMessage.StatusCode);
                 }
 
                 var contentStream = await responseMessage.Content.ReadAsStreamAsync();
@@ -354,7 +356,7 @@ namespace Launcher.AlphaBetaController
             catch (Exception ex)
             {
                 WriteLog(ex.ToString());
-                return null;
+                throw;
             }
         }
 
@@ -432,12 +434,13 @@ namespace Launcher.AlphaBetaController
             catch (Exception ex)
             {
                 WriteLog(ex.ToString());
+                throw;
             }
         }
 
 
         /// <summary>
-        /// Установить права на папку для Everyone
+        /// Установить права на папку для текущего пользователя
         /// </summary>
         /// <param name="path"></param>
         /// <returns></returns>
@@ -457,11 +460,11 @@ namespace Launcher.AlphaBetaController
 
                 var dirInfo = new DirectoryInfo(directoryPath);
                 DirectorySecurity dirSecurity = dirInfo.GetAccessControl();
-                dirSecurity.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.FullControl, InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit, PropagationFlags.NoPropagateInherit, AccessControlType.Allow));
+                dirSecurity.AddAccessRule(new FileSystemAccessRule(WindowsIdentity.GetCurrent().User, FileSystemRights.FullControl, InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit, PropagationFlags.NoPropagateInherit, AccessControlType.Allow));
                 dirInfo.SetAccessControl(dirSecurity);
                 dirInfo.Attributes &= ~FileAttributes.ReadOnly;
 
-                WriteLog("Everyone FullControl Permissions were set for directory " + directoryPath);
+                WriteLog("Current user FullControl Permissions were set for directory " + directoryPath);
                 return true;
             }
             catch (Exception ex)

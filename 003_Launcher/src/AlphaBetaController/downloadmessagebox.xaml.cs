@@ -134,8 +134,8 @@ namespace Launcher.AlphaBetaController
         }
 
         /// <summary>
-        /// A cancelled task ends quietly here; any other exception from the task escapes this async
-        /// void handler.
+        /// A cancelled or failed task ends quietly here; a failure leaves Result without success, which
+        /// the caller shows as a failed download.
         /// </summary>
         private async void OnLoaded(object obj, RoutedEventArgs e)
         {
@@ -143,7 +143,7 @@ namespace Launcher.AlphaBetaController
             {
                 await _task;
             }
-            catch (OperationCanceledException)
+            catch (Exception)
             {
             }
             // Skipped when closing has already begun, because Close would then run twice.
@@ -174,6 +174,9 @@ namespace Launcher.AlphaBetaController
         /// </summary>
         public void OnDownloadProgressChanged(DownloadProgressInfo info)
         {
+            //if any download has been completed, look into some changes in the progress
+            //both progresses can use the same progressbar, so that styles of progressbar has to be changed
+            ChangeProggressType(info.Type);
             if (info.Type == ProgressType.Install)
             {
                 Percentage = info.Percent;
@@ -234,9 +237,6 @@ namespace Launcher.AlphaBetaController
                 
 
             }
-            //if any download has been completed, look into some changes in the progress
-            //both progresses can use the same progressbar, so that styles of progressbar has to be changed
-            ChangeProggressType(info.Type);
         }
         /// <summary>
         /// Overwrites whatever result a cancel may have set before.

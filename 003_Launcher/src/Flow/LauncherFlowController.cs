@@ -28,7 +28,7 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
 		{
 			if (this._launchingApps.Add(app))
 			{
-				EventWaitHandle eventWaitStop = new EventWaitHandle(false, EventResetMode.AutoReset);
+				using EventWaitHandle eventWaitStop = new EventWaitHandle(false, EventResetMode.AutoReset);
 				DebugLog("LaunchSubApp: UID=" + app.MainInfo.UID + "; Path=" + app.MainInfo.Path);
 				if (isOld)
 				{
@@ -224,6 +224,11 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
 				catch (Exception ex)
 				{
 					DebugLog(ex.ToString());
+					// A process that did not start sends no exit, so the wait below is released here.
+					if (!app.ViewModel.IsStarted)
+					{
+						eventWaitStop.Set();
+					}
 				}
 				app.ViewModel.CanLaunchOld = true;
 				app.ViewModel.CanLaunch = true;
@@ -246,9 +251,8 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
 				// ResetLaunchState re-enables them after exit.
 				app.ViewModel.CanLaunch = false;
 				app.ViewModel.CanLaunchOld = false;
-				// Awaits the exit callback passed to StartProcess; if StartProcess throws, nothing
-				// ever sets this handle, so the wait does not end and ResetLaunchState is not
-				// reached for this launch.
+				// Awaits the exit callback passed to StartProcess, or the set made above when it
+				// throws, so ResetLaunchState is reached for every launch.
 				await eventWaitStop.AsTask();
 				this.ResetLaunchState(app, download_box, isAlpha, isBeta);
 				if (isAppsEmpty)

@@ -82,12 +82,36 @@ namespace Program.Tests.Launcher
             }
         }
 
-        [Fact]
-        public async Task StartDownload_ZipWithoutExe_ReportsFailure()
+        [Theory]
+        [InlineData("noexe")]
+        [InlineData("missing")]
+        public async Task StartDownload_ZipWithoutExeOrMissing_ReportsFailure(string kind)
         {
-            var completed = await DownloadBetaAsync(NewDownloader("noexe"));
+            var completed = await DownloadBetaAsync(NewDownloader(kind));
 
             Assert.Equal((false, string.Empty), completed);
+        }
+
+        /// <summary>
+        /// A zip that breaks off while downloading, or cannot be saved over the one an earlier download left,
+        /// is reported as a failure, and that earlier zip is not installed in its place.
+        /// </summary>
+        [Theory]
+        [InlineData("broken", false)]
+        [InlineData("beta", true)]
+        public async Task StartDownload_ZipNotSaved_ReportsFailureWithoutInstallingOldZip(string kind, bool oldZipInUse)
+        {
+            await DownloadBetaAsync(NewDownloader("beta"));
+            var beta = Path.Combine(m_Folder, "CScalpBeta");
+            Directory.Delete(beta, true);
+
+            using (oldZipInUse ? File.Open(Path.Combine(m_Folder, "Downloads", "CScalp_1.2.3_beta.zip"), FileMode.Open, FileAccess.Read, FileShare.Read) : null)
+            {
+                var completed = await DownloadBetaAsync(NewDownloader(kind));
+
+                Assert.Equal((false, string.Empty), completed);
+            }
+            Assert.False(Directory.Exists(beta));
         }
 
         [Fact]
