@@ -180,7 +180,7 @@ namespace Launcher.Migration
             netVersionInfo = null;
             // The installed runtimes are read from the 32-bit registry view under WOW6432Node. If
             // that key is missing, no runtime is reported.
-            RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\WOW6432Node\dotnet\Setup\InstalledVersions\");
+            using RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\WOW6432Node\dotnet\Setup\InstalledVersions\");
 
             var isRegistryKeyFinded = false;
             var isX64Archetecture = false;
@@ -360,9 +360,11 @@ namespace Launcher.Migration
             var isCanceled = false;
 
             updaterCoreOverlay.ViewModel.IsCanUpdate = false;
-            // A named mutex that still exists is taken to mean the terminal is running. If it is
-            // absent, migration starts at once without the pre-update window.
-            if (IsMutexExists(cScalpMutexName))
+            var mutexName = launcherController.MainInfo.UID == Launcher.Properties.Settings.Default.BeldaRex_UID ? beldaRexMutexName : cScalpMutexName;
+            // A named mutex of the selected application that still exists is taken to mean its
+            // terminal is running. If it is absent, migration starts at once without the
+            // pre-update window.
+            if (IsMutexExists(mutexName))
             {
                 // A new source is made for each attempt because a cancelled source cannot be
                 // reset. The pre-update window gets this same source so its cancel action reaches
@@ -394,7 +396,7 @@ namespace Launcher.Migration
                                 return;
                             }
 
-                            if (!IsMutexExists(cScalpMutexName))
+                            if (!IsMutexExists(mutexName))
                             {
                                 terminalExitHandle.Set();
                                 return;
@@ -486,8 +488,10 @@ namespace Launcher.Migration
             var cScalpOldDirectoryName = Environment.CurrentDirectory + @"\" + Launcher.Properties.Settings.Default.CScalpOld_SubdirName;
             var cScalpDirectoryName = Environment.CurrentDirectory + @"\" + Launcher.Properties.Settings.Default.CScalp_SubdirName;
             // Settings are copied into the new folder first, then the update is checked, and the
-            // application exits last, which triggers the download in OnApplicationExit.
-            CopySettings(cScalpOldDirectoryName, cScalpDirectoryName, innerUpdate);
+            // application exits last, which triggers the download in OnApplicationExit. A failed
+            // copy stops the migration there.
+            if (!CopySettings(cScalpOldDirectoryName, cScalpDirectoryName, innerUpdate))
+                return;
 
             updater.CheckUpdate(cScalpMigrationInfoUrl, UpdateOwner.CScalp);
 
@@ -506,7 +510,8 @@ namespace Launcher.Migration
 
             var beldaRexOldDirectoryName = Environment.CurrentDirectory + @"\" + Launcher.Properties.Settings.Default.BeldaRexOld_SubdirName;
             var beldaRexDirectoryName = Environment.CurrentDirectory + @"\" + Launcher.Properties.Settings.Default.BeldaRex_SubdirName;
-            CopySettings(beldaRexOldDirectoryName, beldaRexDirectoryName, innerUpdate);
+            if (!CopySettings(beldaRexOldDirectoryName, beldaRexDirectoryName, innerUpdate))
+                return;
 
             // The adapter only takes results for the owner it was made for.
             updater.CheckUpdate(beldaRexMigrationInfoUrl, updateOwner);
@@ -517,7 +522,7 @@ namespace Launcher.Migration
             applicationFlowController.ExitApplication();
         }
 
-        private void CopySettings(string sourceDirectory, string destinationDirectory, string updateName)
+        private bool CopySettings(string sourceDirectory, string destinationDirectory, string updateName)
         {
             try
             {
@@ -526,6 +531,7 @@ namespace Launcher.Migration
                 //Обработка файлов настроек
                 CopyFiles(sourceDirectory, destinationDirectory, settingsWhiteList.ToArray(), settingsIgnoreList.ToArray());
                 Log(updateName + ": Settings files copied");
+                return true;
             }
             catch (Exception ex)
             {
@@ -536,6 +542,7 @@ namespace Launcher.Migration
                     MessageBoxButton.OK,
                     MessageBoxImage.Error);
                 updaterCoreOverlay.ViewModel.IsCanUpdate = true;
+                return false;
             }
         }
 
@@ -661,7 +668,7 @@ namespace Launcher.Migration
             // previous value.
             if (IsNETAvailable)
             {
-                IsNETSupport = AvailableNETVersion.Version >= requiredNetVersion;
+                IsNETSupport = AvailableNETVersion.Version >= requiredNetVersion && AvailableNETVersion.Version.Major == requiredNetVersion.Major;
             }
 
             // The minimum is inclusive and the maximum exclusive. With a minimum of 1.2 and a

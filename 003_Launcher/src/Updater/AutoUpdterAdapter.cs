@@ -64,7 +64,8 @@ namespace Launcher.Updater
                 bool is_net_migration = xml_document[item_elt_name].GetElementsByTagName("is_net_migration").Count > 0;
                 if (is_net_migration && !this.m_is_net_migration || !is_net_migration && this.m_is_net_migration)
                 {
-                    return;
+                    // описание не для этого адаптера: ответ без информации об обновлении (см. catch)
+                    throw new InvalidDataException("is_net_migration mismatch");
                 }
 
                 new_version = new Version(xml_document[item_elt_name]["version"].InnerText);
@@ -158,6 +159,7 @@ namespace Launcher.Updater
         public void Dispose()
         {
             this.m_is_disposed = true;
+            AutoUpdater.ParseUpdateInfoEvent -= this.AutoUpdater_ParseUpdateInfoEvent;
             AutoUpdater.CheckForUpdateEvent -= this.AutoUpdater_HasUpdateEvent;
         }
         

@@ -133,7 +133,7 @@ namespace Launcher.Updater {
                             // Each mirror gets 3000 ms to answer. A timeout cancels the request
                             // and is logged below, and the loop moves on to the next mirror.
                             using (CancellationTokenSource cts = new CancellationTokenSource(3000)) {
-                                HttpResponseMessage httpResponseMessage = await s_httpClient.GetAsync(url, cts.Token);
+                                using HttpResponseMessage httpResponseMessage = await s_httpClient.GetAsync(url, cts.Token);
                                 if (httpResponseMessage.StatusCode == HttpStatusCode.OK) {
                                     this.WriteLog(string.Format("{0}: N{1} url status is {2} - select", (object)l_h, (object)range, (object)httpResponseMessage.StatusCode));
                                     defURL = url;
@@ -154,6 +154,7 @@ namespace Launcher.Updater {
                                     bool failed = false;
                                     try {
                                         str = Path.GetTempFileName();
+                                        File.Delete(str);
                                         str = Path.ChangeExtension(str, "xml");
                                         using (StreamWriter sw = new StreamWriter(str)) {
                                             await sw.WriteAsync(await httpResponseMessage.Content.ReadAsStringAsync());

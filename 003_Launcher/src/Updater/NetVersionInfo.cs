@@ -5,7 +5,7 @@ namespace Launcher.Updater
 {
     public class NetVersionInfo : IComparable<NetVersionInfo>
     {
-        public Version Version { get; set; }
+        public Version Version { get; set; } = new Version();
         public bool IsPreview { get; set; }
 
         public NetVersionInfo(int major, int minor, int build)
@@ -29,8 +29,8 @@ namespace Launcher.Updater
             {
                 IsPreview= true;
                 var match = Regex.Match(version, @"^\d+\.\d+\.\d+");
-                // With no leading three-part number, Version stays null, and CompareTo or
-                // DisplayName will then find no version.
+                // With no leading three-part number, Version stays 0.0, so such a runtime sorts
+                // below every numbered one.
                 if(match.Success)
                 {
                     Version = new Version(match.Value);

@@ -91,7 +91,7 @@ namespace Program.Tests.Launcher
         }
 
         [Fact]
-        public void AdapterCheck_MigrationXml_IsIgnoredByLauncherAdapter()
+        public void AdapterCheck_MigrationXml_IsAnsweredWithoutInfoByLauncherAdapter()
         {
             UpdateRoutes.Version = "2.0.0.0";
             using var adapter = new AutoUpdaterAdapter(new Version(1, 0, 0, 0));
@@ -99,7 +99,7 @@ namespace Program.Tests.Launcher
             adapter.UpdateCheckDone += info => received = info;
             // AutoUpdater runs synchronously here, so the check is over when CheckUpdate returns.
             adapter.CheckUpdate(m_Base + "/updates/csc/release_migration/info.xml");
-            Assert.Null(received);
+            Assert.False(received.IsUpdateInfoAvailable);
         }
 
         [Fact]
