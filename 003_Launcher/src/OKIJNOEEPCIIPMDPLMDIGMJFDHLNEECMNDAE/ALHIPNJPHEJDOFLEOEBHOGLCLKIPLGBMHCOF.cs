@@ -100,7 +100,7 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
                 if(requestQueue.Count > 0) {
                     var y = requestQueue.Dequeue();
                     JBDDNCIALKMEGOMKEJLJAONOAAONFAKHAIHD provider = y.Item1;
-                    var d = new WebClient();
+                    using var d = new WebClient();
                     d.DownloadProgressChanged += (object sender, DownloadProgressChangedEventArgs args) => {
                         provider.AKPJLNOLACKEPILOMLHLJJPIJJDPIFGADBDD(args.BytesReceived, args.ProgressPercentage);
                     };
@@ -161,8 +161,8 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
             }
             long initialLength = 0;
             // The temp file is created before the request starts. If the download throws, the
-            // empty temp file stays behind.
-            var tempStream = File.Create(tempPath);
+            // empty temp file stays behind, closed.
+            using var tempStream = File.Create(tempPath);
             tempStream.SetLength(initialLength);
             var data = await a.DownloadDataTaskAsync(new Uri(downloadUrl));
             using(var b = tempStream) {
@@ -177,8 +177,8 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
             bool moved = false;
             int counter = 1;
             // The file is never overwritten. If "a.exe" exists, the next free name is used, such
-            // as "a (1).exe" and then "a (2).exe". A failed move, for example one lost to a race,
-            // just tries the next counter.
+            // as "a (1).exe" and then "a (2).exe". A move lost to a race for the name tries the
+            // next counter; any other failed move ends the download with its exception.
             while(!moved) {
                 string candidateName = fileName;
                 if(File.Exists(targetPath)) {
@@ -196,7 +196,7 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
                         moved = true;
                         targetPath = candidatePath;
                     }
-                    catch(Exception) {
+                    catch(Exception) when(File.Exists(candidatePath)) {
                         counter++;
                     }
                 }

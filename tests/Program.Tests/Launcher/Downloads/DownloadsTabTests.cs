@@ -121,5 +121,20 @@ namespace Program.Tests.Launcher.Downloads
             Assert.Equal(new[] { "InQueue", "Started", "Error" }, events);
             Assert.False(File.Exists(Path.Combine(s_Downloader.JAPJDEEPBKDKIHOLCFHGKMMMOABLPDCANDCG, m_Subdir, "missing.exe")));
         }
+
+        /// <summary>
+        /// A folder holding the target name makes the move fail for good: the download reports an error and the queue goes on.
+        /// </summary>
+        [Fact]
+        public async Task Download_TargetNameTakenByFolder_ReportsErrorAndQueueGoesOn()
+        {
+            Directory.CreateDirectory(Path.Combine(s_Downloader.JAPJDEEPBKDKIHOLCFHGKMMMOABLPDCANDCG, m_Subdir, "CScalpSetup.exe"));
+
+            var (events, path) = await DownloadAsync("/downloads/CScalp/CScalpSetup.exe", m_Subdir + "\\CScalpSetup.exe");
+
+            Assert.Null(path);
+            Assert.Equal("Error", events.Last());
+            Assert.NotNull((await DownloadAsync("/downloads/CScalp/readme.txt", m_Subdir + "\\readme.txt")).Path);
+        }
     }
 }
