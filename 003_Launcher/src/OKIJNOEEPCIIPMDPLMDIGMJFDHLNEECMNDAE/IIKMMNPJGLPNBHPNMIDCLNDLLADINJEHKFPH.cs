@@ -622,13 +622,10 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
             List<RealTimeSignalEntity> signals = JsonParser.ParseSignals(message.EventData);
             Action invokeMethod = delegate {
                 this._mainWindow.RealTimeSignals.Clear();
-                // IsSignalsAvailable is only ever set to true here; an empty or null list leaves
-                // it at whatever it was before. The foreach below throws if signals is null, and
-                // this check does not guard against that.
-                if ((signals != null) && (signals.Count > 0))
-                {
-                    this._mainWindow.IsSignalsAvailable = true;
-                }
+                // IsSignalsAvailable follows each push: an empty or null list clears it. The
+                // foreach below throws if signals is null, and this check does not guard against
+                // that.
+                this._mainWindow.IsSignalsAvailable = (signals != null) && (signals.Count > 0);
                 List<RealTimeSignalViewModel> ds = new List<RealTimeSignalViewModel>();
                 foreach (RealTimeSignalEntity item in signals)
                 {

@@ -158,16 +158,17 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 				BannerViewModel item = new BannerViewModel
 				{
 					Id = guid,
+					BannerId = bannerInfo.id,
 					Url = new Uri(bannerInfo.url),
 					UriSource = new Uri(bannerInfo.image)
 				};
 				_mainWindow.Banners.Add(item);
 			});
-			// This removes the banner whose BannerId equals bannerInfo.id. The banner just added
-			// carries only the generated Id, so it is not the one removed.
+			// This removes the earlier banner whose BannerId equals bannerInfo.id. The banner just
+			// added carries the same BannerId but the generated Id, so it is not the one removed.
 			_mainWindow.Execute(delegate
 			{
-				BannerViewModel bannerViewModel = _mainWindow.Banners.FirstOrDefault((BannerViewModel x) => x.BannerId == bannerInfo.id);
+				BannerViewModel bannerViewModel = _mainWindow.Banners.FirstOrDefault((BannerViewModel x) => x.BannerId == bannerInfo.id && x.Id != guid);
 				if (bannerViewModel != null)
 				{
 					_mainWindow.Banners.Remove(bannerViewModel);
@@ -765,7 +766,7 @@ internal partial class IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH : IApplicationFlowCo
 	private bool WaitForUpdateInfo(IUpdateService updateService, int timeoutMs)
 	{
 		bool success = false;
-		ManualResetEvent check_waiter = new ManualResetEvent(initialState: false);
+		using ManualResetEvent check_waiter = new ManualResetEvent(initialState: false);
 		Action<UpdateInfo> receiver = delegate
 		{
 			success = true;

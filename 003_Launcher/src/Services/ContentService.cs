@@ -408,6 +408,11 @@ namespace Launcher.Services
 
         internal static async Task StartHubAsync()
         {
+            // The connection this one replaces is disposed, so retries do not pile up connections.
+            if (hubConnection != null)
+            {
+                await hubConnection.DisposeAsync();
+            }
             hubConnection = await CreateHubConnection(new Uri(new Uri(BaseUrl), "hubs/signals").AbsoluteUri);
             try
             {
@@ -511,8 +516,8 @@ namespace Launcher.Services
 
         /// <summary>
         /// Banners combine two sources, regular banners and live broadcasts. Content is rebuilt
-        /// when either source is considered available, so CreateFromWeb can receive null for one of
-        /// its two lists.
+        /// when either source has loaded, so CreateFromWeb can receive null for one of its two
+        /// lists.
         /// </summary>
         private static bool LoadBannersFromWeb()
 		{
@@ -539,6 +544,7 @@ namespace Launcher.Services
 				}
 				if (flag)
 				{
+					flag = false;
 					string queryString = "api/v2/banners/" + ActiveCulture.code;
 					string value2;
 					HttpStatusCode httpStatusCode2 = ApiClient.Request("GET", queryString, out value2, null);
@@ -560,6 +566,7 @@ namespace Launcher.Services
 				}
 				if (flag2)
 				{
+					flag2 = false;
 					string queryString2 = "api/youtubebroadcast/" + ActiveCulture.code;
 					string value3;
 					HttpStatusCode httpStatusCode3 = ApiClient.Request("GET", queryString2, out value3, null);
@@ -573,8 +580,8 @@ namespace Launcher.Services
 						}
 					}
 				}
-				// The flags track the HEAD results. The lists stay null unless their GET returned
-				// 200 with a non-null body.
+				// Each flag is true only when its HEAD and its GET returned 200 with a non-null body;
+				// otherwise its list stays null.
 				if (flag || flag2)
 				{
 					BannerContent bannerContent = new BannerContent();

@@ -23,10 +23,14 @@ namespace Program.Tests.Launcher
         private string m_Base;
         private string m_Folder;
         private readonly List<string> m_Updated = new List<string>();
+        private bool m_BannerListDown;
 
         public async Task InitializeAsync()
         {
             m_App = StandIn.Build(new[] { "--urls", "http://127.0.0.1:0" });
+            // The banner list still answers HEAD but fails its GET while a test sets m_BannerListDown.
+            m_App.Use((context, next) => m_BannerListDown && context.Request.Method == "GET" && context.Request.Path.StartsWithSegments("/api/v2/banners")
+                ? Task.FromResult(context.Response.StatusCode = 500) : next());
             await m_App.StartAsync();
             m_Base = m_App.Urls.First() + "/";
             m_Folder = Directory.CreateTempSubdirectory().FullName;
@@ -87,6 +91,20 @@ namespace Program.Tests.Launcher
             }
             ContentService.SignalAdded -= added;
             Assert.Equal(new[] { "ETHUSDT" }, received.Distinct());
+        }
+
+        [Fact]
+        public void BannerListThatFailsToLoadComesFromTheCache()
+        {
+            CultureInfo.CurrentUICulture = new CultureInfo("ru-RU");
+            var cached = new BannerContent { Banner = new List<BannerEntity> { new BannerEntity { Id = "cached", Url = "https://site.example/cached" } } };
+            string file = Path.Combine(Directory.CreateDirectory(Path.Combine(m_Folder, ContentService.ContentsFolder)).FullName, ContentService.GetSaveFileName(cached.Name));
+            File.WriteAllText(file, JsonConvert.SerializeObject(cached));
+            m_BannerListDown = true;
+
+            Start("ru-RU");
+
+            Assert.Equal("https://site.example/cached", Assert.Single(ContentService.BannerContent.Banner).Url);
         }
 
         /// <summary>
