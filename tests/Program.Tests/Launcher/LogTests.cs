@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text;
 using Launcher.Service.Log;
 using Xunit;
@@ -43,6 +44,37 @@ namespace Program.Tests.Launcher
 
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             Assert.Contains("Часовой пояс", File.ReadAllText(file, Encoding.GetEncoding(1251)));
+        }
+
+        [Fact]
+        public void ClosedLogFileIsReleased()
+        {
+            string file = WriteEntry("Version=1.2.3.4");
+
+            using (new FileStream(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+            }
+        }
+
+        /// <summary>
+        /// A locale whose short date has slashes still gets one day folder directly under the log folder, which is
+        /// what ClearDirectories ages.
+        /// </summary>
+        [Fact]
+        public void DayFolderSitsDirectlyUnderTheLogFolderWhateverTheLocale()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            try
+            {
+                WriteEntry("entry");
+
+                Assert.True(File.Exists(Path.Combine(Assert.Single(Directory.GetDirectories(m_Dir)), "Launcher.html")));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

@@ -20,9 +20,9 @@ namespace Launcher.Service.Log
         /// </summary>
         public static string GetTodayDirectoryName()
         {
-            // The name comes from the current culture's short date format, so folder names change
-            // with the system locale and may contain separators such as "/".
-            return DateTime.Now.ToShortDateString();
+            // The dots are literal whatever the locale, so the name is a single folder such as
+            // "13.12.2026" and never holds a separator such as "/".
+            return DateTime.Now.ToString("dd.MM.yyyy");
         }
 
         List<ILog> amILogerList = new List<ILog>();

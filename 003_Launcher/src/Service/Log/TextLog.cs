@@ -264,13 +264,18 @@ namespace Launcher.Service.Log
 
                 // Вызываем сброс потока
                 FlushMessages();
+
+                // Closing the writer writes what it still holds and closes the file.
+                _streamWriter.Close();
             }
             catch (Exception)
             {
             }
             finally
             {
-                // References are dropped in every case, even when the final flush throws.
+                // The file is released and references are dropped in every case, even when the
+                // final flush throws.
+                _lowLevelStream.Close();
                 _lowLevelStream = null;
                 _streamWriter = null;
             }
