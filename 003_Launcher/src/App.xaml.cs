@@ -202,7 +202,7 @@ namespace Launcher
             {
                 Exception ex = (Exception)e.ExceptionObject;
 
-                string logDir = Environment.CurrentDirectory + "\\Log";
+                string logDir = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Log");
                 string fileName = "UnhandledEx.txt";
                 string content = "[" + DateTime.Now.ToString() + "]";
                 string newLine = "\r\n";

@@ -117,8 +117,7 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
                         // trees of different clients never collide inside the archive.
                         string debugDestination = Path.Combine(tempDirectoryPath, "CS_a");
                         CopyDirectory(clientDataPaths.logPath, debugDestination, string.Empty, excludedDirectorySet);
-                        // The source here is a file path, so DirectoryInfo.Exists is false for it
-                        // and CopyDirectory returns without copying anything.
+                        // The source here is a file path, which CopyDirectory copies into the folder.
                         CopyDirectory(clientDataPaths.childrenGroupsJsonPath, debugDestination, "Dsc", excludedDirectorySet);
                         zipSucceeded = true;
                     }
@@ -203,8 +202,10 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
 
         /// <summary>
         /// Copies files, then recurses into subfolders, building relativePath from the root, e.g.
-        /// "" then "Sub" then "Sub\Inner". A missing source returns silently. Any exception is
-        /// logged and ends the copy of this folder only, so the archive may be partial.
+        /// "" then "Sub" then "Sub\Inner". A source that is a file is copied into destinationPath.
+        /// A missing source returns silently. A file that cannot be copied (held by a running
+        /// client) is logged and skipped; any other exception is logged and ends the copy of this
+        /// folder only, so the archive may be partial.
         /// </summary>
         private static void CopyDirectory(
                                                           string sourcePath,
@@ -214,6 +215,12 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
         {
             try
             {
+                if (File.Exists(sourcePath))
+                {
+                    Directory.CreateDirectory(destinationPath);
+                    File.Copy(sourcePath, Path.Combine(destinationPath, Path.GetFileName(sourcePath)));
+                    return;
+                }
                 DirectoryInfo sourceDirectoryInfo = new DirectoryInfo(sourcePath);
                 if (!sourceDirectoryInfo.Exists) return;
 
@@ -227,7 +234,14 @@ namespace OKIJNOEEPCIIPMDPLMDIGMJFDHLNEECMNDAE
                     string targetPath = Path.Combine(destinationPath, fileInfo.Name);
                     // CopyTo without overwrite throws if the target exists; the destination is
                     // inside a fresh temp folder, so it starts empty.
-                    fileInfo.CopyTo(targetPath);
+                    try
+                    {
+                        fileInfo.CopyTo(targetPath);
+                    }
+                    catch (IOException ex)
+                    {
+                        DebugLog(ex.ToString());
+                    }
                 }
 
                 foreach (DirectoryInfo subDirectoryInfo in sourceDirectoryInfo.GetDirectories())

@@ -7,8 +7,8 @@ namespace Program.Tests.Launcher
     /// <summary>
     /// The log archive (ZipLogsAndOpenArchiveLocation, behind the tile's "logs" button and the crash handler).
     /// That method takes an OverlayManager (a WPF UserControl), so it cannot be entered without WPF; this runs
-    /// the step it rests on, as it joins it: GetClientDataPaths(exe).logPath copied by CopyDirectory into the
-    /// archive's "CS" folder, before ZipFile.CreateFromDirectory.
+    /// the steps it rests on, as it joins them: GetClientDataPaths(exe).logPath and its children groups file copied
+    /// by CopyDirectory into the archive's "CS" folder, before ZipFile.CreateFromDirectory.
     /// </summary>
     public class LogArchiveTests : IDisposable
     {
@@ -17,6 +17,12 @@ namespace Program.Tests.Launcher
         public void Dispose()
         {
             Directory.Delete(m_Dir, true);
+        }
+
+        private static void CopyDirectory(string source, string archived, string relativePath)
+        {
+            typeof(IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH).GetMethod("CopyDirectory", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { source, archived, relativePath, new HashSet<string>() });
         }
 
         [Fact]
@@ -29,11 +35,23 @@ namespace Program.Tests.Launcher
             string archived = Path.Combine(m_Dir, "tmp", "CS");
 
             var paths = IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH.GetClientDataPaths(Path.Combine(client, "CScalp.exe"));
-            typeof(IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH).GetMethod("CopyDirectory", BindingFlags.NonPublic | BindingFlags.Static)
-                .Invoke(null, new object[] { paths.logPath, archived, string.Empty, new HashSet<string>() });
+            CopyDirectory(paths.logPath, archived, string.Empty);
 
             Assert.Equal("crash", File.ReadAllText(Path.Combine(archived, "UnhandledEx.txt")));
             Assert.Equal("entry", File.ReadAllText(Path.Combine(archived, "Day", "CScalp.html")));
+        }
+
+        [Fact]
+        public void LogArchiveFolderHoldsTheChildrenGroupsFile()
+        {
+            string client = Directory.CreateDirectory(Path.Combine(m_Dir, "CScalp")).FullName;
+            File.WriteAllText(Path.Combine(client, "ModulesChildrenGroups.net"), "groups");
+            string archived = Path.Combine(m_Dir, "tmp", "CS");
+
+            var paths = IIKMMNPJGLPNBHPNMIDCLNDLLADINJEHKFPH.GetClientDataPaths(Path.Combine(client, "CScalp.exe"));
+            CopyDirectory(paths.childrenGroupsJsonPath, archived, "Dsc");
+
+            Assert.Equal("groups", File.ReadAllText(Path.Combine(archived, "ModulesChildrenGroups.net")));
         }
     }
 }
