@@ -704,9 +704,10 @@ namespace Launcher.Services
             {
                 // error is null when the connection closed without a fault.
                 Console.WriteLine(error?.Message);
-                // Restarts the manual retry loop only when fully disconnected and no loop is
-                // already running, so two loops never race on hubConnection.
-                if (hubConnection != null && hubConnection.State == HubConnectionState.Disconnected && !isReconnecting)
+                // Restarts the manual retry loop only when the current connection is fully
+                // disconnected and no loop is already running, so two loops never race on
+                // hubConnection; a replaced connection that StartHubAsync disposes starts none.
+                if (hubConnection == connection && hubConnection.State == HubConnectionState.Disconnected && !isReconnecting)
                 {
                     ConnectHub();
                 }
